@@ -1,0 +1,61 @@
+using System;
+using System.Reflection;
+using System.Diagnostics;
+using System.IO;
+using DjvuLib;
+using DocOrg;
+using DrawLib;
+
+
+namespace DjvuDocConverterLib
+{
+    public class DjvuDocConverter: DocConverter<DjvuDoc>
+    {
+        public static bool CreateTifPage(string djvuFileName, string pageName, int djvuPage, int dpi)
+        {
+            Process p = new Process();                        
+            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ddjvu.exe"),
+                   "-scale=" + dpi + " -format=tiff -page=" + djvuPage + " \"" + djvuFileName + "\" \""+ pageName + "\"");
+            info.RedirectStandardError = true;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardInput = true;
+            info.UseShellExecute = false;
+            info.CreateNoWindow = true;
+            p.StartInfo = info;
+            p.Start();
+            p.WaitForExit();            
+            return File.Exists(pageName);
+        }
+
+        private static int GetDjvuPagesCount(string djvuFileName)
+        {
+            Process p = new Process();
+
+            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "djvused.exe"),
+                   "\"" + djvuFileName + "\" -e n");
+            info.RedirectStandardError = true;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardInput = true;
+            info.UseShellExecute = false;
+            info.CreateNoWindow = true;
+            p.StartInfo = info;
+            p.Start();
+           
+            string s = p.StandardOutput.ReadToEnd().Replace(Environment.NewLine, "~");
+            string[] strs = s.Split('~');
+            p.WaitForExit();
+            return int.Parse(strs[strs.Length - 2]);            
+        }
+
+
+        public static string FilterString
+        {
+            get { return "*.djvu;*.djv"; }
+        }
+
+        public static string FilterDescription
+        {
+            get { return "Djvu files"; }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace DocOrg
+{
+    public delegate void DocEventHandler(object sender, DocEventArgs e);
+}
