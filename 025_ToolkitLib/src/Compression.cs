@@ -104,4 +104,13 @@ namespace ToolkitLib
 			return null;
 		}
 	}
+
+	/// <summary>
+	/// Формат сжатия: Zip — gzip, Deflate — deflate.
+	/// </summary>
+	public enum CompressType
+	{
+		Zip,
+		Deflate
+	}
 }

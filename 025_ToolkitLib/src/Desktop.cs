@@ -157,4 +157,16 @@ namespace ToolkitLib
             }
         }
     }
+
+    /// <summary>
+    /// Расположение рисунка рабочего стола; Skip сохраняет рисунок, не сообщая о нем Windows.
+    /// </summary>
+    public enum DesktopBackgroundStyle
+    {
+        Center,
+        Fit,
+        Stretch,
+        Tile,
+        Skip
+    }
 }

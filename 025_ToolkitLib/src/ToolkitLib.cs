@@ -189,7 +189,7 @@ namespace ToolkitLib
                 dpiX = gr.DpiX;
                 dpiY = gr.DpiY;
             }
-            WinAPI.ReleaseDC(IntPtr.Zero);
+            WinAPI.ReleaseDC(IntPtr.Zero, hDc);
             return new SizeF(dpiX, dpiY);
         }
 
