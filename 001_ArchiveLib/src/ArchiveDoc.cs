@@ -20,7 +20,7 @@ namespace ArchiveLib
                 ".tgz", ".sfx", ".iso", ".arj", ".lzh", ".rpm", ".deb", ".nsis", ".chm"
             };
 
-            return extensions.Contains(Path.GetExtension(path).ToLower());
+            return extensions.Contains(System.IO.Path.GetExtension(path).ToLower());
         }
         public static string FilterString { get { return "*.rar;*.zip;*.7z;*.cab;*.xz;*.tar;*.gz;*.bz2;*.tgz;*.sfx;*.iso;*.arj;*.lzh;*.rpm;*.deb;*.nsis;*.chm"; } }
         public static string FilterDescription { get { return "Archive files"; } }

@@ -139,8 +139,8 @@ namespace DocOrg {
             public new int RemoveAll(Predicate<Document> match) {
                 var len = this.Count;
                 var i = 0;
-                for (; i < len; ++i) {
-                    this.RemoveAt(this.Count - 1);
+                while (len-- > 0) {
+                    if (match(base[len])) { this.RemoveAt(len); ++i; }
                 }
                 return i;
             }
@@ -266,7 +266,7 @@ namespace DocOrg {
                     this.activeDocIndex = value;
                     if (this.Documents[value].IsActive == false) {
                         this.Documents[value].Activate();
-                        if (SelectedDocChanged != null) SelectedDocChanged(this, new ApplicationEventArgs(this, ApplicationState.SelectedDocChanged, this.ActiveDocument));
+                        if (SelectedDocChanged != null) SelectedDocChanged(this, new ApplicationEventArgs(this, ApplicationState.SelectedDoc, this.ActiveDocument));
                     }
                 }
                 else

@@ -152,7 +152,11 @@ namespace DrawLib
                 this.Tags.Add(key, doc.Tags[key]);
             this.InterpolationMode = doc.InterpolationMode;
             this.SmoothingMode = doc.SmoothingMode;
+            this.ViewScaleX = doc.ViewScaleX;
+            this.ViewScaleY = doc.ViewScaleY;
             this.Pages.AddRange(doc.Pages);
+            this.SelectedPageIndices.Clear();
+            this.SelectedPageIndices.AddRange(doc.SelectedPageIndices);
         }
 
         /// <summary>
@@ -793,7 +797,7 @@ namespace DrawLib
                     {
                         Document.Modified = true;
                         if (Document.Changed != null)
-                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Added, new int[] { Count - collection.Count(), collection.Count() }));
+                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Inserted, new int[] { Count - collection.Count(), collection.Count() }));
                     }
                 }
             }
@@ -814,7 +818,7 @@ namespace DrawLib
                     {
                         Document.Modified = true;
                         if (Document.Changed != null)
-                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Added, new int[] { index, 1 }));
+                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Inserted, new int[] { index, 1 }));
                     }
                 }
             }
@@ -836,7 +840,7 @@ namespace DrawLib
                     {
                         Document.Modified = true;
                         if (Document.Changed != null)
-                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Added, new int[] { index, collection.Count() }));
+                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Inserted, new int[] { index, collection.Count() }));
                     }
                 }
             }
@@ -961,7 +965,7 @@ namespace DrawLib
                     {
                         Document.Modified = true;
                         if (Document.Changed != null)
-                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Added, new int[] { Count-1, 1 }));
+                            Document.Changed(Document, new DrawDocEventArgs(Document, DrawDocState.Inserted, new int[] { Count-1, 1 }));
                     }
                 }
             }

@@ -8,6 +8,7 @@ namespace DrawLib {
 		Inserted,
 		Removed,
 		Cleared,
+		Modified,
 		ScaleChanged,
 		None,
 	}

@@ -12,7 +12,7 @@ namespace DjvuLib {
 
         public static bool IsSupportedFormat(String path) {
             var extensions = new List<String>(new String[] { ".djvu", ".djv" });
-            return extensions.Contains(Path.GetExtension(path).ToLower());
+            return extensions.Contains(System.IO.Path.GetExtension(path).ToLower());
         }
         public static String FilterString { get { return "*.djvu;*.djv"; } }
         public static String FilterDescription { get { return "Djvu files"; } }

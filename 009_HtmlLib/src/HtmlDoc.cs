@@ -18,7 +18,7 @@ namespace HtmlLib
 
 		public static Boolean IsSupportedFormat (string path) {
 			var extensions = new List<string> { ".htm", ".html", ".shtml", ".xml", ".xhtml", ".xht", ".asp", ".aspx", ".url" };
-			return extensions.Contains ( Path.GetExtension ( path ).ToLower ( ) );
+			return extensions.Contains ( System.IO.Path.GetExtension ( path ).ToLower ( ) );
 		}
 
 		public static string FilterString { 

@@ -11,7 +11,7 @@ namespace HtmlLib
 
 		public static Boolean IsSupportedFormat (string path) {
 			var extensions = new List<string> { ".mht", ".mhtml" };
-			return extensions.Contains ( Path.GetExtension ( path ).ToLower ( ) );
+			return extensions.Contains ( System.IO.Path.GetExtension ( path ).ToLower ( ) );
 		}
 
 		public override DocOrg.Document Clone () {

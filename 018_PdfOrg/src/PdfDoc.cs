@@ -195,8 +195,8 @@ namespace PdfOrg
                 page.Width = (XUnit)image.Size.Width;
                 page.Height = (XUnit)image.Size.Height;
                 using (XGraphics graphics = XGraphics.FromPdfPage(page))
-                using (XImage xImage = XImage.FromGdiPlusImage(image))
-                    graphics.DrawImage(xImage, location);
+                using (XImage xImage = ToXImage(image))
+                    graphics.DrawImage(xImage, location.X, location.Y);
             }
         }
 
@@ -208,9 +208,20 @@ namespace PdfOrg
                 page.Width = (XUnit)image.Size.Width;
                 page.Height = (XUnit)image.Size.Height;
                 using (XGraphics graphics = XGraphics.FromPdfPage(page))
-                using (XImage xImage = XImage.FromGdiPlusImage(image))
-                    graphics.DrawImage(xImage, rectangle);
+                using (XImage xImage = ToXImage(image))
+                    graphics.DrawImage(xImage, rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
             }
+        }
+
+        /// <summary>
+        /// The core build of PDFsharp reads images from BMP or JPEG data only.
+        /// </summary>
+        private static XImage ToXImage(Image image)
+        {
+            MemoryStream stream = new MemoryStream();
+            image.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+            stream.Position = 0;
+            return XImage.FromStream(stream);
         }
 
         public static bool IsSupportedFormat(string path)

@@ -86,16 +86,16 @@ namespace TalsaRa
 					}
 				}; worker.RunWorkerCompleted += (sender, e) =>
 				{
-					Application.DoEvents();
+					System.Windows.Forms.Application.DoEvents();
 					if (e.Cancelled
 						|| e.Result == null)
 					{
-						Toolkit.FlushMemory();
+						ToolkitLib.Toolkit.FlushMemory();
 						return;
 					}
 
 					contr.Loaders[ContentType.Directory].Load(e.Result as string, Path.GetExtension(path).Equals(".chm", StringComparison.InvariantCultureIgnoreCase));
-					Application.DoEvents();
+					System.Windows.Forms.Application.DoEvents();
 				}; worker.Argument = path;
 				pool.Started += new EventHandler(PoolStart);
 				pool.Stoped += new EventHandler(PoolStop);

@@ -46,7 +46,7 @@ namespace TalsaRa
 
             openWorker.RunWorkerCompleted += ((sender1, e1) =>
                 {
-                    Application.DoEvents();
+                    System.Windows.Forms.Application.DoEvents();
 
                     var wp = e1.Result as string[];
 
@@ -56,7 +56,7 @@ namespace TalsaRa
                     contr.Loaders[ContentType.Files].Load(wp, contr.Options.GeneralOptions.OpenSelectOrder,
                                                           oneDoc, new DirectoryInfo(path).Name);
 
-                    Application.DoEvents();
+                    System.Windows.Forms.Application.DoEvents();
                 });
 
             openWorker.Argument = path;

@@ -119,7 +119,7 @@ namespace TalsaRa
 							}
 							catch
 							{
-								Application.DoEvents();
+								System.Windows.Forms.Application.DoEvents();
 							}
 						}
 					}

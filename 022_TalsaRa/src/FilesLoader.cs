@@ -72,7 +72,7 @@ namespace TalsaRa
                             capture.Dispose();
                         if (e.Cancelled || e.Result == null)
                         {
-                            Toolkit.FlushMemory();
+                            ToolkitLib.Toolkit.FlushMemory();
                             return;
                         }
                         Document[] opennedDocs = e.Result as Document[];
@@ -127,7 +127,7 @@ namespace TalsaRa
                                     capture.Dispose();
                                 if (e.Cancelled || e.Result == null)
                                 { 
-                                    Toolkit.FlushMemory(); 
+                                    ToolkitLib.Toolkit.FlushMemory(); 
                                     return; 
                                 }
                                 Document[] opennedDocs = e.Result as Document[];

@@ -9,15 +9,11 @@ namespace TalsaRa
 	using System.Timers;
 	using System.Management;
 
-	using TalsaRa.Properties;
-
 	using ConfigOrg;
 	using DocOrg;
-	using ManipLib;
 	using ToolkitLib;
 	using MailOrg;
 	using ScanLib;
-	using DataLib;
 	using DrawLib;
 	using MathLib;
 

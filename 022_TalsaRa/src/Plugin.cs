@@ -93,7 +93,7 @@ namespace TalsaRa
         /// <param name="typeName">Создаваемый тип (по полному имени или по имени без пространства имён).</param>
         /// <param name="args">Аргументы конструктора.</param>
         /// <returns>Экземпляр созданного типа.</returns>
-        public MarshalByRefObject CreateInstance(String typeName, object[] args)
+        public MarshalByRefObject CreateInstance(String typeName, params object[] args)
         {
             return remotePlugin.CreateInstance(typeName, args);
         }
@@ -106,7 +106,7 @@ namespace TalsaRa
         /// <param name="target">Объект вызова метода.</param>
         /// <param name="args">Аргументы конструктора.</param>
         /// <returns>Возвращаемый результат выполнения метода.</returns>
-        public object InvokeMethod(string typeName, string methodName, object target, object[] args)
+        public object InvokeMethod(string typeName, string methodName, object target, params object[] args)
         {
             return remotePlugin.InvokeMethod(typeName, methodName, target, args);
         }

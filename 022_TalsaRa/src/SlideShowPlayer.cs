@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DocOrg;
+using DrawLib;
 namespace TalsaRa
 {
 	internal class SlideShowPlayer

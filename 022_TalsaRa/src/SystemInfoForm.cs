@@ -119,7 +119,7 @@ namespace TalsaRa
                     listView.Items.Add("Computer Manufacturer").SubItems.Add(o["manufacturer"].ToString());
                     listView.Items.Add("Computer Model").SubItems.Add(o["model"].ToString());
                     listView.Items.Add("Computer System Type").SubItems.Add(o["systemtype"].ToString());
-                    listView.Items.Add("Total Physical Memory").SubItems.Add(Toolkit.MemorySizeToString(long.Parse(o["totalphysicalmemory"].ToString())));
+                    listView.Items.Add("Total Physical Memory").SubItems.Add(ToolkitLib.Toolkit.MemorySizeToString(long.Parse(o["totalphysicalmemory"].ToString())));
                 }
             }
             catch { }
@@ -148,7 +148,7 @@ namespace TalsaRa
                                                                         System.Environment.SystemDirectory);
                     listView.Items.Add("Computer Name").SubItems.Add(o["csname"].ToString());
                     listView.Items.Add("User Name").SubItems.Add(SystemInformation.UserName);
-                    listView.Items.Add("System Worktime").SubItems.Add(Toolkit.TimeToString(Environment.TickCount) + " (" + Environment.TickCount + " ms)");
+                    listView.Items.Add("System Worktime").SubItems.Add(ToolkitLib.Toolkit.TimeToString(Environment.TickCount) + " (" + Environment.TickCount + " ms)");
                 }
             }
             catch { }
@@ -167,7 +167,7 @@ namespace TalsaRa
             listView.Items.Add("Screen Number").SubItems.Add(Screen.AllScreens.Length.ToString());
 
             listView.Items.Add("CLR Version").SubItems.Add(System.Environment.Version.ToString());
-            listView.Items.Add("Physical Program Memory").SubItems.Add(Toolkit.MemorySizeToString(System.Environment.WorkingSet));
+            listView.Items.Add("Physical Program Memory").SubItems.Add(ToolkitLib.Toolkit.MemorySizeToString(System.Environment.WorkingSet));
         }
     }
 }

@@ -210,7 +210,7 @@ namespace TalsaRa
                         }
                         this.UpdateImages();
                     }
-                    else if (e1.State == DrawDocState.Reset)
+                    else if (e1.State == DrawDocState.Cleared)
                     {
                         this.DrawBoxes.Clear();
                         this.Controls.Clear();

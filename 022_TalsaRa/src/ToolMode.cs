@@ -24,7 +24,8 @@ namespace TalsaRa
         Ellipse,
         Picture,
         ZoomIn,
-        ZoomOut
+        ZoomOut,
+        None
     }
 
     #endregion

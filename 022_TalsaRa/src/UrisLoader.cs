@@ -193,7 +193,7 @@ namespace TalsaRa
 						{
 							try
 							{
-								Application.DoEvents();
+								System.Windows.Forms.Application.DoEvents();
 
 								if (capture != null)
 								{
@@ -221,7 +221,7 @@ namespace TalsaRa
 									}
 								}
 								
-								Application.DoEvents();
+								System.Windows.Forms.Application.DoEvents();
 							}
 							catch (Exception ex)
 							{

@@ -58,8 +58,8 @@ namespace TalsaRa
 			
 			docTreeView.ImageList = new ImageList ();
 			docTreeView.ImageList.Images.AddRange (new[] {
-				ToolkitLib.Toolkit.GetBitmapResource (ProgramInfo.AssemblyName + ".Resources.Document.png"),
-				ToolkitLib.Toolkit.GetBitmapResource (ProgramInfo.AssemblyName + ".Resources.Image.png")});
+				Toolkit.GetBitmapResource (ProgramInfo.AssemblyName + ".Resources.Document.png"),
+				Toolkit.GetBitmapResource (ProgramInfo.AssemblyName + ".Resources.Image.png")});
 
             #region docTreeView.SelectedNodeChanged
 

@@ -619,7 +619,7 @@ namespace TalsaRa
 
 				// Visible preview slide
 				picBoxSlidePreview.Visible = false;
-				Toolkit.FlushMemory();
+				ToolkitLib.Toolkit.FlushMemory();
 			};
 			picBoxSlidePreview = new DrawBox();
 			picBoxSlidePreview.SizeMode = DrawLib.DrawSizeMode.Zoom;

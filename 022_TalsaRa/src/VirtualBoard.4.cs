@@ -100,7 +100,7 @@ namespace TalsaRa
                     {
                         if (doc is DrawDoc)
                         {
-                            if(ae.State == ApplicationState.Add)
+                            if(ae.State == ApplicationState.AddedDoc)
                             {
                                 DrawDoc drawDoc = doc as DrawDoc;
                                 contr.Log.AddApplicationRecord("Add document", true);
@@ -233,10 +233,10 @@ namespace TalsaRa
                                         contr.UpdateForm(this);
                                         switch (e1.State)
                                         {
-                                            case DrawDocState.Clear:
+                                            case DrawDocState.Cleared:
                                                 docTreeView.Nodes[drawDoc.ID].Nodes.Clear();
                                                 break;
-                                            case DrawDocState.Remove:
+                                            case DrawDocState.Removed:
                                                 for (int i = 0; i < e1.Indices.Length; i++)
                                                 {
                                                     docTreeView.Nodes[drawDoc.ID].Nodes.RemoveAt(e1.Indices[i] - i);
@@ -246,7 +246,7 @@ namespace TalsaRa
                                                     docTreeView.Nodes[drawDoc.ID].Nodes[i].Text = (i + 1).ToString();
                                                 }
                                                 break;
-                                            case DrawDocState.Insert:
+                                            case DrawDocState.Inserted:
                                                 for (int i = e1.Indices[0]; i < e1.Indices[0] + e1.Indices[1]; i++)
                                                 {
                                                     TreeNode pageNode = docTreeView.Nodes[drawDoc.ID].Nodes.Insert(i, drawDoc.Pages[i].ID, (i + 1).ToString());
@@ -299,7 +299,7 @@ namespace TalsaRa
                                 dockPanel.Refresh();
                                 Toolkit.FlushMemory();
                             }
-                            else if (ae.State == ApplicationState.Insert)
+                            else if (ae.State == ApplicationState.MovedDoc)
                             {
                                 DrawDoc drawDoc = doc as DrawDoc;
                                 docTreeView.Nodes.RemoveByKey(drawDoc.ID);
@@ -316,7 +316,7 @@ namespace TalsaRa
                                 docTreeView.SelectedNode = docNode;
                                 statusNumberLabel.Text = GetInfo();
                             }
-                            else if (ae.State == ApplicationState.Remove)
+                            else if (ae.State == ApplicationState.RemovedDoc)
                             {
                                 DrawDoc drawDoc = doc as DrawDoc;
                                 if (!drawDoc.IsLoaded)

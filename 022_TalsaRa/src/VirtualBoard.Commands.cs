@@ -179,7 +179,7 @@ namespace TalsaRa {
 						(int)Math.Ceiling(doc.PrinterSettings.MaximumPage / (double)pr);
 					DialogResult result = printPreviewDialog.ShowDialog();
 					if(result == DialogResult.OK || result == DialogResult.Cancel)
-						Toolkit.FlushMemory();
+						ToolkitLib.Toolkit.FlushMemory();
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);
@@ -197,7 +197,7 @@ namespace TalsaRa {
 					printDialog.PrinterSettings.Collate = true;
 					if(printDialog.ShowDialog() == DialogResult.OK) {
 						contr.Application.ActiveDocument.Print();
-						Toolkit.FlushMemory();
+						ToolkitLib.Toolkit.FlushMemory();
 					}
 				}
 				catch(Exception ex) {
@@ -334,7 +334,7 @@ namespace TalsaRa {
 			Commands.ToolsPointer.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select pointer tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsPointer.Checked ? ToolMode.Nav : ToolMode.Pointer;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsPointer.Checked ? ToolMode.Hand : ToolMode.Pointer;
 					UpdateToolMode();
 					contr.UpdateForm(this);
 				}
@@ -345,7 +345,7 @@ namespace TalsaRa {
 			Commands.ToolsPen.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select pen tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsPen.Checked ? ToolMode.Nav : ToolMode.Pen;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsPen.Checked ? ToolMode.Hand : ToolMode.Pen;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -356,7 +356,7 @@ namespace TalsaRa {
 				try {
 					contr.Log.AddApplicationRecord("Select highlighter tool", true);
 					contr.Options.GUIOptions.ToolMode = Commands.ToolsHighlighter.Checked ?
-						ToolMode.Nav : ToolMode.Marker;
+						ToolMode.Hand : ToolMode.Highlighter;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -366,7 +366,7 @@ namespace TalsaRa {
 			Commands.ToolsEraser.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select eraser tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsEraser.Checked ? ToolMode.Nav : ToolMode.Eraser;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsEraser.Checked ? ToolMode.Hand : ToolMode.Eraser;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -387,7 +387,7 @@ namespace TalsaRa {
 			Commands.ToolsRegion.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select region tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsRegion.Checked ? ToolMode.Nav : ToolMode.Region;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsRegion.Checked ? ToolMode.Hand : ToolMode.Region;
 					UpdateToolMode();
 					// zeroing region coordinates
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
@@ -401,7 +401,7 @@ namespace TalsaRa {
 			Commands.ToolsText.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select text tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsText.Checked ? ToolMode.Nav : ToolMode.Text;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsText.Checked ? ToolMode.Hand : ToolMode.Text;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -411,7 +411,7 @@ namespace TalsaRa {
 			Commands.ToolsLine.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select line tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsLine.Checked ? ToolMode.Nav : ToolMode.Line;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsLine.Checked ? ToolMode.Hand : ToolMode.Line;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -421,7 +421,7 @@ namespace TalsaRa {
 			Commands.ToolsLines.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select lines tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsLines.Checked ? ToolMode.Nav : ToolMode.Lines;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsLines.Checked ? ToolMode.Hand : ToolMode.Lines;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -431,7 +431,7 @@ namespace TalsaRa {
 			Commands.ToolsCurve.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select curve tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsCurve.Checked ? ToolMode.Nav : ToolMode.Curve;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsCurve.Checked ? ToolMode.Hand : ToolMode.Curve;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -441,7 +441,7 @@ namespace TalsaRa {
 			Commands.ToolsBezier.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select bezier tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsBezier.Checked ? ToolMode.Nav : ToolMode.Bezier;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsBezier.Checked ? ToolMode.Hand : ToolMode.Bezier;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -452,7 +452,7 @@ namespace TalsaRa {
 				try {
 					contr.Log.AddApplicationRecord("Select rectangle tool", true);
 					contr.Options.GUIOptions.ToolMode = Commands.ToolsRectangle.Checked ?
-						ToolMode.Nav : ToolMode.Rectangle;
+						ToolMode.Hand : ToolMode.Rectangle;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -462,7 +462,7 @@ namespace TalsaRa {
 			Commands.ToolsEllipse.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select ellipse tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsEllipse.Checked ? ToolMode.Nav : ToolMode.Ellipse;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsEllipse.Checked ? ToolMode.Hand : ToolMode.Ellipse;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -472,7 +472,7 @@ namespace TalsaRa {
 			Commands.ToolsPicture.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select picture tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsPicture.Checked ? ToolMode.Nav : ToolMode.Picture;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsPicture.Checked ? ToolMode.Hand : ToolMode.Picture;
 					if(contr.Options.GUIOptions.ToolMode == ToolMode.Picture) {
 						// select is needed
 						using(OpenFileDialog file = Toolkit.CreateOpenFileDialog("Open image", false)) {
@@ -500,7 +500,7 @@ namespace TalsaRa {
 			Commands.ToolsZoomIn.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select zoom-in tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsZoomIn.Checked ? ToolMode.Nav : ToolMode.ZoomIn;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsZoomIn.Checked ? ToolMode.Hand : ToolMode.ZoomIn;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {
@@ -510,7 +510,7 @@ namespace TalsaRa {
 			Commands.ToolsZoomOut.Click += delegate {
 				try {
 					contr.Log.AddApplicationRecord("Select zoom-out tool", true);
-					contr.Options.GUIOptions.ToolMode = Commands.ToolsZoomOut.Checked ? ToolMode.Nav : ToolMode.ZoomOut;
+					contr.Options.GUIOptions.ToolMode = Commands.ToolsZoomOut.Checked ? ToolMode.Hand : ToolMode.ZoomOut;
 					UpdateToolMode();
 				}
 				catch(Exception ex) {

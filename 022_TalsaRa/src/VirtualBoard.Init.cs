@@ -10,17 +10,13 @@ using WeifenLuo.WinFormsUI.Docking;
 using Drawing = System.Drawing;
 using Forms = System.Windows.Forms;
 using Printing = System.Drawing.Printing;
-using DrawWeb = DrawLib.Web;
 
-using DalvetoSlideShow;
 using DrawLib;
 using DocOrg;
 using ConfigOrg;
 
-using GlobalData;
 using ToolkitLib;
 using MathLib;
-using Snapshots;
 
 namespace TalsaRa
 {

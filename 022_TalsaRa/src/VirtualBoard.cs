@@ -242,13 +242,6 @@ namespace TalsaRa
             return true;
         }
 
-        enum CloseType
-        {
-            Close,
-            CloseAll,
-            CloseAllButThis
-        }
-
         static bool CloseDoc(CloseType closeType, bool isCheckOwner)
         {
             var c = Controller.GetController();
@@ -780,14 +773,14 @@ namespace TalsaRa
         {
             if (e.Cancelled || e.Result == null)
             {
-                Toolkit.FlushMemory();
+                ToolkitLib.Toolkit.FlushMemory();
                 return;
             }
 
             Document[] docs = e.Result as Document[];
             if (docs.Length == 0)
             {
-                Toolkit.FlushMemory();
+                ToolkitLib.Toolkit.FlushMemory();
                 return;
             }
 
