@@ -565,7 +565,7 @@ namespace TalsaRa
 								Point picBoxPos = Point.Empty;
 
 								Control thumbpanel_curr_picBox = thumbPanel.DrawBoxes[id];
-								if (thumbPanel.ViewMode == ThumbPanelView.List)
+								if (thumbPanel.ViewMode == ThumbnailPanel.DirectionMode.Horizontal)
 								{
 									Point currItemPosition = this.PointToClient(thumbpanel_curr_picBox.PointToScreen(thumbpanel_curr_picBox.Location));
 									picBoxPos.X = currItemPosition.X;

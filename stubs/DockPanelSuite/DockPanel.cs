@@ -101,7 +101,7 @@ namespace WeifenLuo.WinFormsUI.Docking
             get { return activeDocument; }
         }
 
-        /// <summary>The auto-hide window slid out, or null; setting another auto-hide content slides it out instead.</summary>
+        /// <summary>The auto-hide window slid out, or null; setting an auto-hide content slides it out, null slides it back.</summary>
         public DockContent ActiveAutoHideContent
         {
             get { return activeAutoHideContent; }

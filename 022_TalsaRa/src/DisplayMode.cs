@@ -1,0 +1,11 @@
+namespace TalsaRa
+{
+    /// <summary>
+    /// Display modes of the board.
+    /// </summary>
+    public enum DisplayMode
+    {
+        Normal,
+        SlideShow
+    }
+}
