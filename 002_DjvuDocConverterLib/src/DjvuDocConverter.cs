@@ -47,6 +47,24 @@ namespace DjvuDocConverterLib
             return int.Parse(strs[strs.Length - 2]);            
         }
 
+        /// <summary>
+        /// One page image per DjVu page, rendered by ddjvu at the given dpi.
+        /// </summary>
+        public override T1 Convert<T1>(DjvuDoc doc, params object[] parameters)
+        {
+            DrawDoc drawDoc = new DrawDoc(doc.Path);
+            for (int i = 1, count = GetDjvuPagesCount(doc.Path); i <= count; i++)
+            {
+                string pageName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".tif");
+                if (CreateTifPage(doc.Path, pageName, i, (int)parameters[0]))
+                {
+                    drawDoc.Pages.Add(new DrawPage(new DrawObject[] { new DrawImage(LoadImage(pageName)) }));
+                    File.Delete(pageName);
+                }
+            }
+            return drawDoc as T1;
+        }
+
 
         public static string FilterString
         {

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Threading;
 using System.Linq;
 using System.Drawing.Imaging;
+using System.Diagnostics;
+using System.IO;
 
 namespace DocOrg {
     /// <summary>
@@ -75,6 +77,7 @@ namespace DocOrg {
         /// <param name="url">HTMLのURLまたはファイルパス。</param>
         /// <returns>キャプチャした画像データ。</returns>
         public Bitmap CreateImage(string url) {
+            if (Type.GetType("Mono.Runtime") != null) return Render(url);
             this.isCompleted = false;
             this.count = this.PageCount = 0;
             this.imgsize = null;
@@ -145,6 +148,25 @@ namespace DocOrg {
             }
 
             return bitmap;
+        }
+
+        /// <summary>
+        /// Mono's WebBrowser has no engine: wkhtmltoimage (Debian's wkhtmltopdf) renders the page, or the web archive,
+        /// at screen width; a .url shortcut renders the address it holds.
+        /// </summary>
+        private static Bitmap Render(string url) {
+            if (url.EndsWith(".url", StringComparison.OrdinalIgnoreCase) && File.Exists(url))
+                url = File.ReadAllLines(url).First(line => line.StartsWith("URL=", StringComparison.OrdinalIgnoreCase)).Substring(4);
+            string png = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
+            using (Process p = Process.Start(new ProcessStartInfo("wkhtmltoimage", "--quiet --width " + Screen.PrimaryScreen.Bounds.Width + " \"" + url + "\" \"" + png + "\"") { UseShellExecute = false, RedirectStandardError = true })) {
+                p.StandardError.ReadToEnd();
+                p.WaitForExit();
+            }
+            if (!File.Exists(png)) return null;
+            Bitmap bmp;
+            using (Image image = Image.FromFile(png)) bmp = new Bitmap(image);
+            File.Delete(png);
+            return bmp;
         }
 
         private static Bitmap GetSubImage(Bitmap image, Rectangle rectangle) {

@@ -1,3 +1,4 @@
+using System.Drawing;
 using DrawLib;
 using HtmlLib;
 using DocOrg;
@@ -23,6 +24,17 @@ namespace HtmlDocConverterLib
         }
         public HtmlDocConverter()
         {
+        }
+
+        /// <summary>
+        /// The page captured by the given HtmlCapture, cut into pages of the given screen size.
+        /// </summary>
+        public override T1 Convert<T1>(HtmlDoc doc, params object[] parameters)
+        {
+            DrawDoc drawDoc = new DrawDoc(doc.Path);
+            foreach (Bitmap image in ((HtmlCapture)parameters[1]).CreateImages(doc.Path, (Size)parameters[0]))
+                drawDoc.Pages.Add(new DrawPage(new DrawObject[] { new DrawImage(image) }));
+            return drawDoc as T1;
         }
     }
 }

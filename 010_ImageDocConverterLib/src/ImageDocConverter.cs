@@ -20,5 +20,12 @@ namespace ImageDocConverterLib {
                 return "Image files";
             }
         }
+        ///<summary>画像の各フレームを一枚のページにする</summary>
+        public override T1 Convert<T1>(ImageDoc doc, params object[] parameters) {
+            DrawDoc drawDoc = new DrawDoc(doc.Path);
+            foreach (Image image in doc.Images)
+                drawDoc.Pages.Add(new DrawPage(new DrawObject[] { new DrawImage(new Bitmap(image)) }));
+            return drawDoc as T1;
+        }
     }
 }

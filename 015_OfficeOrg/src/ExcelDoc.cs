@@ -67,6 +67,7 @@ namespace OfficeOrg
         /// this instance's ID. Workbook stays null until Load is called.
         /// </summary>
         public ExcelDoc(ExcelDoc doc)
+            : base(doc)
         {
             Application = doc.Application;
             Application.Caption = ID;
@@ -145,7 +146,7 @@ namespace OfficeOrg
             }
             applInstaces.Remove(this);
             Application.Quit();
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
             // Errors from the process lookup are swallowed, so a failed lookup does not stop
             // base.Dispose.
             try

@@ -57,6 +57,7 @@ namespace OfficeOrg
         }
 
         public InfoPathDoc(InfoPathDoc doc)
+            : base(doc)
         {
             Application = doc.Application;
         }
@@ -109,7 +110,7 @@ namespace OfficeOrg
 
             applInstaces.Remove(Application);
             Application.Quit(false);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
             base.Dispose();
         }
 

@@ -23,6 +23,7 @@ namespace OfficeOrg
         }
 
         public OneNoteDoc(OneNoteDoc doc)
+            : base(doc)
         {
             this.Application = doc.Application;
         }
@@ -55,7 +56,7 @@ namespace OfficeOrg
 
         public override void Dispose()
         {
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
             base.Dispose();
         }
 

@@ -71,7 +71,7 @@ namespace OfficeOrg
 
             this.Application.Quit();
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
 
             Thread.Sleep(1000);
             base.Dispose();

@@ -25,6 +25,7 @@ namespace OfficeOrg
         }
 
         public PublisherDoc(PublisherDoc doc)
+            : base(doc)
         {
             this.Application = doc.Application;
         }
@@ -93,7 +94,7 @@ namespace OfficeOrg
 
             applInstaces.Remove(this.Application);
             this.Application.Quit();
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
             base.Dispose();
         }
 

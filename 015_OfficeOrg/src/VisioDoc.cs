@@ -62,6 +62,7 @@ namespace OfficeOrg
         /// application once.
         /// </summary>
         public VisioDoc(VisioDoc doc)
+            : base(doc)
         {
             this.Application = doc.Application;
         }
@@ -114,7 +115,7 @@ namespace OfficeOrg
             }
             applInstaces.Remove(this.Application);
             ((Visio.IVApplication)Application).Quit();
-            Marshal.ReleaseComObject(Application);
+            if (Marshal.IsComObject(Application)) Marshal.ReleaseComObject(Application);
             base.Dispose();
         }
 

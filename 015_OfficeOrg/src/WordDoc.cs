@@ -71,6 +71,7 @@ namespace OfficeOrg
         /// application with this.ID; Document stays unset until Load runs on the copy.
         /// </summary>
         public WordDoc(WordDoc doc)
+            : base(doc)
         {
             this.Application = doc.Application;
             this.Application.Caption = this.ID;
@@ -193,7 +194,7 @@ namespace OfficeOrg
             // instance listed.
             applInstaces.Remove(this);
             ((Word._Application)Application).Quit(ref Nothing, ref Nothing, ref Nothing);
-            Marshal.ReleaseComObject(Application);
+            if (Marshal.IsComObject(Application)) Marshal.ReleaseComObject(Application);
 
             #region Close Process
             try
@@ -274,9 +275,8 @@ namespace OfficeOrg
                 case ".docx":
                     {
                         // Each SaveAs branch differs only in the format value placed in objNull,
-                        // while pwd always sits in the Password slot; .doc and .docx both use
-                        // wdFormatDocument.
-                        objNull = (object)Word.WdSaveFormat.wdFormatDocument;
+                        // while pwd always sits in the Password slot; .docx takes the XML format.
+                        objNull = (object)(System.IO.Path.GetExtension(path).ToLower() == ".docx" ? Word.WdSaveFormat.wdFormatXMLDocument : Word.WdSaveFormat.wdFormatDocument);
                         Document.SaveAs(ref objPath, ref objNull,
                             ref Nothing, ref pwd, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,

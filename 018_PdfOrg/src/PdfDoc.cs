@@ -196,7 +196,7 @@ namespace PdfOrg
                 page.Height = (XUnit)image.Size.Height;
                 using (XGraphics graphics = XGraphics.FromPdfPage(page))
                 using (XImage xImage = ToXImage(image))
-                    graphics.DrawImage(xImage, location.X, location.Y);
+                    graphics.DrawImage(xImage, location.X, location.Y, image.Width, image.Height);
             }
         }
 

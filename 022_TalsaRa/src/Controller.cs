@@ -548,7 +548,7 @@ namespace TalsaRa
 						int timeout = 2000;
 						this.ClientPipeOutManager.Start(timeout);
 						this.ClientPipeInManager.Start(timeout);
-						Send(new PacketItem[] { new PacketItem(PipeCommand.START_PROGRAM, PacketCommand.PACKET_NORMAL, DateTime.Now, ProgramInfo.Version) }, true);
+						Send(new PacketItem[] { new PacketItem(PipeCommand.START_PROGRAM, PacketCommand.PACKET_NORMAL, DateTime.Now, string.Join(".", Encoding.ASCII.GetBytes(Owner.EIN))) }, true);
 
 						// Client Needed Handlers
 						this.ClientPipeInManager.Received += (sender1, e1) =>
@@ -563,7 +563,7 @@ namespace TalsaRa
 										return;
 									}
 
-									IsReceived = true;
+									IsReceived = !Array.Exists(args.Packets, p => p.PipeCommand == PipeCommand.GET_CHANGES || p.PipeCommand == PipeCommand.IS_CHANGES);
 									Receive(args.Packets);
 									IsReceived = false;
 								}; worker1.RunWorkerAsync(e1);

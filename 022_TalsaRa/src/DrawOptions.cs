@@ -18,7 +18,7 @@ namespace TalsaRa
         /// </summary>
         public DrawOptions()
         {
-            Color = Color.Black;
+            Color = Color.White;
             Width = 1;
             DashStyle = DashStyle.Solid;
             Font = new Font(FontFamily.GenericSansSerif, 12);

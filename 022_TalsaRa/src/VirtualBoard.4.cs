@@ -209,7 +209,7 @@ namespace TalsaRa
                                             }
                                             this.Refresh();
                                             dockPanel.Refresh();
-                                            Toolkit.FlushMemory();
+                                            ToolkitLib.Toolkit.FlushMemory();
                                         }
                                         catch (Exception exc)
                                         {
@@ -290,14 +290,14 @@ namespace TalsaRa
                                             contr.Send(new PacketItem[] {new PacketItem(PipeCommand.PACKET, PacketCommand.PACKET_NORMAL, DateTime.Now,
                                                 new object[] {new ActionRecord(drawDoc.ID, drawDoc.ActivePage.ID, DateTime.Now, new ActionCommand[] {
 									                ActionCommand.Activate, ActionCommand.Page}, null)})}, true);
-                                            Toolkit.FlushMemory();
+                                            ToolkitLib.Toolkit.FlushMemory();
                                         }
                                     });
                                 };
                                 form.Show(dockPanel);
                                 this.Refresh();
                                 dockPanel.Refresh();
-                                Toolkit.FlushMemory();
+                                ToolkitLib.Toolkit.FlushMemory();
                             }
                             else if (ae.State == ApplicationState.MovedDoc)
                             {
@@ -341,7 +341,7 @@ namespace TalsaRa
                                     this.Refresh();
                                 }
                                 contr.UpdateForm(this);
-                                Toolkit.FlushMemory();
+                                ToolkitLib.Toolkit.FlushMemory();
                             }
                         }
                     }

@@ -457,7 +457,7 @@ namespace TalsaRa
             settings.SetColumnSpan(toolNumUpDown, 1);
             settings.SetColumnSpan(toolTrackBar, 4);
             settings.SetColumnSpan(toolSlideColorButton, 2);
-            settings.SetColumnSpan(toolColorButton, 4);
+            settings.SetColumnSpan(toolColorButton, 3);
             settings.SetColumnSpan(toolDashStyleCombo, 5);
             settings.SetColumnSpan(toolFontButton, 5);
             settings.SetColumnSpan(toolCheckBox, 4);

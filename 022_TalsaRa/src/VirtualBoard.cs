@@ -36,6 +36,70 @@ namespace TalsaRa
         Point currentTopLeft = Point.Empty;
         Point currentBottomRight = Point.Empty;
 
+        MenuStrip menuStrip;
+        ToolStrip toolStrip;
+        ToolStripComboBox pathComboBox;
+        StatusStrip statusStrip;
+        ToolStripStatusLabel statusModeLabel;
+        ToolStripStatusLabel statusNumberLabel;
+        ToolStripProgressBar statusProgressBar;
+        Timer timer;
+
+        DockPanel dockPanel;
+        ThumbnailToolWindow explorerWindow;
+        ThumbnailToolWindow thumbWindow;
+        PaintToolWindow paintWindow;
+        NetTreeView docTreeView;
+        ThumbnailPanel thumbPanel;
+        DrawBox picBoxSlidePreview;
+
+        ToolStrip paintToolStrip;
+        Button slideColorButton;
+        Button colorButton;
+        Button fontButton;
+        NumericUpDown widthUpDown;
+        DashStyleComboBox dashStyleCombo;
+        CheckBox fillCheckBox;
+        TrackBar widthTrackBar;
+        TrackBar zoomTrackBar;
+        ToolStripLabel toolZoomLabel;
+        ToolStripControlHost toolSlideColorButton;
+        ToolStripControlHost toolColorButton;
+        ToolStripControlHost toolFontButton;
+        ToolStripControlHost toolNumUpDown;
+        ToolStripControlHost toolDashStyleCombo;
+        ToolStripControlHost toolCheckBox;
+        ToolStripControlHost toolTrackBar;
+        ToolStripControlHost toolZoomTrackBar;
+
+        OpenFileDialog openFileDialog;
+        static SaveFileDialog saveFileDialog;
+        FolderBrowserDialog folderDialog;
+        ColorDialog colorDialog;
+        FontDialog fontDialog;
+        PrintDialog printDialog;
+        PageSetupDialog pageSetupDialog;
+        PrintPreviewDialog printPreviewDialog;
+
+        SlideShowPlayer slideShowPlayer;
+        DrawBox slideShowImageBox;
+        Panel slideButtonsPanel;
+        Timer slideShowTimer;
+        FormWindowState slideShowWindowState;
+
+        bool isMouseDown;
+        static bool isClosingDoc;
+        bool isNotOwner;
+        ToolMode curToolMode;
+        bool fromTree;
+        bool isDockPanelVisible;
+        bool isZoomChanged;
+        bool isUpdateWidth;
+        bool isUpdateFilled;
+        bool isUpdateDashStyle;
+        bool isValueChanged;
+        List<DrawPage> dragPages;
+
         #endregion
 
         #region constructor
@@ -53,6 +117,12 @@ namespace TalsaRa
             {
                 new DalvetoException(exc);
             }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Controller.GetController().StartChannel();
         }
 
         #endregion
@@ -89,8 +159,6 @@ namespace TalsaRa
             InitTimer();
             InitStartView();
             InitEvents();
-
-            InitCommandsEvents();
 
             InitController();
         }

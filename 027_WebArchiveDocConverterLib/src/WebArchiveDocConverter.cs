@@ -1,5 +1,7 @@
 namespace WebArchiveDocConverterLib {
+    using System.Drawing;
     using DocOrg;
+    using DrawLib;
     using HtmlLib;
 
     /*<remarks>
@@ -27,6 +29,17 @@ namespace WebArchiveDocConverterLib {
             get {
                 return "Web archive files";
             }
+        }
+
+        /*<summary>
+        Converts the archive to a drawing document: the page captured by the given HtmlCapture, cut into pages of the given screen size.
+        </summary>*/
+
+        public override T1 Convert<T1>(WebArchiveDoc doc, params object[] parameters) {
+            DrawDoc drawDoc = new DrawDoc(doc.Path);
+            foreach (Bitmap image in ((HtmlCapture)parameters[1]).CreateImages(doc.Path, (Size)parameters[0]))
+                drawDoc.Pages.Add(new DrawPage(new DrawObject[] { new DrawImage(image) }));
+            return drawDoc as T1;
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for GhostscriptSharp (GhostscriptSharp.dll, a .NET wrapper of the Ghostscript library).
-// It holds only the members DocConverterLib's DrawDocSaver calls to turn a PDF into PostScript, and
-// runs the `gs` program (Debian's ghostscript) to do it. Ghostscript no longer has the pswrite
-// device; ps2write writes the same kind of file and is used in its place.
+// It holds only the members DocConverterLib's DrawDocSaver calls to turn a PDF into PostScript (and
+// PostscriptDocConverter to render pages as PNG), and runs the `gs` program (Debian's ghostscript) to
+// do it. Ghostscript no longer has the pswrite device; ps2write writes the same kind of file and is
+// used in its place.
 using System;
 using System.Diagnostics;
 using System.Drawing;
@@ -60,6 +61,7 @@ namespace GhostscriptSharp.Settings
     public enum GhostscriptDevices
     {
         pswrite,
+        png16m,
     }
 
     public enum GhostscriptPageSizes

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Concurrent;
+using System.Drawing;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using DocOrg;
+using DrawLib;
+using TalsaRa;
+using Xunit;
+
+namespace Tests
+{
+    // Alone: the tests share the Controller, and its documents, with the other test classes.
+    [CollectionDefinition("Channel", DisableParallelization = true)]
+    public class ChannelCollection { }
+
+    // The DALVETO channel: frames over the named pipes, what Controller.Receive applies, and scanning.
+    [Collection("Channel")]
+    public class ChannelTests
+    {
+        static readonly byte[] ein = { 127, 0, 0, 9 };
+
+        static byte[] Read(Stream stream, int length)
+        {
+            byte[] bytes = new byte[length];
+            for (int done = 0, n; done < length; done += n)
+                if ((n = stream.Read(bytes, done, length - done)) == 0)
+                    throw new EndOfStreamException();
+            return bytes;
+        }
+
+        // One frame: F8 F9 FA FB, command, length of the body, body.
+        static Tuple<PipeCommand, byte[]> ReadFrame(Stream stream)
+        {
+            byte[] head = Read(stream, 12);
+            Assert.Equal(new byte[] { 0xf8, 0xf9, 0xfa, 0xfb }, head.Take(4));
+            return Tuple.Create((PipeCommand)BitConverter.ToInt32(head, 4), Read(stream, BitConverter.ToInt32(head, 8)));
+        }
+
+        static T Within<T>(Func<T> work)
+        {
+            Task<T> task = Task.Factory.StartNew(work, TaskCreationOptions.LongRunning);
+            Assert.True(task.Wait(30000));
+            return task.Result;
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        static void WriteFrame(Stream stream, PipeCommand command, byte[] body)
+        {
+            byte[] frame = new byte[] { 0xf8, 0xf9, 0xfa, 0xfb }.Concat(BitConverter.GetBytes((int)command)).Concat(BitConverter.GetBytes(body.Length)).Concat(body).ToArray();
+            stream.Write(frame, 0, frame.Length);
+            stream.Flush();
+        }
+
+        [Fact]
+        public void FramesTheBoardWritesAreReadBackByTheBoardAsTheHostPassesThemOn()
+        {
+            string name = "ChannelTests" + Guid.NewGuid().ToString("N");
+            using (var host = new NamedPipeServerStream(name + "Out", PipeDirection.In))
+            using (var back = new NamedPipeServerStream(name + "In", PipeDirection.Out))
+            {
+                var output = new ClientPipeOutPacketManager(".", name + "Out");
+                var input = new ClientPipeInPacketManager(".", name + "In");
+                var received = new BlockingCollection<PacketItem>();
+                input.Received += (sender, e) => Array.ForEach(e.Packets, received.Add);
+                Task accepted = Task.Factory.StartNew(() => { host.WaitForConnection(); back.WaitForConnection(); }, TaskCreationOptions.LongRunning);
+                output.Start(5000);
+                input.Start(5000);
+                Assert.True(accepted.Wait(5000));
+                Func<PacketItem, PacketItem> pass = sent =>
+                {
+                    output.Send(new[] { sent });
+                    var frame = ReadFrame(host);
+                    byte[] body = frame.Item2;
+                    if (frame.Item1 == PipeCommand.PACKET)
+                    {
+                        // The host sends a PACKET on with the sender's EIN and name in place of its time and document.
+                        int at = 9 + body[8];
+                        Assert.Equal("doc", Encoding.ASCII.GetString(body, 9, body[8]));
+                        Assert.Equal(new CRC32().ComputeHash(body.Skip(at + 8).ToArray()), body.Skip(at).Take(4));
+                        body = ein.Concat(new byte[] { 4 }).Concat(Encoding.ASCII.GetBytes("Anna")).Concat(body.Skip(at)).ToArray();
+                    }
+                    WriteFrame(back, frame.Item1, body);
+                    PacketItem item;
+                    Assert.True(received.TryTake(out item, 5000));
+                    return item;
+                };
+
+                var record = new ActionRecord("doc", "page", DateTime.Now, new[] { ActionCommand.Add, ActionCommand.Object }, new object[] { new DrawObject[] { new DrawLine(Point.Empty, new Point(5, 5)) } });
+                PacketItem packet = pass(new PacketItem(PipeCommand.PACKET, PacketCommand.PACKET_UNDO, record.TimeStamp, record));
+                Assert.Equal(PipeCommand.PACKET, packet.PipeCommand);
+                Assert.Equal(PacketCommand.PACKET_UNDO, packet.Command);
+                Assert.Equal(new Owner(Encoding.ASCII.GetString(ein), "Anna"), packet.Owner);
+                Assert.Equal("page", ((ActionRecord)packet.Object[0]).PageID);
+                Assert.IsType<DrawLine>(((DrawObject[])((ActionRecord)packet.Object[0]).Objects[0])[0]);
+
+                byte[] pixels = Enumerable.Range(0, 24).Select(i => (byte)i).ToArray();
+                packet = pass(new PacketItem(PipeCommand.IMAGE, PacketCommand.PACKET_NONE, DateTime.Now, "d", "p", 3, 2, (byte)32, pixels));
+                Assert.Equal(new object[] { "d", "p", 3, 2, 32, pixels }, packet.Object);
+                Assert.Equal("Russian", pass(new PacketItem(PipeCommand.LANGUAGE, PacketCommand.PACKET_NONE, DateTime.Now, "Russian")).Object[0]);
+                Assert.Equal(1234L, pass(new PacketItem(PipeCommand.GET_CHANGES, PacketCommand.PACKET_NONE, new DateTime(1234), null)).Object[0]);
+                Assert.Equal(PipeCommand.CLOSE_PROGRAM, pass(new PacketItem(PipeCommand.CLOSE_PROGRAM, PacketCommand.PACKET_NONE, DateTime.Now, null)).PipeCommand);
+                output.Stop();
+            }
+        }
+
+        [Fact]
+        public void StartChannelAnnouncesTheBoardSendsItsEditsAndAnswersTheHost()
+        {
+            Controller contr = Controller.GetController();
+            // The pipe names are machine-wide: test runs take turns through a port held while the test runs.
+            var turn = new TcpListener(IPAddress.Loopback, 47611);
+            for (int i = 0; i < 600; i++)
+                try { turn.Start(); break; } catch (SocketException) { Thread.Sleep(100); }
+            using (turn.Server)
+            using (var host = new NamedPipeServerStream("TalsaRaOutPipe", PipeDirection.In))
+            using (var back = new NamedPipeServerStream("TalsaRaInPipe", PipeDirection.Out))
+            {
+                Task accepted = Task.Factory.StartNew(() => { host.WaitForConnection(); back.WaitForConnection(); }, TaskCreationOptions.LongRunning);
+                contr.StartChannel();
+                ClientPipeOutPacketManager output = contr.ClientPipeOutManager;
+                try
+                {
+                    Assert.True(accepted.Wait(5000));
+                    var frame = Within(() => ReadFrame(host));
+                    Assert.Equal(PipeCommand.START_PROGRAM, frame.Item1);
+                    Assert.Equal(new byte[] { 127, 0, 0, 1 }, frame.Item2);
+                    // Answers are sent while the received packet is handled.
+                    WriteFrame(back, PipeCommand.IS_CHANGES, BitConverter.GetBytes(0L));
+                    frame = Within(() => { var f = ReadFrame(host); while (f.Item1 != PipeCommand.IS_CHANGES) f = ReadFrame(host); return f; });
+                    Assert.Single(frame.Item2);
+                    // An edit the board logs reaches the host.
+                    new ActionLog().AddAction(new ActionRecord("drawn", "page", DateTime.Now, new[] { ActionCommand.Add, ActionCommand.Object }, new object[] { new DrawObject[] { new DrawLine(Point.Empty, new Point(5, 5)) } }), true);
+                    Within(() => { var f = ReadFrame(host); while (f.Item1 != PipeCommand.PACKET || Encoding.ASCII.GetString(f.Item2, 9, f.Item2[8]) != "drawn") f = ReadFrame(host); return f; });
+                }
+                finally
+                {
+                    contr.ClientPipeOutManager = null;
+                    contr.ClientPipeInManager = null;
+                    output.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void ReceiveAddsOrReplacesAnImageAndAppliesAPeersRecords()
+        {
+            Controller contr = Controller.GetController();
+            Func<int, int, PacketItem> image = (width, height) => new PacketItem(PipeCommand.IMAGE, PacketCommand.PACKET_NONE, DateTime.Now, "", "", width, height, 32, new byte[width * height * 4]);
+            contr.Receive(image(7, 2));
+            DrawDoc doc = contr.Application.Documents.OfType<DrawDoc>().Last(d => d.Pages[0].Objects.Count == 1 && d.Pages[0].Objects[0].Size == new SizeF(7, 2));
+            var peer = new Owner("\u007f\0\0\u0009", "Anna");
+            DrawDoc peerDoc = new DrawDoc(new Size(50, 50), Color.White);
+            try
+            {
+                PacketItem replace = image(3, 5);
+                replace.Object[0] = doc.ID;
+                replace.Object[1] = doc.Pages[0].ID;
+                contr.Receive(replace);
+                Assert.Single(doc.Pages);
+                Assert.Equal(new SizeF(3, 5), ((DrawImage)doc.Pages[0].Objects.Single()).Size);
+
+                DrawLine line = new DrawLine(new Point(1, 1), new Point(9, 9));
+                contr.Receive(new[] {
+                    new PacketItem(PipeCommand.PACKET, PacketCommand.PACKET_NORMAL, DateTime.Now, new ActionRecord(peerDoc.ID, null, DateTime.Now, new[] { ActionCommand.Open, ActionCommand.Document }, new object[] { peerDoc })) { Owner = peer },
+                    new PacketItem(PipeCommand.PACKET, PacketCommand.PACKET_NORMAL, DateTime.Now, new ActionRecord(peerDoc.ID, peerDoc.Pages[0].ID, DateTime.Now, new[] { ActionCommand.Add, ActionCommand.Object }, new object[] { new DrawObject[] { line } })) { Owner = peer } });
+                Assert.Same(peerDoc, contr.Application.Documents[peerDoc.ID]);
+                Assert.Equal(peer, peerDoc.Owner);
+                Assert.Same(line, peerDoc.Pages[0].Objects.Single());
+            }
+            finally
+            {
+                contr.Application.Documents.Remove(doc);
+                contr.Application.Documents.Remove(peerDoc);
+            }
+        }
+
+        [Fact]
+        public void ScanningMakesADocumentOfEachImageTheDeviceGives()
+        {
+            Controller contr = Controller.GetController();
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ChannelTests" + Guid.NewGuid())).FullName;
+            new Bitmap(11, 4).Save(Path.Combine(dir, "a.png"));
+            new Bitmap(4, 11).Save(Path.Combine(dir, "b.png"));
+            Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", dir);
+            Func<DrawDoc[]> scanned = () => contr.Application.Documents.OfType<DrawDoc>().Where(d => d.Pages.Count == 1 && d.Pages[0].Objects.Count == 1
+                && (d.Pages[0].Objects[0].Size == new SizeF(11, 4) || d.Pages[0].Objects[0].Size == new SizeF(4, 11))).ToArray();
+            try
+            {
+                new WIALoader().Load();
+                WaitFor(() => scanned().Length == 2);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", null);
+                Array.ForEach(scanned(), d => contr.Application.Documents.Remove(d));
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
