@@ -191,6 +191,7 @@ namespace DocOrg {
         public new virtual void Dispose() {
             if (!this.isClosed) {
                 this.isClosed = true;
+                this.IsLoaded = false;
                 if (this.Closed != null) this.Closed(this, new DocEventArgs(this, DocState.Closed));
             }
             base.Dispose();

@@ -158,7 +158,7 @@ namespace DocOrg {
             if (url.EndsWith(".url", StringComparison.OrdinalIgnoreCase) && File.Exists(url))
                 url = File.ReadAllLines(url).First(line => line.StartsWith("URL=", StringComparison.OrdinalIgnoreCase)).Substring(4);
             string png = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
-            using (Process p = Process.Start(new ProcessStartInfo("wkhtmltoimage", "--quiet --width " + Screen.PrimaryScreen.Bounds.Width + " \"" + url + "\" \"" + png + "\"") { UseShellExecute = false, RedirectStandardError = true })) {
+            using (Process p = Process.Start(new ProcessStartInfo("wkhtmltoimage", "--quiet --enable-local-file-access --width " + Screen.PrimaryScreen.Bounds.Width + " \"" + url + "\" \"" + png + "\"") { UseShellExecute = false, RedirectStandardError = true })) {
                 p.StandardError.ReadToEnd();
                 p.WaitForExit();
             }

@@ -2,7 +2,7 @@
  * Shows a DrawPage. In Normal mode the page is drawn at its Location, scale and rotation in a
  * scrolling area (the scroll coordinates the Draw*Tool classes convert from), with the handles of
  * the selected shapes and the selected region; the tools handle the mouse and key events of the
- * control. In Zoom mode the whole page is fitted into the control. The control redraws itself
+ * control. In Zoom mode the whole page, turned as shown, is fitted into the control. The control redraws itself
  * when the page reports a change.
  */
 using System;
@@ -117,11 +117,18 @@ namespace DrawLib
             if (page == null)
                 return;
             Graphics g = e.Graphics;
+            // libgdiplus turns the window's clip into a mask in page units, too big when zoomed out and turned: nothing would be drawn.
+            g.ResetClip();
             if (sizeMode == DrawSizeMode.Zoom)
             {
-                float scale = Math.Min(ClientSize.Width / page.Width, ClientSize.Height / page.Height);
-                g.TranslateTransform((ClientSize.Width - page.Width * scale) / 2, (ClientSize.Height - page.Height * scale) / 2);
+                // The page as shown (turned by its rotation), fitted.
+                RectangleF bounds = page.GetViewBounds();
+                float scale = Math.Min(ClientSize.Width / bounds.Width, ClientSize.Height / bounds.Height);
+                g.TranslateTransform((ClientSize.Width - bounds.Width * scale) / 2, (ClientSize.Height - bounds.Height * scale) / 2);
                 g.ScaleTransform(scale, scale);
+                g.TranslateTransform(-bounds.X, -bounds.Y);
+                using (Matrix matrix = page.GetViewMatrix())
+                    g.MultiplyTransform(matrix);
                 page.Draw(g);
                 return;
             }

@@ -154,7 +154,12 @@ namespace DrawLib
 				using(Bitmap img=this.Image)
 				{
 					PointF[] pts={this.GraphicsPath.PathPoints[0], this.GraphicsPath.PathPoints[1], this.GraphicsPath.PathPoints[3]};
-					g.DrawImage(img,pts);
+					// libgdiplus draws onto points without the world transform (scale, scroll): map the image by the transform instead.
+					GraphicsState state=g.Save();
+					using(Matrix matrix=new Matrix(new RectangleF(0,0,img.Width,img.Height),pts))
+						g.MultiplyTransform(matrix);
+					g.DrawImage(img,0,0,img.Width,img.Height);
+					g.Restore(state);
 				}
 			}
 			else{

@@ -299,7 +299,7 @@ namespace TalsaRa
                                 case ActionCommand.String:
                                     #region String
                                     {
-                                        DrawString item = page.Objects[0] as DrawString;
+                                        DrawString item = page.Objects[(string)Objects[0]] as DrawString;
                                         item.String = (string)Objects[1];
                                         page.Change();
                                     }
@@ -643,7 +643,7 @@ namespace TalsaRa
                                 case ActionCommand.String:
                                     #region String
                                     {
-                                        DrawString item = page.Objects[0] as DrawString;
+                                        DrawString item = page.Objects[(string)Objects[0]] as DrawString;
                                         item.String = (string)Objects[2];
                                         page.Change();
                                     }

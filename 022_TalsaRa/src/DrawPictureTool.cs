@@ -33,13 +33,6 @@ namespace TalsaRa
             : base()
         { }
 
-        public override void Dispose()
-        {
-            base.Dispose();
-            if (Image != null)
-                Image.Dispose();
-        }
-
         /// <summary>
         /// Получает или устанавливает изображения для вставки
         /// </summary>

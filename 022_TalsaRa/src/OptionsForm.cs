@@ -24,7 +24,7 @@ namespace TalsaRa
         Button thumbPanelColorButton;
 
         NumericUpDown slideWidthUpDown, slideHeightUpDown, slideIntervalUpDown;
-        CheckBox autoPlayCheckBox, multiDocCheckBox, loopCheckBox, slideEditCheckBox;
+        CheckBox autoPlayCheckBox, multiDocCheckBox, loopCheckBox, randomCheckBox, slideEditCheckBox;
         Button slideBackColorButton, slideAroundColorButton;
 
         ComboBox localeComboBox;
@@ -47,13 +47,13 @@ namespace TalsaRa
             ShowInTaskbar = false;
             ShowIcon = false;
             StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(380, 350);
+            ClientSize = new Size(380, 380);
             MaximizeBox = MinimizeBox = false;
             FormBorderStyle = FormBorderStyle.FixedDialog;
 
             tabControl = new TabControl();
             tabControl.Location = new Point(8, 8);
-            tabControl.Size = new Size(364, 300);
+            tabControl.Size = new Size(364, 330);
 
             InitGeneral();
             InitGUI();
@@ -64,12 +64,12 @@ namespace TalsaRa
             okButton = new Button();
             okButton.Text = LocaleOptions.GetLocaleString("WORDS", "OK");
             okButton.DialogResult = DialogResult.OK;
-            okButton.Location = new Point(216, 318);
+            okButton.Location = new Point(216, 348);
 
             cancelButton = new Button();
             cancelButton.Text = LocaleOptions.GetLocaleString("WORDS", "Cancel");
             cancelButton.DialogResult = DialogResult.Cancel;
-            cancelButton.Location = new Point(297, 318);
+            cancelButton.Location = new Point(297, 348);
 
             AcceptButton = okButton;
             CancelButton = cancelButton;
@@ -155,6 +155,7 @@ namespace TalsaRa
                 autoPlayCheckBox = NewCheckBox("Play slide show automatically", o.IsAutoSlideShowPlay),
                 multiDocCheckBox = NewCheckBox("Show all documents", o.IsMultiDocSlideShow),
                 loopCheckBox = NewCheckBox("Loop slide show", o.LoopSlideShow),
+                randomCheckBox = NewCheckBox("Documents in random order", o.RandomSlideShow),
                 slideEditCheckBox = NewCheckBox("Edit in slide show", o.IsSlideShowEdit),
                 slideBackColorButton = NewColorButton("Slide color", o.SlideBackColor),
                 slideAroundColorButton = NewColorButton("Slide show background", o.SlideAroundColor));
@@ -220,6 +221,7 @@ namespace TalsaRa
             options.SlideOptions.IsAutoSlideShowPlay = autoPlayCheckBox.Checked;
             options.SlideOptions.IsMultiDocSlideShow = multiDocCheckBox.Checked;
             options.SlideOptions.LoopSlideShow = loopCheckBox.Checked;
+            options.SlideOptions.RandomSlideShow = randomCheckBox.Checked;
             options.SlideOptions.IsSlideShowEdit = slideEditCheckBox.Checked;
             options.SlideOptions.SlideBackColor = slideBackColorButton.BackColor;
             options.SlideOptions.SlideAroundColor = slideAroundColorButton.BackColor;

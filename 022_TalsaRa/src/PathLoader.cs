@@ -35,7 +35,7 @@ namespace TalsaRa
         {
             EndLoadMeth();
             ThreadWorkerPool current = sender as ThreadWorkerPool;
-            current.Started -= new EventHandler(PoolStop);
+            current.Stoped -= new EventHandler(PoolStop);
         }
 
         public virtual void Load()

@@ -144,6 +144,11 @@ namespace TalsaRa
                 options.LoopSlideShow = (bool)reader.GetValue("LoopSlideShow", typeof(bool));
             }
             catch { }
+            try
+            {
+                options.RandomSlideShow = (bool)reader.GetValue("RandomSlideShow", typeof(bool));
+            }
+            catch { }
             //----------------
             try
             {
@@ -235,6 +240,14 @@ namespace TalsaRa
             catch
             {
                 config.AppSettings.Settings.Add("LoopSlideShow", LoopSlideShow.ToString());
+            }
+            try
+            {
+                config.AppSettings.Settings["RandomSlideShow"].Value = RandomSlideShow.ToString();
+            }
+            catch
+            {
+                config.AppSettings.Settings.Add("RandomSlideShow", RandomSlideShow.ToString());
             }
             //----------------
             try

@@ -99,9 +99,9 @@ namespace TalsaRa
                     TreeSelect (e.Node, new[]{Keys.Control}, false, false);
 
                     if (e.Node.Level == 0)
-                        Toolkit.CreateDrawDocContextMenu().Show (e.Location);
+                        Toolkit.CreateDrawDocContextMenu().Show (docTreeView, e.Location);
                     else if (e.Node.Level == 1)
-                        Toolkit.CreateDrawPageContextMenu ().Show (e.Location);
+                        Toolkit.CreateDrawPageContextMenu ().Show (docTreeView, e.Location);
                 }
             };
 			#endregion

@@ -174,11 +174,13 @@ namespace TalsaRa
                                                 isNotOwner = true;
                                                 curToolMode = contr.Options.GUIOptions.ToolMode;
                                                 contr.Options.GUIOptions.ToolMode = ToolMode.Hand;
+                                                UpdateToolMode();
                                             }
                                             else if (isNotOwner)
                                             {
                                                 isNotOwner = false;
                                                 contr.Options.GUIOptions.ToolMode = curToolMode;
+                                                UpdateToolMode();
                                             }
                                             thumbPanel.Document = drawDoc;
                                             if (!fromTree)

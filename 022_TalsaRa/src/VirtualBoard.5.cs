@@ -32,6 +32,32 @@ namespace TalsaRa
             };
         }
 
+        /// <summary>
+        /// Closing the window closes the documents as MDI children would be (each asks to save its changes;
+        /// Cancel keeps the window open), keeps the window's state, place and size and ends the program's work.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            Controller contr = Controller.GetController();
+            foreach (Document doc in contr.Application.Documents.ToArray())
+                if (!CloseDoc(doc, false, !(contr.MustClosed || e.CloseReason == CloseReason.ApplicationExitCall
+                    || e.CloseReason == CloseReason.TaskManagerClosing || e.CloseReason == CloseReason.WindowsShutDown)))
+                {
+                    e.Cancel = true;
+                    return;
+                }
+
+            contr.Options.GUIOptions.WindowState = WindowState;
+            if (WindowState == FormWindowState.Normal)
+            {
+                contr.Options.GUIOptions.WindowLocation = Location;
+                contr.Options.GUIOptions.WindowSize = ClientSize;
+            }
+            contr.Options.GUIOptions.Save();
+            contr.Exit();
+        }
+
         #endregion
 
         #region Tools
@@ -248,7 +274,6 @@ namespace TalsaRa
             else
             {
                 slideShowTimer.Stop();
-                slideShowPlayer.Pause();
 
                 slideShowImageBox.Visible = slideButtonsPanel.Visible = false;
                 slideShowImageBox.Page = null;
@@ -288,6 +313,26 @@ namespace TalsaRa
                 command.Text = LocaleOptions.GetLocaleString("WORDS", strings[0]);
                 command.Description = LocaleOptions.GetLocaleString("WORDS", strings[1]);
             }
+
+            if (explorerWindow != null)
+                explorerWindow.Text = LocaleOptions.GetLocaleString("WORDS", "Explorer");
+            if (thumbWindow != null)
+                thumbWindow.Text = LocaleOptions.GetLocaleString("WORDS", "View");
+            if (paintWindow != null)
+                paintWindow.Text = LocaleOptions.GetLocaleString("WORDS", "Tools");
+        }
+
+        #endregion
+
+        #region Help
+
+        /// <summary>
+        /// Off Windows, where Help.ShowHelp does nothing, opens the help file in a CHM viewer (xchm).
+        /// </summary>
+        void ShowHelpViewer(string path)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start("xchm", "\"" + path + "\"");
         }
 
         #endregion

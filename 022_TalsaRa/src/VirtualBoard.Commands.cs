@@ -288,7 +288,7 @@ namespace TalsaRa {
 							DrawPage page = doc.ActivePage;
 							DrawImage img = new DrawImage(Clipboard.GetImage() as System.Drawing.Bitmap);
 							page.Objects.Add(img);
-							contr.Log.AddAction(new ActionRecord(doc.ID, page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Add, ActionCommand.Object }, new object[] { img }), true);
+							contr.Log.AddAction(new ActionRecord(doc.ID, page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Add, ActionCommand.Object }, new object[] { new DrawObject[] { img } }), true);
 						} else {
 							DrawDoc doc = new DrawDoc();
 							doc.Owner = contr.Owner;
@@ -772,7 +772,7 @@ namespace TalsaRa {
 						return;
 					contr.Log.AddApplicationRecord("Stretch slide view", true);
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
-					DrawBox box = (ActiveMdiChild as DrawForm).DrawBox;
+					DrawBox box = (dockPanel.ActiveDocument as DrawForm).DrawBox;
 					foreach(DrawPage page in doc.Pages)
 						page.Location = System.Drawing.Point.Empty;
 					doc.ViewScaleX = box.Width / doc.ActivePage.Size.Width;
@@ -790,7 +790,7 @@ namespace TalsaRa {
 						return;
 					contr.Log.AddApplicationRecord("Zoom slide view", true);
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
-					DrawBox box = (ActiveMdiChild as DrawForm).DrawBox;
+					DrawBox box = (dockPanel.ActiveDocument as DrawForm).DrawBox;
 					float c_zw = box.Width / doc.ActivePage.Size.Width;
 					float c_zh = box.Height / doc.ActivePage.Size.Height;
 					System.Drawing.SizeF view = new System.Drawing.SizeF(doc.ActivePage.Size.Width *
@@ -1380,6 +1380,7 @@ namespace TalsaRa {
 							frm.ApplyOptions();
 							contr.Options.Save();
 							thumbPanel.BackColor = contr.Options.GUIOptions.ThumbPanelBackColor;
+							UpdateDrawParams();
 						}
 					}
 				}
@@ -1454,6 +1455,7 @@ namespace TalsaRa {
 						return;
 					contr.Log.AddApplicationRecord("Show help contents", true);
 					Help.ShowHelp(this, contr.Options.HelpPath, HelpNavigator.TableOfContents);
+					ShowHelpViewer(contr.Options.HelpPath);
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);
@@ -1465,6 +1467,7 @@ namespace TalsaRa {
 						return;
 					contr.Log.AddApplicationRecord("Show help index", true);
 					Help.ShowHelp(this, contr.Options.HelpPath, HelpNavigator.Index);
+					ShowHelpViewer(contr.Options.HelpPath);
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);
@@ -1476,6 +1479,7 @@ namespace TalsaRa {
 						return;
 					contr.Log.AddApplicationRecord("Show help search", true);
 					Help.ShowHelp(this, contr.Options.HelpPath, HelpNavigator.Find);
+					ShowHelpViewer(contr.Options.HelpPath);
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);

@@ -567,6 +567,7 @@ namespace TalsaRa
             {
                 slideShowPlayer.Stop();
                 slideShowPlayer.First();
+                SetSlideShow(Commands.SlideShow.Checked = false);
             };
                         
 

@@ -250,6 +250,7 @@ namespace TalsaRa
                 bool isSaved = false;
 
                 foreach (var plugin in c.Plugins[typeof(IDocSaver).ToString()])
+                {
                     foreach (var type in plugin.GetTypes(false))
                     {
                         var s = plugin.CreateInstance(type, null) as IDocSaver;
@@ -257,6 +258,9 @@ namespace TalsaRa
                         if (isSaved)
                             break;
                     }
+                    if (isSaved)
+                        break;
+                }
 
                 if (!isSaved)
                     doc.Save(saveFileDialog.FileName);

@@ -380,6 +380,11 @@ namespace WeifenLuo.WinFormsUI.Docking
                 // Mono's TabControl leaves hidden the page it selects itself after removing the selected one.
                 documentTabs.SelectedIndex = index > 0 ? index - 1 : 1;
             }
+            else if (documentTabs.TabPages.Count == 1)
+            {
+                // Mono's TabControl, taking the focus of its last page, fails while that page is still selected.
+                documentTabs.SelectedIndex = -1;
+            }
             documentTabs.TabPages.Remove(page);
         }
 
