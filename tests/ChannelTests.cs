@@ -53,7 +53,10 @@ namespace Tests
         static void WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(100);
+            }
             Assert.True(condition());
         }
 
@@ -197,6 +200,8 @@ namespace Tests
             Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", dir);
             Func<DrawDoc[]> scanned = () => contr.Application.Documents.OfType<DrawDoc>().Where(d => d.Pages.Count == 1 && d.Pages[0].Objects.Count == 1
                 && (d.Pages[0].Objects[0].Size == new SizeF(11, 4) || d.Pages[0].Objects[0].Size == new SizeF(4, 11))).ToArray();
+            // The loaders run from the window's thread: their completion handlers come back to it.
+            SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
             try
             {
                 new WIALoader().Load();
@@ -204,6 +209,7 @@ namespace Tests
             }
             finally
             {
+                SynchronizationContext.SetSynchronizationContext(null);
                 Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", null);
                 Array.ForEach(scanned(), d => contr.Application.Documents.Remove(d));
                 Directory.Delete(dir, true);

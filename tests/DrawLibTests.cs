@@ -134,7 +134,7 @@ namespace Tests
             using (Bitmap image = new Bitmap(50, 40))
             {
                 box.DrawToBitmap(image, new Rectangle(0, 0, 50, 40));
-                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(10, 7).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(33, 10).ToArgb());
             }
         }
 
