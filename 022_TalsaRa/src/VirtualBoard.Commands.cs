@@ -178,6 +178,9 @@ namespace TalsaRa {
 					printPreviewDialog.PrintPreviewControl.Columns =
 						(int)Math.Ceiling(doc.PrinterSettings.MaximumPage / (double)pr);
 					DialogResult result = printPreviewDialog.ShowDialog();
+					// Mono's preview leaves its preview controller on the document (and its print dialog a status one,
+					// which the preview then keeps): hand the document back with a plain one after each.
+					doc.PrintController = new System.Drawing.Printing.StandardPrintController();
 					if(result == DialogResult.OK || result == DialogResult.Cancel)
 						ToolkitLib.Toolkit.FlushMemory();
 				}
@@ -197,6 +200,7 @@ namespace TalsaRa {
 					printDialog.PrinterSettings.Collate = true;
 					if(printDialog.ShowDialog() == DialogResult.OK) {
 						contr.Application.ActiveDocument.Print();
+						doc.PrintController = new System.Drawing.Printing.StandardPrintController();
 						ToolkitLib.Toolkit.FlushMemory();
 					}
 				}
@@ -239,11 +243,11 @@ namespace TalsaRa {
 					contr.Log.AddApplicationRecord("Edit-Copy", true);
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 					if(contr.Options.GUIOptions.ToolMode == ToolMode.Pointer) {
-						Clipboard.SetDataObject(doc.ActivePage.SelectedObjects.ToArray(), false);
+						Clipboard.SetDataObject(new DataObject(doc.ActivePage.SelectedObjects.ToArray()), false);
 					} else {
 						using(System.Drawing.Image image = (doc.ActivePage.SelectedRegion != System.Drawing.Rectangle.Empty) ?
 							doc.ActivePage.ToImage(doc.ActivePage.SelectedRegion) : doc.ActivePage.ToImage()) {
-							Clipboard.SetImage(image);
+							Clipboard.SetDataObject(new DataObject(new System.Drawing.Bitmap(image)), true);
 						}
 					}
 				}
@@ -259,13 +263,13 @@ namespace TalsaRa {
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 					if(contr.Options.GUIOptions.ToolMode == ToolMode.Pointer) {
 						DrawPage page = doc.ActivePage;
-						Clipboard.SetDataObject(page.SelectedObjects.ToArray(), false);
+						Clipboard.SetDataObject(new DataObject(page.SelectedObjects.ToArray()), false);
 						DrawObjectActions.DeleteSelected(doc, page,
 							(contr.Options.GUIOptions.DrawTool as DrawPointerTool).TempSelected);
 					} else {
 						using(System.Drawing.Image image = (doc.ActivePage.SelectedRegion != System.Drawing.Rectangle.Empty) ?
 							doc.ActivePage.ToImage(doc.ActivePage.SelectedRegion) : doc.ActivePage.ToImage()) {
-							Clipboard.SetImage(image);
+							Clipboard.SetDataObject(new DataObject(new System.Drawing.Bitmap(image)), true);
 						}
 						if(doc.ActivePage.SelectedRegion != System.Drawing.Rectangle.Empty) {
 							doc.ActivePage.Clear(doc.ActivePage.BackColor, doc.ActivePage.SelectedRegion);
@@ -282,17 +286,18 @@ namespace TalsaRa {
 						!contr.Options.SlideOptions.IsSlideShowEdit)
 						return;
 					contr.Log.AddApplicationRecord("Edit-Paste", true);
-					if(Clipboard.ContainsImage()) {
+					System.Drawing.Bitmap clipImage = Clipboard.GetImage() as System.Drawing.Bitmap ?? Clipboard.GetData(typeof(System.Drawing.Bitmap).FullName) as System.Drawing.Bitmap;
+					if(clipImage != null) {
 						if(contr.Application.Documents.Count > 0) {
 							DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 							DrawPage page = doc.ActivePage;
-							DrawImage img = new DrawImage(Clipboard.GetImage() as System.Drawing.Bitmap);
+							DrawImage img = new DrawImage(clipImage);
 							page.Objects.Add(img);
 							contr.Log.AddAction(new ActionRecord(doc.ID, page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Add, ActionCommand.Object }, new object[] { new DrawObject[] { img } }), true);
 						} else {
 							DrawDoc doc = new DrawDoc();
 							doc.Owner = contr.Owner;
-							doc.Pages.Add(new DrawPage(new DrawObject[] { new DrawImage(Clipboard.GetImage() as System.Drawing.Bitmap) }));
+							doc.Pages.Add(new DrawPage(new DrawObject[] { new DrawImage(clipImage) }));
 							doc.Load();
 							contr.Application.Documents.Add(doc);
 						}

@@ -1,0 +1,434 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DocOrg;
+using DrawLib;
+using TalsaRa;
+using Xunit;
+using Application = System.Windows.Forms.Application;
+
+namespace Tests
+{
+    // The jobs of the main window, run as the program joins them: each test is a program of its own (an
+    // AppDomain with its own Controller, commands and config), its board built as Program.Main builds it
+    // with the plug-ins of bin/Plugins/, commands clicked and mouse events sent to the document's DrawBox.
+    public class ProgramTests
+    {
+        static readonly List<string> errors = new List<string>();
+
+        static void Run(CrossAppDomainDelegate step)
+        {
+            string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
+            File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings><add key=\"MakeLog\" value=\"False\" />" +
+                "<add key=\"AutoReportSend\" value=\"False\" /></appSettings></configuration>");
+            AppDomain domain = AppDomain.CreateDomain("program", null,
+                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            domain.SetData("step", step);
+            try { domain.DoCallBack(RunStep); }
+            finally { AppDomain.Unload(domain); File.Delete(config); }
+        }
+
+        static void RunStep()
+        {
+            try
+            {
+                ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("step"))();
+                Assert.Empty(errors);
+            }
+            catch (Exception e) { throw new Exception(e.ToString()); }
+        }
+
+        static VirtualBoard Start()
+        {
+            Controller contr = Controller.GetController();
+            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "bin", "Plugins");
+            foreach (Type type in new[] { typeof(Document), typeof(IDocConverter), typeof(IDocSaver) })
+                contr.Plugins.Add(type.ToString(), PluginCollection.Load(plugins, type, true));
+            VirtualBoard board = new VirtualBoard();
+            contr.MainForm = board;
+            board.CreateControl();
+            Assert.NotEqual(IntPtr.Zero, board.Handle);
+            // An error report the program would show is taken down and kept.
+            Timer timer = new Timer { Interval = 50, Enabled = true };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (DalvetoExceptionForm form in Application.OpenForms.OfType<DalvetoExceptionForm>().ToArray())
+                {
+                    errors.Add(File.ReadAllText(form.SelectedFiles[0]));
+                    form.DialogResult = DialogResult.Cancel;
+                }
+            };
+            return board;
+        }
+
+        static void Click(Command command) { command.Click(null, EventArgs.Empty); Pump(50); }
+
+        static void Pump(int ms)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(5))
+                Application.DoEvents();
+        }
+
+        static T Field<T>(object board, string name)
+        {
+            return (T)typeof(VirtualBoard).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(board);
+        }
+
+        static DrawDoc Active { get { return (DrawDoc)Controller.GetController().Application.ActiveDocument; } }
+
+        static DrawBox Box { get { return ((DrawForm)Controller.GetController().ChildForms[Active]).DrawBox; } }
+
+        static void Send(Control control, string e, object args)
+        {
+            typeof(Control).GetMethod("On" + e, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new[] { args });
+        }
+
+        // Presses at the first point, moves through the others and lets go at the last.
+        static void Drag(params int[] xy)
+        {
+            DrawBox box = Box;
+            for (int i = 0; i < xy.Length; i += 2)
+            {
+                MouseEventArgs args = new MouseEventArgs(MouseButtons.Left, 1, xy[i], xy[i + 1], 0);
+                if (i == 0)
+                    Send(box, "MouseDown", args);
+                Send(box, "MouseMove", args);
+                if (i == xy.Length - 2)
+                    Send(box, "MouseUp", args);
+            }
+        }
+
+        // Clicks each point in turn, then Escape ends the shape.
+        static void Clicks(params int[] xy)
+        {
+            for (int i = 0; i < xy.Length; i += 2)
+                Drag(xy[i], xy[i + 1]);
+            Send(Box, "KeyDown", new KeyEventArgs(Keys.Escape));
+        }
+
+        static DrawObject[] Objects { get { return Active.ActivePage.Objects.ToArray(); } }
+
+        [Fact]
+        public void StartShowsTheWindowWithItsPanelsAndBoundCommandsAndClosingEndsTheProgram()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                Assert.NotNull(board.MainMenuStrip);
+                Assert.True(Field<ToolStrip>(board, "toolStrip").Items.Count > 0 && Field<StatusStrip>(board, "statusStrip").Items.Count > 0);
+                foreach (string window in new[] { "explorerWindow", "thumbWindow", "paintWindow" })
+                    Assert.NotNull(Field<Form>(board, window));
+                Assert.Contains(contr.Plugins[typeof(IDocConverter).ToString()], p => p.GetTypes(false).Contains("ImageDocConverter"));
+
+                Click(Commands.FileNew);
+                Assert.Single(contr.Application.Documents);
+                Assert.IsType<DrawForm>(contr.ChildForms[Active]);
+
+                board.ClientSize = new Size(640, 400);
+                board.WindowState = FormWindowState.Normal;
+                board.Close();
+                Console.Error.WriteLine("DBG " + contr.Options.GUIOptions.WindowSize + " " + contr.Options.GUIOptions.WindowState + " " + board.ClientSize);
+                Assert.Empty(contr.Application.Documents);
+                System.Configuration.ConfigurationManager.RefreshSection("appSettings");
+                Assert.Equal(640, GUIOptions.Load().WindowSize.Width);
+            });
+        }
+
+        [Fact]
+        public void OpenedFilesBecomeDocumentsUnsupportedOnesAreSkippedAndCloseCommandsCloseThem()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+                try
+                {
+                    DrawDoc saved = new DrawDoc(new Size(100, 80), Color.Black);
+                    saved.Pages[0].Objects.Add(new DrawLine(new Point(1, 1), new Point(50, 40)));
+                    saved.Save(Path.Combine(dir, "board.svbd"));
+                    using (Bitmap image = new Bitmap(30, 20))
+                        image.Save(Path.Combine(dir, "picture.png"));
+                    File.WriteAllText(Path.Combine(dir, "notes.txt"), "Hello board");
+                    File.WriteAllText(Path.Combine(dir, "data.xyz"), "?");
+
+                    contr.Loaders[ContentType.Files].Load(Directory.GetFiles(dir));
+                    for (int i = 0; i < 400 && contr.Application.Documents.Count < 3; i++)
+                        Pump(25);
+                    Pump(500);
+                    Assert.Equal(new[] { "board", "notes", "picture" }, contr.Application.Documents.Select(d => d.Name).OrderBy(n => n));
+                    DrawDoc board1 = (DrawDoc)contr.Application.Documents.Single(d => d.Name == "board");
+                    Assert.IsType<DrawLine>(board1.Pages[0].Objects.Single());
+                    Assert.IsType<DrawImage>(((DrawDoc)contr.Application.Documents.Single(d => d.Name == "picture")).Pages[0].Objects.Single());
+
+                    contr.Application.ActiveDocument = board1;
+                    Click(Commands.FileCloseAllButThisOne);
+                    Assert.Same(board1, contr.Application.Documents.Single());
+                    Click(Commands.FileNew);
+                    Click(Commands.FileClose);
+                    Assert.Same(board1, contr.Application.Documents.Single());
+                    Click(Commands.FileCloseAll);
+                    Assert.Empty(contr.Application.Documents);
+                    Assert.Empty(contr.ChildForms);
+                }
+                finally
+                {
+                    Directory.Delete(dir, true);
+                    board.Dispose();
+                }
+            });
+        }
+
+        // A document that opens only with its password.
+        class LockedDoc : Document
+        {
+            public readonly List<string> Tried = new List<string>();
+            public override bool Load() { return false; }
+            public override bool Load(string password) { Tried.Add(password); return password == "secret" && base.Load(password); }
+            public override bool IsEmpty { get { return false; } }
+            public override Document Clone() { return this; }
+        }
+
+        [Fact]
+        public void ProtectedFileAsksForThePasswordUntilItOpensOrTheUserCancels()
+        {
+            Run(() =>
+            {
+                Start();
+                Queue<string> answers = new Queue<string>(new[] { "wrong", "secret", null });
+                Timer timer = new Timer { Interval = 50, Enabled = true };
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (PasswordDialog dialog in Application.OpenForms.OfType<PasswordDialog>().ToArray())
+                    {
+                        string answer = answers.Dequeue();
+                        dialog.Password = answer;
+                        dialog.DialogResult = answer == null ? DialogResult.Cancel : DialogResult.OK;
+                    }
+                };
+                LockedDoc doc = new LockedDoc();
+                // No converter takes this kind of document: it opens, then gives no board.
+                Assert.Null(DocConverter.Convert(doc, null));
+                Assert.Equal(new[] { "wrong", "secret" }, doc.Tried);
+                Assert.Null(DocConverter.Convert(new LockedDoc(), null));
+                Assert.Empty(answers);
+                timer.Stop();
+            });
+        }
+
+        [Fact]
+        public void EachToolDrawsItsShapeAndUndoAndRedoTakeThemBackAndForth()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                Click(Commands.FileNew);
+                var shapes = new List<Type>();
+                Action<Command, Type, Action> draw = (command, shape, act) =>
+                {
+                    if (command != null)
+                        Click(command);
+                    act();
+                    shapes.Add(shape);
+                    Assert.Equal(shapes, Objects.Select(o => o.GetType()));
+                };
+                draw(Commands.ToolsPen, typeof(DrawLines), () => Drag(10, 10, 30, 40, 60, 20));
+                draw(Commands.ToolsHighlighter, typeof(DrawLines), () => Drag(10, 50, 80, 50));
+                draw(Commands.ToolsLine, typeof(DrawLine), () => Drag(5, 5, 100, 60));
+                draw(Commands.ToolsRectangle, typeof(DrawRectangle), () => Drag(120, 10, 200, 60));
+                draw(Commands.ToolsEllipse, typeof(DrawEllipse), () => Drag(120, 80, 200, 140));
+                draw(Commands.ToolsLines, typeof(DrawLines), () => Clicks(10, 150, 60, 170, 30, 200));
+                draw(Commands.ToolsCurve, typeof(DrawCurve), () => Clicks(80, 150, 120, 200, 160, 160));
+                draw(Commands.ToolsBezier, typeof(DrawBezier), () => Clicks(200, 150, 220, 200, 260, 160, 300, 220));
+                draw(Commands.ToolsEraser, typeof(DrawEraser), () => Drag(20, 20, 40, 30));
+                draw(Commands.ToolsText, typeof(DrawString), () =>
+                {
+                    Drag(220, 10, 300, 40);
+                    Box.Controls[0].Text = "Hello";
+                    Click(Commands.ToolsPointer);
+                });
+                Assert.Equal("Hello", ((DrawString)Objects.Last()).String);
+                // The picture tool puts the chosen picture in the dragged box.
+                contr.Options.GUIOptions.ToolMode = ToolMode.Picture;
+                typeof(VirtualBoard).GetProperty("ToolPicture", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(board, new Bitmap(8, 8));
+                draw(null, typeof(DrawImage), () =>
+                {
+                    typeof(VirtualBoard).GetMethod("UpdateToolMode", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(board, null);
+                    Drag(240, 100, 280, 140);
+                });
+                Assert.Equal(new RectangleF(240, 100, 40, 40), Objects.Last().Bounds);
+
+                // Undone one by one, then all redone.
+                int count = Objects.Length;
+                for (int i = count; i > 0; i--)
+                {
+                    Assert.True(Commands.EditUndo.Enabled);
+                    Click(Commands.EditUndo);
+                    Assert.Equal(i - 1, Objects.Length);
+                }
+                for (int i = 0; i < count; i++)
+                    Click(Commands.EditRedo);
+                Assert.Equal(count, Objects.Length);
+
+                Click(Commands.ToolsEraseAll);
+                Assert.Empty(Objects);
+                Click(Commands.EditUndo);
+                Assert.Equal(count, Objects.Length);
+
+                Click(Commands.ToolsZoomIn);
+                Drag(50, 50);
+                Assert.True(Active.ViewScale > 1);
+                board.Dispose();
+            });
+        }
+
+        [Fact]
+        public void PointerSelectsMovesAndEditsAndObjectCommandsAreUndone()
+        {
+            Run(() =>
+            {
+                VirtualBoard board = Start();
+                Click(Commands.FileNew);
+                Click(Commands.ToolsRectangle);
+                Drag(20, 20, 100, 60);
+                Click(Commands.ToolsText);
+                Drag(150, 20, 250, 50);
+                Box.Controls[0].Text = "one";
+                Click(Commands.ToolsPointer);
+                DrawObject rectangle = Objects[0], text = Objects[1];
+
+                // A click on its edge selects the rectangle, a drag moves it.
+                Drag(20, 40);
+                Assert.Same(rectangle, Active.ActivePage.SelectedObjects.Single());
+                Drag(20, 40, 40, 70);
+                Assert.Equal(new PointF(40, 50), rectangle.Location);
+
+                Click(Commands.ToolsObjectsSelectAll);
+                Assert.Equal(2, Active.ActivePage.SelectedObjects.Count);
+                Click(Commands.ToolsObjectsToFront);
+                Click(Commands.ToolsObjectsRotateRight);
+                Assert.Equal(90, rectangle.Rotation);
+                Click(Commands.ToolsObjectsDelete);
+                Assert.Empty(Objects);
+                for (int i = 0; i < 4; i++)
+                    Click(Commands.EditUndo);
+                Assert.Equal(new[] { rectangle, text }, Objects);
+                Assert.Equal(new PointF(20, 20), rectangle.Location);
+
+                // A double-click edits the text; its undo turns back that text, not the first shape.
+                Send(Box, "MouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 200, 35, 0));
+                Box.Controls[0].Text = "two";
+                Click(Commands.ToolsPen);
+                Assert.Equal("two", ((DrawString)text).String);
+                Click(Commands.EditUndo);
+                Assert.Equal("one", ((DrawString)text).String);
+                board.Dispose();
+            });
+        }
+
+        [Fact]
+        public void CopiedObjectsAndRegionsArePastedAndThePasteIsUndone()
+        {
+            Run(() =>
+            {
+                VirtualBoard board = Start();
+                Click(Commands.FileNew);
+                Click(Commands.ToolsEllipse);
+                Drag(20, 20, 100, 60);
+                Click(Commands.ToolsPointer);
+                Click(Commands.ToolsObjectsSelectAll);
+                Click(Commands.EditCopy);
+                Click(Commands.EditPaste);
+                Assert.Equal(2, Objects.Length);
+                Click(Commands.EditUndo);
+                Assert.Single(Objects);
+
+                Click(Commands.ToolsRegion);
+                Drag(10, 10, 110, 70);
+                Click(Commands.EditCopy);
+                Click(Commands.EditPaste);
+                Assert.Equal(new SizeF(100, 60), Assert.IsType<DrawImage>(Objects.Last()).Size);
+                Click(Commands.EditUndo);
+                Assert.Single(Objects);
+
+                Click(Commands.EditCut);
+                Click(Commands.EditUndo);
+                board.Dispose();
+            });
+        }
+
+        [Fact]
+        public void SavedBoardOpensAgainWithItsShapesAndSaveAllSavesEachChangedDocument()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+                try
+                {
+                    string[] paths = { Path.Combine(dir, "a.svbd"), Path.Combine(dir, "b.svbd") };
+                    foreach (string path in paths)
+                    {
+                        Click(Commands.FileNew);
+                        Click(Commands.ToolsRectangle);
+                        Drag(20, 20, 100, 60);
+                        Active.Path = path;
+                    }
+                    Click(Commands.FileSave);
+                    Console.Error.WriteLine("DBG " + string.Join(",", Directory.GetFiles(dir)) + " active=" + contr.Application.ActiveDocIndex + " " + string.Join(",", contr.Application.Documents.Select(d => d.Path + ":" + d.Modified)) + string.Join("\n", errors));
+                    Assert.True(File.Exists(paths[1]) && !File.Exists(paths[0]));
+                    Click(Commands.FileSaveAll);
+                    Assert.True(File.Exists(paths[0]) && !contr.Application.Documents.Any(d => d.Modified));
+
+                    Click(Commands.FileCloseAll);
+                    contr.Loaders[ContentType.Files].Load(new[] { paths[0] });
+                    for (int i = 0; i < 400 && contr.Application.Documents.Count == 0; i++)
+                        Pump(25);
+                    Assert.Equal(new RectangleF(20, 20, 80, 40), ((DrawDoc)contr.Application.Documents.Single()).Pages[0].Objects.Single().Bounds);
+                }
+                finally
+                {
+                    Directory.Delete(dir, true);
+                    board.Dispose();
+                }
+            });
+        }
+
+        [Fact]
+        public void PaintPanelSetsTheNextShapeOrChangesTheSelectedOneAndZooms()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                Click(Commands.FileNew);
+                Click(Commands.ToolsLine);
+                Field<NumericUpDown>(board, "widthUpDown").Value = 5;
+                Field<DashStyleComboBox>(board, "dashStyleCombo").SelectedItem = System.Drawing.Drawing2D.DashStyle.Dash;
+                Drag(10, 10, 100, 60);
+                DrawObject line = Objects.Single();
+                Assert.Equal(5, line.Pen.Width);
+                Assert.Equal(System.Drawing.Drawing2D.DashStyle.Dash, line.Pen.DashStyle);
+
+                Click(Commands.ToolsPointer);
+                Click(Commands.ToolsObjectsSelectAll);
+                Field<CheckBox>(board, "fillCheckBox").Checked = true;
+                Assert.True(line.Filled);
+                Assert.False(contr.Options.DrawOptions.IsFillFigure);
+                Click(Commands.EditUndo);
+                Assert.False(line.Filled);
+
+                Field<TrackBar>(board, "zoomTrackBar").Value = 200;
+                Assert.Equal(2, Active.ViewScale);
+                board.Dispose();
+            });
+        }
+    }
+}
