@@ -20,16 +20,23 @@ namespace Tests
     {
         static readonly List<string> errors = new List<string>();
 
-        static void Run(CrossAppDomainDelegate step)
+        static void Run(params CrossAppDomainDelegate[] steps)
         {
             string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
             File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings><add key=\"MakeLog\" value=\"False\" />" +
                 "<add key=\"AutoReportSend\" value=\"False\" /></appSettings></configuration>");
-            AppDomain domain = AppDomain.CreateDomain("program", null,
-                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
-            domain.SetData("step", step);
-            try { domain.DoCallBack(RunStep); }
-            finally { AppDomain.Unload(domain); File.Delete(config); }
+            try
+            {
+                foreach (CrossAppDomainDelegate step in steps)
+                {
+                    AppDomain domain = AppDomain.CreateDomain("program", null,
+                        new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+                    domain.SetData("step", step);
+                    try { domain.DoCallBack(RunStep); }
+                    finally { AppDomain.Unload(domain); }
+                }
+            }
+            finally { File.Delete(config); }
         }
 
         static void RunStep()
@@ -95,7 +102,10 @@ namespace Tests
             {
                 MouseEventArgs args = new MouseEventArgs(MouseButtons.Left, 1, xy[i], xy[i + 1], 0);
                 if (i == 0)
+                {
+                    Send(box, "MouseEnter", EventArgs.Empty);
                     Send(box, "MouseDown", args);
+                }
                 Send(box, "MouseMove", args);
                 if (i == xy.Length - 2)
                     Send(box, "MouseUp", args);
@@ -132,11 +142,8 @@ namespace Tests
                 board.ClientSize = new Size(640, 400);
                 board.WindowState = FormWindowState.Normal;
                 board.Close();
-                Console.Error.WriteLine("DBG " + contr.Options.GUIOptions.WindowSize + " " + contr.Options.GUIOptions.WindowState + " " + board.ClientSize);
                 Assert.Empty(contr.Application.Documents);
-                System.Configuration.ConfigurationManager.RefreshSection("appSettings");
-                Assert.Equal(640, GUIOptions.Load().WindowSize.Width);
-            });
+            }, () => Assert.Equal(new Size(640, 400), GUIOptions.Load().WindowSize));
         }
 
         [Fact]
@@ -157,7 +164,8 @@ namespace Tests
                     File.WriteAllText(Path.Combine(dir, "notes.txt"), "Hello board");
                     File.WriteAllText(Path.Combine(dir, "data.xyz"), "?");
 
-                    contr.Loaders[ContentType.Files].Load(Directory.GetFiles(dir));
+                    // Dropped on the window.
+                    Send(board, "DragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, Directory.GetFiles(dir)), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
                     for (int i = 0; i < 400 && contr.Application.Documents.Count < 3; i++)
                         Pump(25);
                     Pump(500);
@@ -308,21 +316,27 @@ namespace Tests
                 Assert.Same(rectangle, Active.ActivePage.SelectedObjects.Single());
                 Drag(20, 40, 40, 70);
                 Assert.Equal(new PointF(40, 50), rectangle.Location);
+                Send(Box, "MouseMove", new MouseEventArgs(MouseButtons.None, 0, 300, 200, 0));
 
                 Click(Commands.ToolsObjectsSelectAll);
                 Assert.Equal(2, Active.ActivePage.SelectedObjects.Count);
-                Click(Commands.ToolsObjectsToFront);
                 Click(Commands.ToolsObjectsRotateRight);
                 Assert.Equal(90, rectangle.Rotation);
+                Click(Commands.ToolsObjectsSelectAll);
+                Click(Commands.ToolsObjectsToBack);
+                Assert.Equal(new[] { text, rectangle }, Objects);
+                Click(Commands.ToolsObjectsSelectAll);
                 Click(Commands.ToolsObjectsDelete);
                 Assert.Empty(Objects);
                 for (int i = 0; i < 4; i++)
                     Click(Commands.EditUndo);
                 Assert.Equal(new[] { rectangle, text }, Objects);
                 Assert.Equal(new PointF(20, 20), rectangle.Location);
+                Assert.Equal(0, rectangle.Rotation);
 
                 // A double-click edits the text; its undo turns back that text, not the first shape.
-                Send(Box, "MouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 200, 35, 0));
+                Point glyph = Enumerable.Range(0, 3000).Select(i => new Point(150 + i % 100, 20 + i / 100)).First(p => Active.ActivePage.GetObject(p, 0) == text);
+                Send(Box, "MouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, glyph.X, glyph.Y, 0));
                 Box.Controls[0].Text = "two";
                 Click(Commands.ToolsPen);
                 Assert.Equal("two", ((DrawString)text).String);
@@ -374,15 +388,14 @@ namespace Tests
                 try
                 {
                     string[] paths = { Path.Combine(dir, "a.svbd"), Path.Combine(dir, "b.svbd") };
+                    Click(Commands.ToolsRectangle);
                     foreach (string path in paths)
                     {
                         Click(Commands.FileNew);
-                        Click(Commands.ToolsRectangle);
                         Drag(20, 20, 100, 60);
                         Active.Path = path;
                     }
                     Click(Commands.FileSave);
-                    Console.Error.WriteLine("DBG " + string.Join(",", Directory.GetFiles(dir)) + " active=" + contr.Application.ActiveDocIndex + " " + string.Join(",", contr.Application.Documents.Select(d => d.Path + ":" + d.Modified)) + string.Join("\n", errors));
                     Assert.True(File.Exists(paths[1]) && !File.Exists(paths[0]));
                     Click(Commands.FileSaveAll);
                     Assert.True(File.Exists(paths[0]) && !contr.Application.Documents.Any(d => d.Modified));

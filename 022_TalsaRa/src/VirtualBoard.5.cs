@@ -30,6 +30,37 @@ namespace TalsaRa
                     SetSlideShow(false);
                 }
             };
+
+            // Files dropped where no document is shown are opened too.
+            dockPanel.AllowDrop = true;
+            dockPanel.DragEnter += (sender, e) => OnDragEnter(e);
+            dockPanel.DragDrop += (sender, e) => OnDragDrop(e);
+        }
+
+        /// <summary>
+        /// Files dragged onto the window are taken as a copy.
+        /// </summary>
+        protected override void OnDragEnter(DragEventArgs e)
+        {
+            base.OnDragEnter(e);
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+                e.Effect = DragDropEffects.Copy;
+        }
+
+        /// <summary>
+        /// Files dropped on the window are opened as the pasted ones are.
+        /// </summary>
+        protected override void OnDragDrop(DragEventArgs e)
+        {
+            base.OnDragDrop(e);
+            string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
+            Controller contr = Controller.GetController();
+            if (files == null || contr.Options.GUIOptions.DisplayMode == DisplayMode.SlideShow)
+                return;
+            if (contr.Options.GeneralOptions.MakeHistory)
+                foreach (string file in files)
+                    contr.History.Add(file);
+            contr.Loaders[ContentType.Files].Load(files, contr.Options.GeneralOptions.OpenSelectOrder, false, null);
         }
 
         /// <summary>
