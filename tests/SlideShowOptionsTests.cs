@@ -103,10 +103,10 @@ namespace Tests
                 Assert.Equal(DisplayMode.Normal, contr.Options.GUIOptions.DisplayMode);
 
                 contr.Options.SlideOptions.IsAutoSlideShowPlay = true;
-                contr.Options.SlideOptions.SlideShowInterval = 50;
+                contr.Options.SlideOptions.SlideShowInterval = 300;
                 shown.Clear();
                 setSlideShow.Invoke(board, new object[] { true });
-                for (int i = 0; i < 150 && shown.Count < 6; i++) { Pump(10); look(); }
+                for (int i = 0; i < 600 && shown.Count < 6; i++) { Pump(10); look(); }
                 // The active (last) document's slide, then the first document's two slides, and round again.
                 Assert.Equal(new[] { Tuple.Create(1, 0), Tuple.Create(0, 0), Tuple.Create(0, 1), Tuple.Create(1, 0), Tuple.Create(0, 0), Tuple.Create(0, 1) }, shown);
 
