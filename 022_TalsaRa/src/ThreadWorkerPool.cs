@@ -46,7 +46,7 @@ namespace TalsaRa
 
             item.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sender, e) => 
             {
-                foreach (ThreadWorker worker in this)
+                foreach (ThreadWorker worker in ToArray())
                 {
                     if (worker.IsBusy)
                     {
@@ -92,7 +92,7 @@ namespace TalsaRa
                 Started(this, EventArgs.Empty);
             }
 
-            foreach (ThreadWorker worker in this)
+            foreach (ThreadWorker worker in ToArray())
             {
                 if (!worker.IsBusy && !worker.IsAborted)
                 {
@@ -105,7 +105,7 @@ namespace TalsaRa
         {
             isStop = true;
 
-            foreach (ThreadWorker worker in this)
+            foreach (ThreadWorker worker in ToArray())
             {
                 if (worker.IsBusy && !worker.IsAborted)
                 {
