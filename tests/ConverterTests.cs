@@ -88,7 +88,11 @@ namespace Tests
             Assert.True(drawDoc.Pages.Count > 1);
             AssertPages(drawDoc.Pages.Count, drawDoc);
             // The pages hold the whole text, in order.
-            Assert.Equal(text, string.Concat(drawDoc.Pages.Select(p => ((DrawString)p.Objects[0]).String)));
+            Assert.Equal(text, string.Concat(drawDoc.Pages.Select(p => p.Objects.OfType<DrawString>().Single().String)));
+            // The text stays readable on the board's black slide colour, which the program gives every opened page.
+            drawDoc.Pages[0].BackColor = Color.Black;
+            using (Bitmap page = drawDoc.Pages[0].ToImage())
+                Assert.Equal(Color.White.ToArgb(), page.GetPixel(page.Width - 2, page.Height - 2).ToArgb());
         }
 
         // Two PostScript pages with a black square each.
@@ -142,9 +146,20 @@ namespace Tests
             {
                 AssertPages(2, Convert(new HtmlDoc(html), new Size(800, 600), capture));
                 AssertPages(2, Convert(new HtmlDoc(File("a.url", "[InternetShortcut]\r\nURL=" + new Uri(html) + "\r\n")), new Size(800, 600), capture));
+                // The page's one picture, shown 1000 pixels high, is found in the archive under its address.
+                string picture;
+                using (var tall = new Bitmap(1, 1))
+                using (var stream = new MemoryStream())
+                {
+                    using (Graphics g = Graphics.FromImage(tall)) g.Clear(Color.Black);
+                    tall.Save(stream, ImageFormat.Png);
+                    picture = System.Convert.ToBase64String(stream.ToArray());
+                }
                 string mht = "MIME-Version: 1.0\r\nContent-Type: multipart/related; type=\"text/html\"; boundary=\"b\"\r\n\r\n--b\r\n" +
-                    "Content-Type: text/html\r\nContent-Transfer-Encoding: quoted-printable\r\nContent-Location: file:///a.html\r\n\r\n" +
-                    body.Replace("=", "=3D") + "\r\n--b--\r\n";
+                    "Content-Type: text/html\r\nContent-Transfer-Encoding: 8bit\r\nContent-Location: http://archive.test/a.html\r\n\r\n" +
+                    "<html><body><img width=10 height=1000 src=\"http://archive.test/p.png\"></body></html>" +
+                    "\r\n--b\r\nContent-Type: image/png\r\nContent-Transfer-Encoding: base64\r\nContent-Location: http://archive.test/p.png\r\n\r\n" +
+                    picture + "\r\n--b--\r\n";
                 AssertPages(2, Convert(new WebArchiveDoc(File("a.mht", mht)), new Size(800, 600), capture));
             }
         }

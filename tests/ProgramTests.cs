@@ -192,6 +192,43 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ArchiveOpensTheFilesItHoldsAndAnUnpackedHelpFolderOpensAsOneDocument()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+                try
+                {
+                    using (Bitmap image = new Bitmap(30, 20))
+                        image.Save(Path.Combine(dir, "picture.png"));
+                    File.WriteAllText(Path.Combine(dir, "notes.txt"), "Hello board");
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("7z", "a -tzip pack.zip picture.png notes.txt") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true }).WaitForExit();
+
+                    contr.Loaders[ContentType.Files].Load(new[] { Path.Combine(dir, "pack.zip") });
+                    for (int i = 0; i < 400 && contr.Application.Documents.Count < 2; i++)
+                        Pump(25);
+                    Assert.Equal(new[] { "notes", "picture" }, contr.Application.Documents.Select(d => d.Name).OrderBy(n => n));
+
+                    // As the archive loader hands on an unpacked .chm: every file's pages in one document.
+                    File.Delete(Path.Combine(dir, "pack.zip"));
+                    contr.Loaders[ContentType.Directory].Load(dir, true);
+                    for (int i = 0; i < 400 && contr.Application.Documents.Count < 3; i++)
+                        Pump(25);
+                    Assert.Equal(2, ((DrawDoc)contr.Application.Documents.Single(d => d.Name == Path.GetFileName(dir))).Pages.Count);
+                }
+                finally
+                {
+                    Directory.Delete(dir, true);
+                    if (Directory.Exists(Path.Combine(Path.GetTempPath(), "pack")))
+                        Directory.Delete(Path.Combine(Path.GetTempPath(), "pack"), true);
+                    board.Dispose();
+                }
+            });
+        }
+
         // A document that opens only with its password.
         class LockedDoc : Document
         {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Drawing.Imaging;
 using System.Diagnostics;
 using System.IO;
+using MimeKit;
 
 namespace DocOrg {
     /// <summary>
@@ -151,12 +152,14 @@ namespace DocOrg {
         }
 
         /// <summary>
-        /// Mono's WebBrowser has no engine: wkhtmltoimage (Debian's wkhtmltopdf) renders the page, or the web archive,
-        /// at screen width; a .url shortcut renders the address it holds.
+        /// Mono's WebBrowser has no engine: wkhtmltoimage (Debian's wkhtmltopdf) renders the page at screen width;
+        /// a .url shortcut renders the address it holds, a web archive the page unpacked from it.
         /// </summary>
         private static Bitmap Render(string url) {
             if (url.EndsWith(".url", StringComparison.OrdinalIgnoreCase) && File.Exists(url))
                 url = File.ReadAllLines(url).First(line => line.StartsWith("URL=", StringComparison.OrdinalIgnoreCase)).Substring(4);
+            if ((url.EndsWith(".mht", StringComparison.OrdinalIgnoreCase) || url.EndsWith(".mhtml", StringComparison.OrdinalIgnoreCase)) && File.Exists(url))
+                url = Unpack(url);
             string png = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
             using (Process p = Process.Start(new ProcessStartInfo("wkhtmltoimage", "--quiet --enable-local-file-access --width " + Screen.PrimaryScreen.Bounds.Width + " \"" + url + "\" \"" + png + "\"") { UseShellExecute = false, RedirectStandardError = true })) {
                 p.StandardError.ReadToEnd();
@@ -167,6 +170,35 @@ namespace DocOrg {
             using (Image image = Image.FromFile(png)) bmp = new Bitmap(image);
             File.Delete(png);
             return bmp;
+        }
+
+        /// <summary>
+        /// Unpacks a web archive (MHTML; wkhtmltoimage's own reader shows nothing of an archive with 8bit parts) into
+        /// the temporary folder with MimeKit: each part is written under its Content-Location's host and path, so
+        /// relative links resolve, and the page's absolute and cid: links to the parts are pointed at their files.
+        /// </summary>
+        /// <returns>The file of the archive's HTML page.</returns>
+        private static string Unpack(string path) {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var parts = MimeMessage.Load(path).BodyParts.OfType<MimePart>().ToList();
+            var files = parts.Select((part, i) => {
+                Uri location = part.ContentLocation;
+                string name = location == null ? i.ToString() : location.IsAbsoluteUri ? location.Host + location.AbsolutePath : location.OriginalString;
+                return Path.Combine(dir, (name.EndsWith("/") ? name + "index.html" : name).TrimStart('/'));
+            }).ToList();
+            for (int i = 0; i < parts.Count; i++) {
+                Directory.CreateDirectory(Path.GetDirectoryName(files[i]));
+                using (var stream = File.Create(files[i])) parts[i].Content.DecodeTo(stream);
+            }
+            int page = parts.FindIndex(part => part.ContentType.IsMimeType("text", "html"));
+            string html = ((TextPart)parts[page]).Text;
+            for (int i = 0; i < parts.Count; i++) {
+                string file = new Uri(files[i]).AbsoluteUri;
+                if (parts[i].ContentLocation != null && parts[i].ContentLocation.IsAbsoluteUri) html = html.Replace(parts[i].ContentLocation.OriginalString, file);
+                if (parts[i].ContentId != null) html = html.Replace("cid:" + parts[i].ContentId, file);
+            }
+            File.WriteAllText(files[page], html);
+            return files[page];
         }
 
         private static Bitmap GetSubImage(Bitmap image, Rectangle rectangle) {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 using DocOrg;
 using DrawLib;
@@ -103,6 +104,8 @@ namespace TalsaRa
             }
             else
             {
+                // One document: handed on once the last file's pages are in.
+                int pending = pathes.Count(newPath => !ArchiveLoader.IsArchive(newPath));
                 foreach (string newPath in pathes)
                 {
                     if (ArchiveLoader.IsArchive(newPath))
@@ -142,6 +145,14 @@ namespace TalsaRa
                             catch (Exception ex)
                             {
                                 new DalvetoException(ex);
+                            }
+                            finally
+                            {
+                                if (oneDoc && --pending == 0 && mainDoc.Pages.Count > 0)
+                                {
+                                    mainDoc.Load();
+                                    contr.Application.Documents.Add(mainDoc);
+                                }
                             }
                         };
                         

@@ -30,6 +30,8 @@ namespace TextDocConverterLib{
 					int chars, lines;
 					g.MeasureString(text, measure, size, null, out chars, out lines);
 					DrawPage page = new DrawPage(size, Color.White);
+					// A white sheet under the text: the board paints every opened page in its slide colour.
+					page.Objects.Add(new DrawRectangle(new Rectangle(Point.Empty, size)){ Filled = true, Pen = new Pen(Color.White) });
 					page.Objects.Add(new DrawString(text.Substring(0, chars), (Font)font.Clone(), emSize, new Rectangle(Point.Empty, size), null){ Filled = true });
 					drawDoc.Pages.Add(page);
 					text = text.Substring(chars);
