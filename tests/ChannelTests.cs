@@ -20,7 +20,7 @@ namespace Tests
     [CollectionDefinition("Channel", DisableParallelization = true)]
     public class ChannelCollection { }
 
-    // The DALVETO channel: frames over the named pipes, what Controller.Receive applies, and scanning.
+    // The DALVETO channel: frames over the named pipes, and what Controller.Receive applies.
     [Collection("Channel")]
     public class ChannelTests
     {
@@ -48,16 +48,6 @@ namespace Tests
             Task<T> task = Task.Factory.StartNew(work, TaskCreationOptions.LongRunning);
             Assert.True(task.Wait(30000));
             return task.Result;
-        }
-
-        static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-            {
-                System.Windows.Forms.Application.DoEvents();
-                Thread.Sleep(100);
-            }
-            Assert.True(condition());
         }
 
         static void WriteFrame(Stream stream, PipeCommand command, byte[] body)
@@ -187,32 +177,6 @@ namespace Tests
             {
                 contr.Application.Documents.Remove(doc);
                 contr.Application.Documents.Remove(peerDoc);
-            }
-        }
-
-        [Fact]
-        public void ScanningMakesADocumentOfEachImageTheDeviceGives()
-        {
-            Controller contr = Controller.GetController();
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ChannelTests" + Guid.NewGuid())).FullName;
-            new Bitmap(11, 4).Save(Path.Combine(dir, "a.png"));
-            new Bitmap(4, 11).Save(Path.Combine(dir, "b.png"));
-            Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", dir);
-            Func<DrawDoc[]> scanned = () => contr.Application.Documents.OfType<DrawDoc>().Where(d => d.Pages.Count == 1 && d.Pages[0].Objects.Count == 1
-                && (d.Pages[0].Objects[0].Size == new SizeF(11, 4) || d.Pages[0].Objects[0].Size == new SizeF(4, 11))).ToArray();
-            // The loaders run from the window's thread: their completion handlers come back to it.
-            SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
-            try
-            {
-                new WIALoader().Load();
-                WaitFor(() => scanned().Length == 2);
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(null);
-                Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", null);
-                Array.ForEach(scanned(), d => contr.Application.Documents.Remove(d));
-                Directory.Delete(dir, true);
             }
         }
     }

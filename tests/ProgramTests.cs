@@ -229,6 +229,35 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ScanningMakesADocumentOfEachImageTheDeviceGives()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+                try
+                {
+                    using (Bitmap wide = new Bitmap(11, 4))
+                        wide.Save(Path.Combine(dir, "a.png"));
+                    using (Bitmap tall = new Bitmap(4, 11))
+                        tall.Save(Path.Combine(dir, "b.png"));
+                    Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", dir);
+                    Click(Commands.FileOpenWIA);
+                    for (int i = 0; i < 400 && contr.Application.Documents.Count < 2; i++)
+                        Pump(25);
+                    Assert.Equal(new[] { new SizeF(11, 4), new SizeF(4, 11) }, contr.Application.Documents.Cast<DrawDoc>().Select(d => d.Pages.Single().Objects.Single().Size));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TALSARA_SCAN_FOLDER", null);
+                    Directory.Delete(dir, true);
+                    board.Dispose();
+                }
+            });
+        }
+
         // A document that opens only with its password.
         class LockedDoc : Document
         {
