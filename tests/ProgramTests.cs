@@ -22,32 +22,10 @@ namespace Tests
 
         static void Run(params CrossAppDomainDelegate[] steps)
         {
-            string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
-            File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings><add key=\"MakeLog\" value=\"False\" />" +
-                "<add key=\"AutoReportSend\" value=\"False\" /></appSettings></configuration>");
-            try
-            {
-                foreach (CrossAppDomainDelegate step in steps)
-                {
-                    AppDomain domain = AppDomain.CreateDomain("program", null,
-                        new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
-                    domain.SetData("step", step);
-                    try { domain.DoCallBack(RunStep); }
-                    finally { AppDomain.Unload(domain); }
-                }
-            }
-            finally { File.Delete(config); }
+            ProgramDomains.Run("<add key=\"AutoReportSend\" value=\"False\" />", NoErrors, steps);
         }
 
-        static void RunStep()
-        {
-            try
-            {
-                ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("step"))();
-                Assert.Empty(errors);
-            }
-            catch (Exception e) { throw new Exception(e.ToString()); }
-        }
+        static void NoErrors() { Assert.Empty(errors); }
 
         static VirtualBoard Start()
         {

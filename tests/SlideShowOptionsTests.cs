@@ -17,37 +17,6 @@ namespace Tests
     // the commands and the options are new, and the config file is the test's own.
     public class SlideShowOptionsTests
     {
-        // Runs each step as a program of its own on one config file, where the log is off (the tests' own
-        // Controller holds the log file).
-        static void InDomains(string appSettings, params CrossAppDomainDelegate[] steps)
-        {
-            string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
-            File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings><add key=\"MakeLog\" value=\"False\" />" +
-                appSettings + "</appSettings></configuration>");
-            try
-            {
-                foreach (CrossAppDomainDelegate step in steps)
-                {
-                    AppDomain domain = AppDomain.CreateDomain("board", null,
-                        new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
-                    domain.SetData("step", step);
-                    try { domain.DoCallBack(RunStep); }
-                    finally { AppDomain.Unload(domain); }
-                }
-            }
-            finally
-            {
-                File.Delete(config);
-            }
-        }
-
-        static void RunStep()
-        {
-            // xunit's assertion exceptions do not cross domains: their text does.
-            try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("step"))(); }
-            catch (Exception e) { throw new Exception(e.ToString()); }
-        }
-
         static VirtualBoard NewBoard()
         {
             // As the program starts: plug-ins first (none beside the test host), then the window.
@@ -75,7 +44,7 @@ namespace Tests
         [Fact]
         public void SlideShowTurnsTheSlidesOfAllDocumentsOnItsIntervalLoopingUntilEscape()
         {
-            InDomains("", () =>
+            ProgramDomains.Run("", null, () =>
             {
                 Controller contr = Controller.GetController();
                 VirtualBoard board = NewBoard();
@@ -148,7 +117,7 @@ namespace Tests
         [Fact]
         public void OptionsFormValuesAreSavedAndReadBackAfterARestartAndUnreadableOnesKeepTheirDefault()
         {
-            InDomains("", () =>
+            ProgramDomains.Run("", null, () =>
             {
                 Options options = Controller.GetController().Options;
                 options.SlideOptions.RandomSlideShow = options.SlideOptions.IsSlideShowEdit = true;
@@ -169,7 +138,7 @@ namespace Tests
                 Assert.Equal(Color.Green.ToArgb(), options.GUIOptions.ThumbPanelBackColor.ToArgb());
                 Assert.Equal(9, options.DrawOptions.Width);
             });
-            InDomains("<add key=\"SlideShowInterval\" value=\"soon\" /><add key=\"LoopSlideShow\" value=\"False\" />", () =>
+            ProgramDomains.Run("<add key=\"SlideShowInterval\" value=\"soon\" /><add key=\"LoopSlideShow\" value=\"False\" />", null, () =>
             {
                 SlideOptions options = SlideOptions.Load();
                 Assert.Equal(1000, options.SlideShowInterval);
@@ -180,7 +149,7 @@ namespace Tests
         [Fact]
         public void ChosenLanguageRetitlesTheCommandsAndPanelsFromItsLngFile()
         {
-            InDomains("", () =>
+            ProgramDomains.Run("", null, () =>
             {
                 Controller contr = Controller.GetController();
                 VirtualBoard board = NewBoard();
@@ -210,7 +179,7 @@ namespace Tests
         [Fact]
         public void CrashReportWritesTheErrorLogAndSendsOnlyTheChosenFiles()
         {
-            InDomains("", () =>
+            ProgramDomains.Run("", null, () =>
             {
                 Controller contr = Controller.GetController();
                 contr.Options.GeneralOptions.AutoReportSend = false;

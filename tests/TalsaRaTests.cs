@@ -96,22 +96,7 @@ namespace Tests
         public void DrawAndSlideOptionsAreSavedAndLoadedThroughTheConfig()
         {
             // Each side runs as a program of its own with the same exe config file.
-            string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
-            File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration></configuration>");
-            try
-            {
-                foreach (CrossAppDomainDelegate step in new CrossAppDomainDelegate[] { SaveOptions, LoadOptions })
-                {
-                    AppDomain domain = AppDomain.CreateDomain("options", null,
-                        new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
-                    try { domain.DoCallBack(step); }
-                    finally { AppDomain.Unload(domain); }
-                }
-            }
-            finally
-            {
-                File.Delete(config);
-            }
+            ProgramDomains.Run("", null, SaveOptions, LoadOptions);
         }
 
         static void SaveOptions()
