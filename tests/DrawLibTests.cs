@@ -81,11 +81,35 @@ namespace Tests
             Assert.Equal(new[] { outline, rectangle }, page.GetObjects(new PointF(30, 15), 2));
             Assert.Equal(new[] { rectangle }, page.GetObjects(new RectangleF(5, 5, 40, 40)));
 
+            int updates = 0;
+            page.Updated += (sender, e) => updates++;
             page.SelectedObjects.Add(lines);
             Assert.True(lines.Selected);
+            Assert.Equal(1, updates);
             page.Objects.Remove(lines);
             Assert.False(lines.Selected);
             Assert.Empty(page.SelectedObjects);
+            Assert.Equal(2, updates);
+            page.SelectedObjects.Clear();
+            Assert.Equal(3, updates);
+        }
+
+        [Fact]
+        public void TurnedPageLiesInTheScrollAreaAndToolsMapItsCorners()
+        {
+            DrawPage page = new DrawPage(new Size(400, 300), Color.White) { Location = new PointF(10, 20), ViewScale = 1.5f };
+            foreach (float rotation in new[] { 90f, 270f, 30f })
+            {
+                page.Rotation = rotation;
+                RectangleF bounds = page.GetViewBounds();
+                Assert.Equal(10, bounds.X, 2);
+                Assert.Equal(20, bounds.Y, 2);
+                PointF[] corners = page.GetVertexes();
+                Point corner = TalsaRa.DrawTool.ToDrawPoint(Point.Round(corners[2]), page);
+                Assert.InRange(corner.X, 398, 401);
+                Assert.InRange(corner.Y, 298, 301);
+                Assert.True(page.Contains(Point.Round(new PointF(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2))));
+            }
         }
 
         [Fact]

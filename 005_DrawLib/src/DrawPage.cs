@@ -1,9 +1,9 @@
 /*
  * A page of a DrawDoc: a background of Size and BackColor with its shapes in Objects, in page
  * coordinates. On screen the page sits at Location in the scroll coordinates of a DrawBox, scaled
- * by ViewScaleX/ViewScaleY and turned by Rotation about the centre of its view (the maths of
- * TalsaRa's DrawTool.ToDrawPoint). Contains, GetVertexes and SetHandlePoint work in those scroll
- * coordinates; the shape queries take page coordinates.
+ * by ViewScaleX/ViewScaleY and turned by Rotation about RotationCenter, which keeps the box of the
+ * turned page starting at Location (the maths of TalsaRa's DrawTool.ToDrawPoint). Contains,
+ * GetVertexes and SetHandlePoint work in those scroll coordinates; the shape queries take page coordinates.
  */
 using System;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace DrawLib
         {
             ID = Guid.NewGuid().ToString();
             Objects = new DrawObjectCollection(this);
-            SelectedObjects = new SelectedObjectCollection();
+            SelectedObjects = new SelectedObjectCollection(this);
             this.size = size;
             backColor = color;
         }
@@ -207,11 +207,31 @@ namespace DrawLib
         }
 
         /// <summary>
-        /// The centre of the unscaled page in scroll coordinates.
+        /// The point the unscaled page turns about, in scroll coordinates: the one that keeps the box of the turned
+        /// page starting at Location, so it lies in the scroll area as an unturned page does.
         /// </summary>
         public PointF RotationCenter
         {
-            get { return new PointF(location.X + size.Width / 2, location.Y + size.Height / 2); }
+            get
+            {
+                // Turned about its centre, the page's box starts (ViewSize - turned size) / 2 from Location; turning
+                // about the centre + t moves it by (I - R)t, so t = (I - R)^-1 of that difference.
+                SizeF turned = GetTurnedSize(ViewSize);
+                double dx = (turned.Width - ViewSize.Width) / 2, dy = (turned.Height - ViewSize.Height) / 2;
+                double angle = rotation * Math.PI / 180, cos = 1 - Math.Cos(angle), sin = Math.Sin(angle);
+                double det = cos * cos + sin * sin;
+                double tx = det < 1e-9 ? 0 : (cos * dx - sin * dy) / det, ty = det < 1e-9 ? 0 : (sin * dx + cos * dy) / det;
+                return new PointF(location.X + (float)(size.Width / 2 + tx / viewScaleX), location.Y + (float)(size.Height / 2 + ty / viewScaleY));
+            }
+        }
+
+        /// <summary>
+        /// The size of the box around a rectangle of the given size turned by Rotation.
+        /// </summary>
+        SizeF GetTurnedSize(SizeF viewSize)
+        {
+            double angle = rotation * Math.PI / 180, cos = Math.Abs(Math.Cos(angle)), sin = Math.Abs(Math.Sin(angle));
+            return new SizeF((float)(viewSize.Width * cos + viewSize.Height * sin), (float)(viewSize.Width * sin + viewSize.Height * cos));
         }
 
         public Color BackColor
@@ -278,7 +298,8 @@ namespace DrawLib
         internal Matrix GetViewMatrix()
         {
             Matrix matrix = new Matrix();
-            matrix.RotateAt(rotation, new PointF(location.X + ViewSize.Width / 2, location.Y + ViewSize.Height / 2));
+            PointF center = RotationCenter;
+            matrix.RotateAt(rotation, new PointF(location.X + (center.X - location.X) * viewScaleX, location.Y + (center.Y - location.Y) * viewScaleY));
             matrix.Translate(location.X, location.Y);
             matrix.Scale(viewScaleX, viewScaleY);
             return matrix;
@@ -330,7 +351,8 @@ namespace DrawLib
                 PointF[] center = { new PointF((points[0].X + points[1].X) / 2, (points[0].Y + points[1].Y) / 2) };
                 matrix.Invert();
                 matrix.TransformPoints(center);
-                location = new PointF(center[0].X - viewSize.Width / 2, center[0].Y - viewSize.Height / 2);
+                SizeF turned = GetTurnedSize(viewSize);
+                location = new PointF(center[0].X - turned.Width / 2, center[0].Y - turned.Height / 2);
                 Size = new SizeF(viewSize.Width / viewScaleX, viewSize.Height / viewScaleY);
             }
         }
@@ -559,12 +581,15 @@ namespace DrawLib
         }
 
         /// <summary>
-        /// The selected shapes; adding or removing one sets its Selected flag.
+        /// The selected shapes; adding or removing one sets its Selected flag, and every change is an update of the page.
         /// </summary>
         public sealed class SelectedObjectCollection : List<DrawObject>
         {
-            internal SelectedObjectCollection()
+            DrawPage Page { get; set; }
+
+            internal SelectedObjectCollection(DrawPage page)
             {
+                Page = page;
             }
 
             new public void Add(DrawObject item)
@@ -572,6 +597,7 @@ namespace DrawLib
                 if (!base.Contains(item))
                     base.Add(item);
                 item.Selected = true;
+                Page.Update();
             }
 
             new public void AddRange(IEnumerable<DrawObject> collection)
@@ -583,7 +609,9 @@ namespace DrawLib
             new public bool Remove(DrawObject item)
             {
                 item.Selected = false;
-                return base.Remove(item);
+                bool removed = base.Remove(item);
+                Page.Update();
+                return removed;
             }
 
             new public void Clear()
@@ -591,6 +619,7 @@ namespace DrawLib
                 foreach (DrawObject item in this)
                     item.Selected = false;
                 base.Clear();
+                Page.Update();
             }
         }
     }

@@ -639,6 +639,7 @@ namespace TalsaRa
 			toolStrip.ImageScalingSize = new System.Drawing.Size(30, 30);
 			Commands.ViewMainMenu.Checked = true;
 
+			StartPosition = FormStartPosition.Manual;
 			Location = contr.Options.GUIOptions.WindowLocation;
 			ClientSize = (Size)contr.Options.GUIOptions.WindowSize;			
 			WindowState = contr.Options.GUIOptions.WindowState;

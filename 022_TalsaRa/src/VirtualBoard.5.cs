@@ -31,6 +31,16 @@ namespace TalsaRa
                 }
             };
 
+            // The tool draws on the document shown, also when its draw box appears under a pointer that does not
+            // move: Mono need not raise MouseEnter, where the tool is otherwise handed its draw box, for it then.
+            dockPanel.ActiveDocumentChanged += (sender, e) =>
+            {
+                GUIOptions options = Controller.GetController().Options.GUIOptions;
+                DrawForm form = dockPanel.ActiveDocument as DrawForm;
+                if (options.DrawTool != null && form != null && options.DisplayMode == DisplayMode.Normal && options.DrawTool.Control != form.DrawBox)
+                    options.DrawTool.Control = form.DrawBox;
+            };
+
             // Files dropped where no document is shown are opened too.
             dockPanel.AllowDrop = true;
             dockPanel.DragEnter += (sender, e) => OnDragEnter(e);
@@ -221,7 +231,7 @@ namespace TalsaRa
             DrawDoc doc = Controller.GetController().Application.ActiveDocument as DrawDoc;
             doc.SmoothingMode = mode;
             UpdateSmoothingMode(mode);
-            Refresh();
+            ActiveDrawBox.Invalidate();
         }
 
         void UpdateSmoothingMode(SmoothingMode mode)
@@ -238,7 +248,7 @@ namespace TalsaRa
             DrawDoc doc = Controller.GetController().Application.ActiveDocument as DrawDoc;
             doc.InterpolationMode = mode;
             UpdateInterpolationMode(mode);
-            Refresh();
+            ActiveDrawBox.Invalidate();
         }
 
         void UpdateInterpolationMode(InterpolationMode mode)
@@ -323,6 +333,22 @@ namespace TalsaRa
             if (contr.Options.GUIOptions.DrawTool != null)
                 contr.Options.GUIOptions.DrawTool.Control = ActiveDrawBox;
             contr.UpdateForm(this);
+        }
+
+        #endregion
+
+        #region Screen snapshot
+
+        /// <summary>
+        /// Takes the snapshot or capture overlay off the screen before the screen is copied, and lets the windows
+        /// under it repaint: without a compositor (X) the translucent overlay is opaque and would be copied with the screen.
+        /// </summary>
+        static void HideOverlay(Form overlay)
+        {
+            overlay.Hide();
+            System.Windows.Forms.Application.DoEvents();
+            System.Threading.Thread.Sleep(200);
+            System.Windows.Forms.Application.DoEvents();
         }
 
         #endregion

@@ -526,7 +526,7 @@ namespace TalsaRa
                     var snapshotForm = CreateSnapshotForm();
                     snapshotForm.DoubleClick += (sender, e) =>
                     {
-
+                        HideOverlay(snapshotForm);
                         Rectangle bounds = Screen.PrimaryScreen.Bounds;
                         var bitmap = new Bitmap(bounds.Width, bounds.Height);
                         using (var graphics = Graphics.FromImage(bitmap))
@@ -554,6 +554,7 @@ namespace TalsaRa
                         var bounds = new Rectangle(currentTopLeft.X, currentTopLeft.Y, currentBottomRight.X - currentTopLeft.X, currentBottomRight.Y - currentTopLeft.Y);
                         if (bounds.Width == 0 || bounds.Height == 0)
                             return;
+                        HideOverlay(captureForm);
                         var bitmap = new Bitmap(bounds.Width, bounds.Height);
                         using (var graphics = Graphics.FromImage(bitmap))
                         {
@@ -653,7 +654,7 @@ namespace TalsaRa
                     var snapshotForm = CreateSnapshotForm();
                     snapshotForm.DoubleClick += (sender, e) =>
                     {
-
+                        HideOverlay(snapshotForm);
                         Rectangle bounds = Screen.PrimaryScreen.Bounds;
                         var bitmap = new Bitmap(bounds.Width, bounds.Height);
                         using (var graphics = Graphics.FromImage(bitmap))
@@ -680,6 +681,7 @@ namespace TalsaRa
                         var bounds = new Rectangle(currentTopLeft.X, currentTopLeft.Y, currentBottomRight.X - currentTopLeft.X, currentBottomRight.Y - currentTopLeft.Y);
                         if (bounds.Width == 0 || bounds.Height == 0)
                             return;
+                        HideOverlay(captureForm);
                         var bitmap = new Bitmap(bounds.Width, bounds.Height);
                         using (var graphics = Graphics.FromImage(bitmap))
                         {

@@ -53,6 +53,8 @@ namespace WeifenLuo.WinFormsUI.Docking
                     activeDocument.CloseContent();
                 }
             };
+            // Mono's TabControl takes the strip's height from the first tab's text: a nameless document would leave it a few pixels high.
+            documentTabs.ItemSize = new Size(0, documentTabs.Font.Height + 7);
             documentTabs.SelectedIndexChanged += (sender, e) => UpdateActiveDocument();
             documentArea.Controls.Add(closeButton);
             documentArea.Controls.Add(documentTabs);
@@ -100,6 +102,9 @@ namespace WeifenLuo.WinFormsUI.Docking
         {
             get { return activeDocument; }
         }
+
+        /// <summary>Raised when the selected tab's content has become the active document.</summary>
+        public event EventHandler ActiveDocumentChanged;
 
         /// <summary>The auto-hide window slid out, or null; setting an auto-hide content slides it out, null slides it back.</summary>
         public DockContent ActiveAutoHideContent
@@ -412,7 +417,7 @@ namespace WeifenLuo.WinFormsUI.Docking
             }
         }
 
-        /// <summary>Makes the selected tab's content the active document: the previous one gets Deactivate, the new one Activated.</summary>
+        /// <summary>Makes the selected tab's content the active document: the previous one gets Deactivate, the new one Activated, then ActiveDocumentChanged.</summary>
         void UpdateActiveDocument()
         {
             DockContent selected = documentTabs.SelectedTab == null ? null : documentTabs.SelectedTab.Tag as DockContent;
@@ -429,6 +434,10 @@ namespace WeifenLuo.WinFormsUI.Docking
             if (selected != null)
             {
                 selected.RaiseActivated();
+            }
+            if (ActiveDocumentChanged != null)
+            {
+                ActiveDocumentChanged(this, EventArgs.Empty);
             }
         }
 
