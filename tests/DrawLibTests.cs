@@ -92,6 +92,8 @@ namespace Tests
             Assert.Equal(2, updates);
             page.SelectedObjects.Clear();
             Assert.Equal(3, updates);
+            page.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+            Assert.Equal(4, updates);
         }
 
         [Fact]

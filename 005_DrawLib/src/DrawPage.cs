@@ -25,6 +25,8 @@ namespace DrawLib
         float viewScaleX = 1;
         float viewScaleY = 1;
         Color backColor;
+        SmoothingMode smoothingMode;
+        InterpolationMode interpolationMode;
         Rectangle selectedRegion;
 
         public DrawPage(Size size, Color color)
@@ -111,9 +113,25 @@ namespace DrawLib
 
         public SelectedObjectCollection SelectedObjects { get; private set; }
 
-        public SmoothingMode SmoothingMode { get; set; }
+        public SmoothingMode SmoothingMode
+        {
+            get { return smoothingMode; }
+            set
+            {
+                smoothingMode = value;
+                Update();
+            }
+        }
 
-        public InterpolationMode InterpolationMode { get; set; }
+        public InterpolationMode InterpolationMode
+        {
+            get { return interpolationMode; }
+            set
+            {
+                interpolationMode = value;
+                Update();
+            }
+        }
 
         /// <summary>
         /// The content changed: shapes added, removed or edited.
@@ -214,15 +232,24 @@ namespace DrawLib
         {
             get
             {
-                // Turned about its centre, the page's box starts (ViewSize - turned size) / 2 from Location; turning
-                // about the centre + t moves it by (I - R)t, so t = (I - R)^-1 of that difference.
-                SizeF turned = GetTurnedSize(ViewSize);
-                double dx = (turned.Width - ViewSize.Width) / 2, dy = (turned.Height - ViewSize.Height) / 2;
-                double angle = rotation * Math.PI / 180, cos = 1 - Math.Cos(angle), sin = Math.Sin(angle);
-                double det = cos * cos + sin * sin;
-                double tx = det < 1e-9 ? 0 : (cos * dx - sin * dy) / det, ty = det < 1e-9 ? 0 : (sin * dx + cos * dy) / det;
-                return new PointF(location.X + (float)(size.Width / 2 + tx / viewScaleX), location.Y + (float)(size.Height / 2 + ty / viewScaleY));
+                PointF center = GetViewRotationCenter();
+                return new PointF(location.X + (center.X - location.X) / viewScaleX, location.Y + (center.Y - location.Y) / viewScaleY);
             }
+        }
+
+        /// <summary>
+        /// RotationCenter as shown (scaled from Location), in scroll coordinates.
+        /// </summary>
+        PointF GetViewRotationCenter()
+        {
+            // Turned about its centre, the page's box starts (ViewSize - turned size) / 2 from Location; turning
+            // about the centre + t moves it by (I - R)t, so t = (I - R)^-1 of that difference.
+            SizeF view = ViewSize, turned = GetTurnedSize(view);
+            double dx = (turned.Width - view.Width) / 2, dy = (turned.Height - view.Height) / 2;
+            double angle = rotation * Math.PI / 180, oneMinusCos = 1 - Math.Cos(angle), sin = Math.Sin(angle);
+            double det = oneMinusCos * oneMinusCos + sin * sin;
+            double tx = det < 1e-9 ? 0 : (oneMinusCos * dx - sin * dy) / det, ty = det < 1e-9 ? 0 : (sin * dx + oneMinusCos * dy) / det;
+            return new PointF(location.X + (float)(view.Width / 2 + tx), location.Y + (float)(view.Height / 2 + ty));
         }
 
         /// <summary>
@@ -298,8 +325,7 @@ namespace DrawLib
         internal Matrix GetViewMatrix()
         {
             Matrix matrix = new Matrix();
-            PointF center = RotationCenter;
-            matrix.RotateAt(rotation, new PointF(location.X + (center.X - location.X) * viewScaleX, location.Y + (center.Y - location.Y) * viewScaleY));
+            matrix.RotateAt(rotation, GetViewRotationCenter());
             matrix.Translate(location.X, location.Y);
             matrix.Scale(viewScaleX, viewScaleY);
             return matrix;
@@ -594,23 +620,30 @@ namespace DrawLib
 
             new public void Add(DrawObject item)
             {
-                if (!base.Contains(item))
-                    base.Add(item);
-                item.Selected = true;
+                Select(item);
                 Page.Update();
             }
 
             new public void AddRange(IEnumerable<DrawObject> collection)
             {
                 foreach (DrawObject item in collection.ToArray())
-                    Add(item);
+                    Select(item);
+                Page.Update();
+            }
+
+            void Select(DrawObject item)
+            {
+                if (!base.Contains(item))
+                    base.Add(item);
+                item.Selected = true;
             }
 
             new public bool Remove(DrawObject item)
             {
                 item.Selected = false;
                 bool removed = base.Remove(item);
-                Page.Update();
+                if (removed)
+                    Page.Update();
                 return removed;
             }
 

@@ -231,7 +231,6 @@ namespace TalsaRa
             DrawDoc doc = Controller.GetController().Application.ActiveDocument as DrawDoc;
             doc.SmoothingMode = mode;
             UpdateSmoothingMode(mode);
-            ActiveDrawBox.Invalidate();
         }
 
         void UpdateSmoothingMode(SmoothingMode mode)
@@ -248,7 +247,6 @@ namespace TalsaRa
             DrawDoc doc = Controller.GetController().Application.ActiveDocument as DrawDoc;
             doc.InterpolationMode = mode;
             UpdateInterpolationMode(mode);
-            ActiveDrawBox.Invalidate();
         }
 
         void UpdateInterpolationMode(InterpolationMode mode)
