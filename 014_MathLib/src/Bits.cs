@@ -142,7 +142,7 @@ namespace MathLib
         {
             byte[] b = new byte[length];
             for (int i = length - 1; i >= 0; i--)
-                b[i] = (number & 1 << i) == 0 ? (byte)0 : (byte)1;
+                b[i] = (number & 1L << i) == 0 ? (byte)0 : (byte)1;
             Array.Reverse(b);
             return b;
         }

@@ -48,14 +48,14 @@ namespace ToolkitLib
             PropertyInfo prop = ctrl.GetType().GetProperty("CreateParams",
                 BindingFlags.Instance | BindingFlags.NonPublic);
             CreateParams param = (CreateParams)prop.GetValue(ctrl, null);
-            int classStyle = param.ClassStyle;
+            int windowStyle = param.Style;
             int exStyle = param.ExStyle;
 
             foreach (WinAPI.GeneralWindowStyles sty in Enum.GetValues(typeof(WinAPI.GeneralWindowStyles)))
-                if (((int)sty & classStyle) != 0)
+                if ((int)sty == style && ((int)sty & windowStyle) != 0)
                     return true;
             foreach (WinAPI.ExtendedWindowStyles sty in Enum.GetValues(typeof(WinAPI.ExtendedWindowStyles)))
-                if (((int)sty & exStyle) != 0)
+                if ((int)sty == style && ((int)sty & exStyle) != 0)
                     return true;
             return false;
         }
@@ -68,7 +68,7 @@ namespace ToolkitLib
                 IntPtr bitmapDC = g.GetHdc();
                 try
                 {
-                    WinAPI.SendMessage(axHost.Handle, (uint)WinAPI.WindowsMessages.WM_PAINT, bitmapDC, WinAPI.DrawingOptions.PRF_NONCLIENT | WinAPI.DrawingOptions.PRF_CLIENT | WinAPI.DrawingOptions.PRF_CHILDREN);
+                    WinAPI.SendMessage(axHost.Handle, (uint)WinAPI.WindowsMessages.WM_PRINT, bitmapDC, WinAPI.DrawingOptions.PRF_NONCLIENT | WinAPI.DrawingOptions.PRF_CLIENT | WinAPI.DrawingOptions.PRF_CHILDREN);
                 }
                 finally
                 {

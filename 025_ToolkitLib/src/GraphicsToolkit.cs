@@ -20,8 +20,9 @@ namespace ToolkitLib
                 IntPtr dc1 = memoryGraphics.GetHdc();
                 IntPtr dc2 = g.GetHdc();
                 IntPtr bmp = bitmap.GetHbitmap();
-                WinAPI.SelectObject(dc1, bmp);
+                IntPtr hOld = WinAPI.SelectObject(dc1, bmp);
                 WinAPI.BitBlt(dc2, rect.X, rect.Y, rect.Width, rect.Height, dc1, point.X, point.Y, WinAPI.TernaryRasterOperations.SRCCOPY);
+                WinAPI.SelectObject(dc1, hOld);
                 WinAPI.DeleteObject(bmp);
                 g.ReleaseHdc(dc2);
                 memoryGraphics.ReleaseHdc(dc1);
@@ -88,17 +89,19 @@ namespace ToolkitLib
             size.Height = WinAPI.GetSystemMetrics(1);
 
             IntPtr hbitmap = WinAPI.CreateCompatibleBitmap(hDesk, size.Width, size.Height);
+            Bitmap snapshot = null;
             if (hbitmap != IntPtr.Zero)
             {
                 IntPtr hOld = WinAPI.SelectObject(hMemDc, hbitmap);
                 WinAPI.BitBlt(hMemDc, 0, 0, size.Width, size.Height, hDesk, 0, 0, WinAPI.TernaryRasterOperations.SRCCOPY);
                 WinAPI.SelectObject(hMemDc, hOld);
-                WinAPI.DeleteDC(hMemDc);
-                WinAPI.ReleaseDC(WinAPI.GetDesktopWindow(), hDesk);
-                return System.Drawing.Image.FromHbitmap(hbitmap);
+                snapshot = System.Drawing.Image.FromHbitmap(hbitmap);
+                WinAPI.DeleteObject(hbitmap);
             }
+            WinAPI.DeleteDC(hMemDc);
+            WinAPI.ReleaseDC(WinAPI.GetDesktopWindow(), hDesk);
 
-            return null;
+            return snapshot;
         }
         public static Region RegionFromBitmap(Bitmap bitmap, Color transparentColor)
         {
@@ -107,13 +110,13 @@ namespace ToolkitLib
             {
                 for (int yi = 0; yi < bitmap.Height; yi++)
                 {
-                    if (bitmap.GetPixel(xi, yi) != transparentColor)
+                    if (bitmap.GetPixel(xi, yi).ToArgb() != transparentColor.ToArgb())
                     {
                         int x0 = yi;
                         do
                         {
-                            if (yi >= bitmap.Height) break;
-                        } while (bitmap.GetPixel(xi, yi++) != transparentColor);
+                            if (++yi >= bitmap.Height) break;
+                        } while (bitmap.GetPixel(xi, yi).ToArgb() != transparentColor.ToArgb());
                         rgn.Union(Rectangle.FromLTRB(xi, x0, xi + 1, yi));
                     }
                 }
@@ -209,8 +212,8 @@ namespace ToolkitLib
             if (bmp1.Width != bmp2.Width || bmp1.Height != bmp2.Height) return false;
             ImageLockMode lockMode = ImageLockMode.ReadOnly;
             var rect = new Rectangle(0, 0, bmp1.Width, bmp1.Height);
-            BitmapData bd1 = bmp1.LockBits(rect, lockMode, bmp1.PixelFormat);
-            BitmapData bd2 = bmp2.LockBits(rect, lockMode, bmp2.PixelFormat);
+            BitmapData bd1 = bmp1.LockBits(rect, lockMode, PixelFormat.Format32bppArgb);
+            BitmapData bd2 = bmp2.LockBits(rect, lockMode, PixelFormat.Format32bppArgb);
             try
             {
                 var pInt1 = (byte*)bd1.Scan0;

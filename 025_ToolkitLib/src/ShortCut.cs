@@ -14,7 +14,7 @@ namespace ToolkitLib
             IShellLinkW link = (IShellLinkW)new ShellLink();
             Marshal.ThrowExceptionForHR(link.SetDescription(description));
             Marshal.ThrowExceptionForHR(link.SetPath(pathToFile));
-            Marshal.ThrowExceptionForHR(link.SetIconLocation(pathToIcon, 1));
+            Marshal.ThrowExceptionForHR(link.SetIconLocation(pathToIcon, 0));
             Marshal.ThrowExceptionForHR(link.SetArguments(arguments));
             IPersistFile file = (IPersistFile)link;
             file.Save(pathToLink, false);

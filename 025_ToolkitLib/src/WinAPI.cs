@@ -16,7 +16,7 @@ namespace ToolkitLib
 
         public enum WindowsMessages : uint
         {
-            WM_PAINT = 0x000F
+            WM_PAINT = 0x000F, WM_PRINT = 0x0317
         }
 
         [Flags]
