@@ -117,6 +117,10 @@ namespace Tests
                 Assert.Equal(2, doc.Document.PageCount);
                 Assert.Equal(200, doc.Width);
                 Assert.Equal(100, doc.Height);
+                // A copy reads the file with a reader of its own: disposing it leaves the document's.
+                using (var copy = (PdfDoc)doc.Clone())
+                    Assert.Equal(2, copy.Document.PageCount);
+                Assert.Equal(2, doc.Document.PageCount);
             }
         }
 
@@ -150,9 +154,12 @@ namespace Tests
             var app = new DocOrg.Application();
             var keep = new TextDoc("keep.txt");
             app.Documents.AddRange(new[] { new TextDoc("a.txt"), keep, new TextDoc("b.txt") });
+            app.ActiveDocument = keep;
             Assert.Equal(2, app.Documents.RemoveAll(d => d != keep));
             Assert.Equal(new Document[] { keep }, app.Documents.ToArray());
             Assert.True(app.Documents.Contains(keep.ID));
+            // The active document stays active when one before it goes.
+            Assert.Same(keep, app.ActiveDocument);
         }
     }
 }

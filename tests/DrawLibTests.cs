@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using DrawLib;
@@ -165,7 +167,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DocSavedAsPngWritesAFilePerPage()
+        public void DocSavedAsPngWritesAFilePerPageAndAsGifAGif()
         {
             DrawDoc doc = new DrawDoc();
             doc.Pages.Add(SamplePage());
@@ -176,6 +178,90 @@ namespace Tests
                 Assert.Equal(Color.Red.ToArgb(), first.GetPixel(20, 15).ToArgb());
             using (Bitmap second = new Bitmap(Path.Combine(Path.GetDirectoryName(path), "doc2.png")))
                 Assert.Equal(Color.Blue.ToArgb(), second.GetPixel(5, 5).ToArgb());
+
+            string gif = TempPath("doc.gif");
+            // libgdiplus adds no frame to a saved image (SaveAdd is not implemented): there the file keeps the first page.
+            try { doc.Save(gif); } catch (NotImplementedException) { }
+            using (Image image = Image.FromFile(gif))
+                Assert.Equal(ImageFormat.Gif, image.RawFormat);
+        }
+
+        [Fact]
+        public void ClosedCurveStaysClosedInItsCopyAndTwoPointsMakeALine()
+        {
+            DrawCurve curve = new DrawCurve();
+            curve.Add(new PointF(0, 0));
+            curve.Add(new PointF(40, 10));
+            curve.IsClosed = true;
+            curve.SetHandlePoint(1, new PointF(40, 20));
+            Assert.Equal(new RectangleF(0, 0, 40, 20), curve.Bounds);
+            curve.Add(new PointF(0, 20));
+            Assert.True(((DrawCurve)curve.Clone()).IsClosed);
+
+            DrawLines lines = new DrawLines { IsClosed = true };
+            Assert.True(((DrawLines)lines.Clone()).IsClosed);
+        }
+
+        [Fact]
+        public void ImageOfRawBytesDrawsTheClippedPartOfItsPlace()
+        {
+            // 4x2 pixels of 24-bit BGR bytes: two blue columns, then two red ones.
+            byte[] row = { 255, 0, 0, 255, 0, 0, 0, 0, 255, 0, 0, 255 };
+            DrawImage image = new DrawImage(4, 2, 24, row.Concat(row).ToArray(), true);
+            image.Bounds = new RectangleF(40, 20, 40, 20);
+            using (Bitmap bitmap = new Bitmap(100, 50))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                image.Draw(g, new RectangleF(60, 0, 40, 50));
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(70, 30).ToArgb());
+                Assert.Equal(0, bitmap.GetPixel(50, 30).ToArgb());
+                image.Draw(g);
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 30).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void TextKeepsItsFormatThroughSvbd()
+        {
+            StringFormat format = new StringFormat(StringFormatFlags.NoWrap) { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Far, Trimming = StringTrimming.Word };
+            DrawPage page = new DrawPage(new Size(200, 100), Color.White);
+            page.Objects.Add(new DrawString("centred", new Font(FontFamily.GenericSansSerif, 10), 12, new RectangleF(0, 0, 200, 50), format));
+            page.Objects.Add(new DrawString("plain", new Font(FontFamily.GenericSansSerif, 10), 12, new RectangleF(0, 50, 200, 50), null));
+            DrawDoc doc = new DrawDoc();
+            doc.Pages.Add(page);
+            string path = TempPath("text.svbd");
+            doc.Save(path);
+
+            DrawDoc loaded = new DrawDoc(path);
+            loaded.Load();
+            StringFormat copy = ((DrawString)loaded.Pages[0].Objects[0]).Format;
+            Assert.Equal(StringFormatFlags.NoWrap, copy.FormatFlags);
+            Assert.Equal(StringAlignment.Center, copy.Alignment);
+            Assert.Equal(StringAlignment.Far, copy.LineAlignment);
+            Assert.Equal(StringTrimming.Word, copy.Trimming);
+            Assert.Equal(page.Objects[0].Bounds, loaded.Pages[0].Objects[0].Bounds);
+            Assert.Null(((DrawString)loaded.Pages[0].Objects[1]).Format);
+        }
+
+        [Fact]
+        public void CopiesPrintEveryPageCollatedOrNot()
+        {
+            DrawDoc doc = new DrawDoc();
+            doc.Pages.Add(new DrawPage(new Size(50, 40), Color.Red));
+            doc.Pages.Add(new DrawPage(new Size(50, 40), Color.Blue));
+            doc.ActivePageIndex = 0;
+            doc.CalculateMaximumPage();
+            doc.PrinterSettings.Copies = 2;
+            Point inside = new Point(doc.DefaultPageSettings.Margins.Left + 10, doc.DefaultPageSettings.Margins.Top + 10);
+            foreach (bool collate in new[] { true, false })
+            {
+                doc.PrinterSettings.Collate = collate;
+                PreviewPrintController preview = new PreviewPrintController();
+                doc.PrintController = preview;
+                doc.Print();
+                Color[] expected = collate ? new[] { Color.Red, Color.Blue, Color.Red, Color.Blue } : new[] { Color.Red, Color.Red, Color.Blue, Color.Blue };
+                Assert.Equal(expected.Select(c => c.ToArgb()), preview.GetPreviewPageInfo().Select(p => new Bitmap(p.Image).GetPixel(inside.X, inside.Y).ToArgb()));
+            }
         }
     }
 }

@@ -113,6 +113,8 @@ namespace DocOrg {
                     this.DocDictionary.Remove(doc.ID);
                     if (this.Count == 0) {
                         this.Application.ActiveDocIndex = -1;
+                    } else if (index < this.Application.ActiveDocIndex) {
+                        this.Application.ActiveDocIndex--;
                     }
                     if (this.Application.RemovedDoc != null) {
                         this.Application.RemovedDoc(this, new ApplicationEventArgs(this.Application, ApplicationState.RemovedDoc, doc));

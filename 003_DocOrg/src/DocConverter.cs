@@ -37,9 +37,11 @@ namespace DocOrg {
 
         protected static Bitmap LoadImage(string path) {
             Bitmap img = null;
-            using (Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
-                img = (Path.GetExtension(path).Equals(".ico", StringComparison.InvariantCultureIgnoreCase)) ?
-                    new Icon(stream).ToBitmap() : new Bitmap(stream);
+            // A bitmap read from a stream needs the stream as long as it lives: the one returned is a copy.
+            using (Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (Image image = (Path.GetExtension(path).Equals(".ico", StringComparison.InvariantCultureIgnoreCase)) ?
+                    new Icon(stream).ToBitmap() : Image.FromStream(stream)) {
+                img = new Bitmap(image);
             }
             return img;
         }

@@ -84,6 +84,7 @@ namespace DocOrg {
             this.imgsize = null;
             this.web.Navigate(url);
             while (this.isCompleted == false) {
+                System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(1);
             }
             Bitmap bmp;

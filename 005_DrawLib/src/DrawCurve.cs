@@ -12,7 +12,7 @@ namespace DrawLib
 	{
 		private bool isClosed;
 		public DrawCurve() : base() {}
-		public DrawCurve(DrawCurve drawCurve) : base(drawCurve) {}
+		public DrawCurve(DrawCurve drawCurve) : base(drawCurve) { this.isClosed = drawCurve.isClosed; }
 
 		private DrawCurve(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
@@ -135,7 +135,8 @@ namespace DrawLib
 			{
 				this.Filled = false;
 				GraphicsPath.Reset();
-				if (!this.IsClosed) 
+				// Two points make the straight line the other edits make, closed or not.
+				if (!this.IsClosed || this.handlePoints.Count == 2)
 					this.GraphicsPath.AddCurve(this.handlePoints.ToArray());
 				else 
 					this.GraphicsPath.AddClosedCurve(this.handlePoints.ToArray());

@@ -372,7 +372,7 @@ namespace DrawLib
                             {
                                 ep = new EncoderParameters(1);
                                 ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.MultiFrame);
-                                img.Save(path, GetImageCodecInfo("image/tiff"), ep);
+                                img.Save(path, GetImageCodecInfo("image/gif"), ep);
                             }
                             else
                                 img.Save(path, ImageFormat.Gif);
@@ -380,7 +380,7 @@ namespace DrawLib
                         else
                         {
                             ep = new EncoderParameters(1);
-                            ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
+                            ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.FrameDimensionTime);
                             img.SaveAdd(Pages[i].ToImage(), ep);
                         }
                     }
@@ -566,8 +566,11 @@ namespace DrawLib
             int order = GetRemainder(printPageCounter, toPage - fromPage + 1) + fromPage;
             if (copies > 1 && !DefaultPageSettings.PrinterSettings.Collate)
                 order = printPageCounter / copies + fromPage;
-            frameNum = order / framePages[imgCount];
-            int tempOrder = GetRemainder(order, framePages[imgCount]);
+            // The page of the frame to print and the frame's place on it follow from order alone, whichever copy is printed.
+            for (imgCount = 0, frmCount = order; frmCount >= framePages[imgCount]; imgCount++)
+                frmCount -= framePages[imgCount];
+            frameNum = imgCount;
+            int tempOrder = frmCount;
             i = tempOrder / howmanyX[imgCount];
             j = tempOrder - i * howmanyX[imgCount];
             RectangleF srcRect = RectangleF.Empty;
@@ -578,8 +581,6 @@ namespace DrawLib
                         pr == PrintRange.Selection ? Pages[frameNum].SelectedRegion.Height : e.MarginBounds.Height);
             destRect = new RectangleF(new PointF(e.MarginBounds.Location.X, e.MarginBounds.Location.Y),
                    new SizeF(Math.Min(srcRect.Width, e.MarginBounds.Width), Math.Min(srcRect.Height, e.MarginBounds.Height)));
-            frmCount++;
-            if (frmCount == framePages[imgCount]) { imgCount++; frmCount = 0; }
             Image img;
             if (!printImages.ContainsKey(frameNum))
                 printImages[frameNum] = Pages[frameNum].ToViewImage();

@@ -105,21 +105,21 @@ namespace DrawLib
 			this.imageWidth = width;
 			this.imageHeight = height;
 			this.bgra = new byte[width*height*4];
-			for(int i=0; i<(width*height*4); i+=bpp/8)
+			for(int i=0, j=0; i<(width*height*4); i+=4, j+=bpp/8)
 			{
 				if(isRawFormat)
 				{
-					this.bgra[i] = bytes[i];
-					this.bgra[i+1] = bytes[i+1];
-					this.bgra[i+2] = bytes[i+2];
-					this.bgra[i+3] = (bpp==32)? bytes[i+3] : (byte)255;
+					this.bgra[i] = bytes[j];
+					this.bgra[i+1] = bytes[j+1];
+					this.bgra[i+2] = bytes[j+2];
+					this.bgra[i+3] = (bpp==32)? bytes[j+3] : (byte)255;
 				}
 				else
 				{
-					this.bgra[i] = (bpp==32)? bytes[i+3] : bytes[i+2];
-					this.bgra[i+1] = (bpp==32)? bytes[i+2] : bytes[i+1];
-					this.bgra[i+2] = (bpp==32)? bytes[i+1] : bytes[i];
-					this.bgra[i+3] = (bpp==32)? bytes[i] : (byte)255;
+					this.bgra[i] = (bpp==32)? bytes[j+3] : bytes[j+2];
+					this.bgra[i+1] = (bpp==32)? bytes[j+2] : bytes[j+1];
+					this.bgra[i+2] = (bpp==32)? bytes[j+1] : bytes[j];
+					this.bgra[i+3] = (bpp==32)? bytes[j] : (byte)255;
 				}
 			}
 		}
@@ -174,8 +174,11 @@ namespace DrawLib
 			if(bgra!=null){
 				using(Bitmap img=this.Image)
 				{
-					RectangleF srcRect = RectangleF.Intersect(this.Bounds, rectangle);
-					g.DrawImage(img, srcRect, srcRect, GraphicsUnit.Pixel);
+					RectangleF destRect = RectangleF.Intersect(this.Bounds, rectangle);
+					// The source is the same part of the image, in its own pixels.
+					RectangleF srcRect = new RectangleF((destRect.X - this.Bounds.X) * img.Width / this.Bounds.Width, (destRect.Y - this.Bounds.Y) * img.Height / this.Bounds.Height,
+						destRect.Width * img.Width / this.Bounds.Width, destRect.Height * img.Height / this.Bounds.Height);
+					g.DrawImage(img, destRect, srcRect, GraphicsUnit.Pixel);
 				}
 			}
 			else{

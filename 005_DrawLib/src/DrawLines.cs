@@ -16,6 +16,7 @@ namespace DrawLib {
 
 		public DrawLines(DrawLines drawLines):
 				base(drawLines) {
+			this.isClosed = drawLines.isClosed;
 		}
 
 		private DrawLines(SerializationInfo info, StreamingContext context):

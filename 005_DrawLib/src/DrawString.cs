@@ -116,6 +116,14 @@ namespace DrawLib
 		{
 			this.font=(Font) info.GetValue("Font", typeof(Font));
 			this.emSize=info.GetSingle("EmSize");
+			// Files saved before the format was written have none.
+			foreach (SerializationEntry entry in info)
+				if (entry.Name == "FormatFlags") {
+					this.format=new StringFormat((StringFormatFlags) info.GetInt32("FormatFlags"));
+					this.format.Alignment=(StringAlignment) info.GetInt32("FormatAlignment");
+					this.format.LineAlignment=(StringAlignment) info.GetInt32("FormatLineAlignment");
+					this.format.Trimming=(StringTrimming) info.GetInt32("FormatTrimming");
+				}
 			this.String=info.GetString("String");
 		}
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, SerializationFormatter = true)]
@@ -124,6 +132,12 @@ namespace DrawLib
 			info.AddValue("Font", this.Font);
 			info.AddValue("EmSize", this.EmSize);
 			info.AddValue("String",this.String);
+			if (this.Format != null) {
+				info.AddValue("FormatFlags", (int) this.Format.FormatFlags);
+				info.AddValue("FormatAlignment", (int) this.Format.Alignment);
+				info.AddValue("FormatLineAlignment", (int) this.Format.LineAlignment);
+				info.AddValue("FormatTrimming", (int) this.Format.Trimming);
+			}
 		}
 
 		public override DrawObject Clone () {

@@ -86,7 +86,8 @@ namespace ImageLib
                         }
                         else
                         {
-                            Images.Add(image); //이 경우에는 아직 unmanaged resource를 사용중이므로 dispose 하지 않도록 주의한다.
+                            Images.Add(new Bitmap(image)); //image는 stream이 있어야 쓸 수 있으므로 복사본을 넣고 image는 dispose 한다.
+                            image.Dispose();
                         }
                     }
                 }

@@ -28,7 +28,14 @@ namespace PdfOrg
 
         public PdfDoc(PdfDoc doc) : base(doc)
         {
-            Document = doc.Document;
+            // The copy opens the file with a reader of its own: disposing either document leaves the other's.
+            if (doc.Document != null)
+            {
+                Document = new PDFWrapper();
+                Document.UserPassword = doc.Document.UserPassword;
+                if (doc.Document.PageCount > 0)
+                    Document.LoadPDF(Path);
+            }
             PdfDocument = doc.PdfDocument != null ? (PdfDocument)doc.PdfDocument.Clone() : null;
         }
 
