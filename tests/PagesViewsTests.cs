@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
@@ -110,6 +111,24 @@ namespace Tests
                 Assert.NotEqual(Color.Red.ToArgb(), pixel(1, box.Height / 2).ToArgb());
                 Assert.Equal(Color.Red.ToArgb(), pixel(box.Width / 2, 1).ToArgb());
 
+                Run(Commands.ViewExplorerPanel);
+                NetTreeView tree = Field<NetTreeView>(board, "docTreeView");
+                // With one selection only, a node added as a range is selected as one node is.
+                tree.MultiSelect = false;
+                tree.SelectedNodes.AddRange(new[] { nodes[0] });
+                tree.MultiSelect = true;
+                Assert.Equal(0, doc.ActivePageIndex);
+                Assert.Equal(SystemColors.Highlight, nodes[0].BackColor);
+
+                // The first two slides dragged onto the last one in the explorer go after it.
+                DrawPage[] pages = doc.Pages.ToArray();
+                typeof(VirtualBoard).GetField("dragPages", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(board, new List<DrawPage> { pages[0], pages[1] });
+                Point drop = tree.PointToScreen(new Point(nodes[2].Bounds.X + 2, nodes[2].Bounds.Y + 2));
+                typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] {
+                    new DragEventArgs(new DataObject(new[] { doc.ID }), 0, drop.X, drop.Y, DragDropEffects.All, DragDropEffects.Copy) });
+                Assert.Equal(new[] { pages[2], pages[0], pages[1] }, doc.Pages);
+                Assert.Equal(new[] { pages[2].ID, pages[0].ID, pages[1].ID }, new[] { nodes[0].Name, nodes[1].Name, nodes[2].Name });
+
                 DrawPage last = doc.Pages[2];
                 Run(Commands.SlideRemoveCurrent);
                 Assert.Equal(2, doc.Pages.Count);
@@ -123,6 +142,19 @@ namespace Tests
                 Run(Commands.SlideRemoveAll);
                 Assert.Equal(2, doc.Pages.Count);
                 contr.Options.GUIOptions.DisplayMode = DisplayMode.Normal;
+
+                // The thumbnails of a new document do not follow the one shown before it.
+                Run(Commands.FileNew);
+                DrawDoc other = contr.Application.ActiveDocument as DrawDoc;
+                doc.Pages[1] = new DrawPage(new Size(40, 30), Color.White);
+                Assert.Same(other.Pages[0], thumbs.DrawBoxes.Single().Page);
+
+                // A document without slides still tells its place in the status bar, with the pointer tool on too.
+                Run(Commands.ToolsPointer);
+                doc.Pages.Clear();
+                contr.Application.ActiveDocument = doc;
+                Pump();
+                Assert.Equal("Document 1 of 2     Slide 0 of 0", Field<ToolStripStatusLabel>(board, "statusNumberLabel").Text);
             });
         }
 

@@ -110,8 +110,26 @@ namespace Tests
                 Assert.True(player.Change() && player.Change());
                 Assert.Equal(1, player.ActiveDocIndex);
                 Assert.False(player.Change());
+
+                // A single document starts too; an empty document at the end is passed over, not run past.
+                player.Pause();
+                player.Start(new List<Document> { NewDoc(2) }, 0, 0);
+                Assert.True(player.Change());
+                player.Start(new List<Document> { NewDoc(1), new DrawDoc() }, 0, 0);
+                Assert.False(player.Change());
+                Assert.Equal(0, player.ActiveDocIndex);
             }
             finally { options.LoopSlideShow = true; }
+
+            // In random order, with the other documents empty, the show stays on its document.
+            options.RandomSlideShow = true;
+            try
+            {
+                player.Start(new List<Document> { NewDoc(1), new DrawDoc(), new DrawDoc() }, 0, 0);
+                Assert.True(System.Threading.Tasks.Task.Run(() => player.Change()).Wait(5000));
+                Assert.Equal(0, player.ActiveDocIndex);
+            }
+            finally { options.RandomSlideShow = false; }
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace TalsaRa
                 {
                     Clear();
                     if (collection.Count() > 0)
-                        base.Add(collection.ElementAt(0));
+                        Add(collection.ElementAt(0));
                 }
                 else
                     foreach (TreeNode node in collection)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DocOrg;
 using DrawLib;
 namespace TalsaRa
@@ -102,12 +103,12 @@ namespace TalsaRa
                 if (isNext)
                 {
                     start++;
-                     if (start > Documents.Count - 1 && Controller.GetController().Options.SlideOptions.LoopSlideShow) start = 0;
+                     if (start > Documents.Count - 1) start = Controller.GetController().Options.SlideOptions.LoopSlideShow ? 0 : ActiveDocIndex;
                 }
                 else
                 {
                     start--;
-                    if (start < 0 && Controller.GetController().Options.SlideOptions.LoopSlideShow) start = Documents.Count - 1;
+                    if (start < 0) start = Controller.GetController().Options.SlideOptions.LoopSlideShow ? Documents.Count - 1 : ActiveDocIndex;
                 }
                 nextDoc = Documents[start] as DrawDoc;
             }
@@ -116,7 +117,7 @@ namespace TalsaRa
 
 		public virtual bool RandomDoc()
 		{
-			if (Documents.Count > 1)
+			if (Documents.Count > 1 && Documents.Any(doc => doc != Documents[ActiveDocIndex] && (doc as DrawDoc).Pages.Count > 0))
 			{
                 int nextIndex = -1;
                 do { nextIndex = TryDocIndex(random.Next() % Documents.Count, true); } while (nextIndex == ActiveDocIndex);
@@ -209,7 +210,7 @@ namespace TalsaRa
 			{
                 if (!Controller.GetController().Options.SlideOptions.LoopSlideShow)
                 {
-                    if (ActiveDocIndex == Documents.Count - 1) return;
+                    if (ActiveDocIndex == Documents.Count - 1 && ActivePageIndex == (Documents[ActiveDocIndex] as DrawDoc).Pages.Count - 1) return;
                 }
                 IsStarted = true;
                 IsPaused = IsStoped = false;

@@ -231,6 +231,12 @@ namespace TalsaRa
             }
             set
             {
+                // Leave the events of the document shown so far
+                if (doc != null)
+                {
+                    doc.ActivePageIndexChanged -= this.DocumentActiveImageIndexChanged;
+                    doc.Changed -= this.DocumentChanged;
+                }
                 doc = value;
 
                 // Clear thumbnails and resources
@@ -251,9 +257,6 @@ namespace TalsaRa
                     this.InsertDrawBoxRange(0, value.Pages.ToArray());
                     
                     // Sign up events
-                    Document.ActivePageIndexChanged -= this.DocumentActiveImageIndexChanged;
-                    Document.Changed -= this.DocumentChanged;
-
                     Document.ActivePageIndexChanged += this.DocumentActiveImageIndexChanged;
                     Document.Changed += this.DocumentChanged;
 

@@ -208,10 +208,13 @@ namespace TalsaRa
 							}
 							doc.Pages.InsertRange (index, dragPages);
 						} else {
+							// The pages go where the target page stays: after it when some come from above it, as one page does, else before it
+							int end = doc.Pages.Take (index).Any (dragPages.Contains) ? index + 1 : index;
+							int at = doc.Pages.Take (end).Count (pg => !dragPages.Contains (pg));
 							foreach (DrawPage pg in dragPages) {
 								doc.Pages.Remove (pg);
 							}
-							doc.Pages.InsertRange (index, dragPages);
+							doc.Pages.InsertRange (at, dragPages);
 						}
                     }
                 } else {
@@ -352,7 +355,7 @@ namespace TalsaRa
             isUpdateDashStyle = true;
             Controller controller = Controller.GetController();
             dashStyleCombo.SelectedItem = controller.Options.DrawOptions.DashStyle;
-            if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0)
+            if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0 && (controller.Application.ActiveDocument as DrawDoc).ActivePage != null)
             {
                 foreach (DrawObject drObj in (controller.Application.ActiveDocument as DrawDoc).ActivePage.SelectedObjects)
                 {
@@ -368,7 +371,7 @@ namespace TalsaRa
 			Controller controller = Controller.GetController ();
 			fontButton.Text = controller.Options.DrawOptions.Font.Name +
 				", " + controller.Options.DrawOptions.Font.Size + " pt";
-			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0) {
+			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0 && (controller.Application.ActiveDocument as DrawDoc).ActivePage != null) {
 				foreach (DrawObject drObj in (controller.Application.ActiveDocument as DrawDoc).ActivePage.SelectedObjects) {
 					if (drObj is DrawString)
 						fontButton.Text = (drObj as DrawString).Font.Name + ", " + (drObj as DrawString).Font.Size + " pt";
@@ -395,7 +398,7 @@ namespace TalsaRa
 		{
 			Controller controller = Controller.GetController ();
 			colorButton.BackColor = controller.Options.DrawOptions.Color;
-			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0) {
+			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0 && (controller.Application.ActiveDocument as DrawDoc).ActivePage != null) {
 				foreach (DrawObject drObj in (controller.Application.ActiveDocument as DrawDoc).ActivePage.SelectedObjects) {
 					colorButton.BackColor = drObj.Pen.Color;
 				}
@@ -408,7 +411,7 @@ namespace TalsaRa
             isUpdateWidth = true;
 			Controller controller = Controller.GetController ();
 			widthUpDown.Value = controller.Options.DrawOptions.Width;
-			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0) {
+			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0 && (controller.Application.ActiveDocument as DrawDoc).ActivePage != null) {
 				foreach (DrawObject drObj in (controller.Application.ActiveDocument as DrawDoc).ActivePage.SelectedObjects) {
 					widthUpDown.Value = (int)drObj.Pen.Width;
                 }
@@ -422,7 +425,7 @@ namespace TalsaRa
             isUpdateFilled = true;
 			Controller controller = Controller.GetController ();
 			fillCheckBox.Checked = controller.Options.DrawOptions.IsFillFigure;
-			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0) {
+			if (controller.Options.GUIOptions.ToolMode == ToolMode.Pointer && controller.Application.Documents.Count > 0 && (controller.Application.ActiveDocument as DrawDoc).ActivePage != null) {
 				foreach (DrawObject drObj in (controller.Application.ActiveDocument as DrawDoc).ActivePage.SelectedObjects) {
 					if (drObj.Filled) {
 						fillCheckBox.Checked = true;

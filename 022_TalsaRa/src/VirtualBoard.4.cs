@@ -323,7 +323,7 @@ namespace TalsaRa
                                 DrawDoc drawDoc = doc as DrawDoc;
                                 if (!drawDoc.IsLoaded)
                                 {
-                                    break;
+                                    continue;
                                 }
                                 contr.Log.AddApplicationRecord("Remove document", true);
                                 statusNumberLabel.Text = "";
@@ -364,11 +364,13 @@ namespace TalsaRa
 		{
 			Controller con = Controller.GetController();
 			DrawDoc doc = con.Application.ActiveDocument as DrawDoc;
+			if (doc == null)
+				return "";
 			return LocaleOptions.GetLocaleString("WORDS", "Document") + " " + (con.Application.ActiveDocIndex + 1) +
 				" " + LocaleOptions.GetLocaleString("WORDS", "of") + " " + con.Application.Documents.Count + "     " +
 				LocaleOptions.GetLocaleString("WORDS", "Slide") + " " +	(doc.ActivePageIndex + 1) +
-				" "	+ LocaleOptions.GetLocaleString("WORDS", "of") + " " + doc.Pages.Count +  "     " +
-					Math.Round(doc.ActivePage.Width) + "x" + Math.Round(doc.ActivePage.Height) + "   " + (doc.ActivePage.ViewScale * 100) + "%";
+				" "	+ LocaleOptions.GetLocaleString("WORDS", "of") + " " + doc.Pages.Count + (doc.ActivePage == null ? "" : "     " +
+					Math.Round(doc.ActivePage.Width) + "x" + Math.Round(doc.ActivePage.Height) + "   " + (doc.ActivePage.ViewScale * 100) + "%");
         }
         private enum CloseType
         {
