@@ -306,6 +306,21 @@ namespace Tests
                     Click(Commands.ToolsPointer);
                 });
                 Assert.Equal("Hello", ((DrawString)Objects.Last()).String);
+                // In a scrolled view the text box opens under the mouse, and the text lands where it was dragged.
+                // (the box scrolls once it has a window and is laid out, as when shown)
+                Assert.NotEqual(IntPtr.Zero, Box.Handle);
+                Box.PerformLayout();
+                Box.AutoScrollPosition = new Point(0, 50);
+                Assert.Equal(new Point(0, -50), Box.AutoScrollPosition);
+                draw(Commands.ToolsText, typeof(DrawString), () =>
+                {
+                    Drag(220, 60, 300, 90);
+                    Assert.Equal(new Point(220, 60), Box.Controls[0].Location);
+                    Box.Controls[0].Text = "World";
+                    Click(Commands.ToolsPointer);
+                });
+                Assert.Equal(new PointF(220, 110), Objects.Last().Location);
+                Box.AutoScrollPosition = Point.Empty;
                 // The picture tool puts the chosen picture in the dragged box.
                 contr.Options.GUIOptions.ToolMode = ToolMode.Picture;
                 typeof(VirtualBoard).GetProperty("ToolPicture", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(board, new Bitmap(8, 8));
@@ -360,6 +375,16 @@ namespace Tests
                 Assert.Same(rectangle, Active.ActivePage.SelectedObjects.Single());
                 Drag(20, 40, 40, 70);
                 Assert.Equal(new PointF(40, 50), rectangle.Location);
+                // A Ctrl-drag of the selected rectangle is undone by its own move (Ctrl held as Mono's X keyboard tells it).
+                Type x11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+                object keyboard = x11.GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                byte[] keys = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);
+                keys[(int)Keys.ControlKey] = 0x80;
+                Drag(40, 70, 40, 80);
+                keys[(int)Keys.ControlKey] = 0;
+                Assert.Equal(new PointF(40, 60), rectangle.Location);
+                Click(Commands.EditUndo);
+                Assert.Equal(new PointF(40, 50), rectangle.Location);
                 Send(Box, "MouseMove", new MouseEventArgs(MouseButtons.None, 0, 300, 200, 0));
 
                 Click(Commands.ToolsObjectsSelectAll);
@@ -368,7 +393,8 @@ namespace Tests
                 Assert.Equal(90, rectangle.Rotation);
                 Click(Commands.ToolsObjectsSelectAll);
                 Click(Commands.ToolsObjectsToBack);
-                Assert.Equal(new[] { text, rectangle }, Objects);
+                // Both at the back keep their order.
+                Assert.Equal(new[] { rectangle, text }, Objects);
                 Click(Commands.ToolsObjectsSelectAll);
                 Click(Commands.ToolsObjectsDelete);
                 Assert.Empty(Objects);
@@ -378,14 +404,34 @@ namespace Tests
                 Assert.Equal(new PointF(20, 20), rectangle.Location);
                 Assert.Equal(0, rectangle.Rotation);
 
-                // A double-click edits the text; its undo turns back that text, not the first shape.
+                // A double-click edits the text in a box over it, also in a scrolled view; its undo turns back that text, not the first shape.
+                Assert.NotEqual(IntPtr.Zero, Box.Handle);
+                Box.PerformLayout();
+                Box.AutoScrollPosition = new Point(0, 10);
                 Point glyph = Enumerable.Range(0, 3000).Select(i => new Point(150 + i % 100, 20 + i / 100)).First(p => Active.ActivePage.GetObject(p, 0) == text);
-                Send(Box, "MouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, glyph.X, glyph.Y, 0));
+                Send(Box, "MouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, glyph.X, glyph.Y - 10, 0));
+                Assert.Equal(new Point((int)text.Location.X - 10, (int)text.Location.Y - 20), Box.Controls[0].Location);
                 Box.Controls[0].Text = "two";
                 Click(Commands.ToolsPen);
                 Assert.Equal("two", ((DrawString)text).String);
                 Click(Commands.EditUndo);
                 Assert.Equal("one", ((DrawString)text).String);
+
+                // Shapes brought to the front or sent to the back keep their order among themselves, and the undo puts each back.
+                Click(Commands.ToolsLine);
+                Drag(10, 90, 60, 95);
+                DrawObject line = Objects[2];
+                Click(Commands.ToolsPointer);
+                Active.ActivePage.SelectedObjects.AddRange(new[] { rectangle, line });
+                Click(Commands.ToolsObjectsToFront);
+                Assert.Equal(new[] { text, rectangle, line }, Objects);
+                Click(Commands.EditUndo);
+                Assert.Equal(new[] { rectangle, text, line }, Objects);
+                Active.ActivePage.SelectedObjects.AddRange(new[] { text, line });
+                Click(Commands.ToolsObjectsToBack);
+                Assert.Equal(new[] { text, line, rectangle }, Objects);
+                Click(Commands.EditUndo);
+                Assert.Equal(new[] { rectangle, text, line }, Objects);
                 board.Dispose();
             });
         }
@@ -473,6 +519,8 @@ namespace Tests
                 DrawObject line = Objects.Single();
                 Assert.Equal(5, line.Pen.Width);
                 Assert.Equal(System.Drawing.Drawing2D.DashStyle.Dash, line.Pen.DashStyle);
+                Field<NumericUpDown>(board, "widthUpDown").Value = 2;
+                Drag(10, 80, 100, 120);
 
                 Click(Commands.ToolsPointer);
                 Click(Commands.ToolsObjectsSelectAll);
@@ -481,9 +529,74 @@ namespace Tests
                 Assert.False(contr.Options.DrawOptions.IsFillFigure);
                 Click(Commands.EditUndo);
                 Assert.False(line.Filled);
+                // A width set on both lines is undone to each one's own.
+                Field<NumericUpDown>(board, "widthUpDown").Value = 8;
+                Assert.Equal(new[] { 8f, 8f }, Objects.Select(o => o.Pen.Width));
+                Click(Commands.EditUndo);
+                Assert.Equal(new[] { 5f, 2f }, Objects.Select(o => o.Pen.Width));
+
+                // The dash list draws an entry on its background, the highlighted one in the highlight colour.
+                using (Bitmap bitmap = new Bitmap(40, 10))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    DashStyleComboBox combo = Field<DashStyleComboBox>(board, "dashStyleCombo");
+                    typeof(ComboBox).GetMethod("OnDrawItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo,
+                        new object[] { new DrawItemEventArgs(g, combo.Font, new Rectangle(0, 0, 40, 10), 1, DrawItemState.Selected) });
+                    Assert.Equal(SystemColors.Highlight.ToArgb(), bitmap.GetPixel(1, 1).ToArgb());
+                }
 
                 Field<TrackBar>(board, "zoomTrackBar").Value = 200;
                 Assert.Equal(2, Active.ViewScale);
+                board.Dispose();
+            });
+        }
+
+        [Fact]
+        public void SlideResizeKeepsTheProportionsWithinTheFieldsOfItsDialog()
+        {
+            Run(() =>
+            {
+                Controller contr = Controller.GetController();
+                VirtualBoard board = Start();
+                contr.Options.SlideOptions.BlankSlideSize = new Size(50, 5);
+                Click(Commands.FileNew);
+                // Each answer sets the dialog's width, height and unit fields as a user would and says what they then hold.
+                var answers = new Queue<Func<NumericUpDown, NumericUpDown, ComboBox, string>>(new Func<NumericUpDown, NumericUpDown, ComboBox, string>[]
+                {
+                    (width, height, unit) =>
+                    {
+                        width.Value = 4;
+                        string small = width.Value + "x" + height.Value;
+                        height.Value = 2500;
+                        string big = width.Value + "x" + height.Value;
+                        width.Value = 200;
+                        return small + " " + big + " " + width.Value + "x" + height.Value;
+                    },
+                    (width, height, unit) =>
+                    {
+                        width.Value = 1;
+                        unit.SelectedIndex = 1;
+                        return width.Value + "%";
+                    },
+                });
+                var seen = new List<string>();
+                Timer timer = new Timer { Interval = 50, Enabled = true };
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (SizeForm form in Application.OpenForms.OfType<SizeForm>().ToArray())
+                    {
+                        Func<string, Control> field = name => (Control)typeof(SizeForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                        seen.Add(answers.Dequeue()((NumericUpDown)field("widthNumDown"), (NumericUpDown)field("heightNumDown"), (ComboBox)field("unitComboBox")));
+                        form.DialogResult = answers.Count > 0 ? DialogResult.OK : DialogResult.Cancel;
+                    }
+                };
+                // A page narrower than 100 pixels opens the dialog; a computed side stays within 1..10000.
+                Click(Commands.SlideResize);
+                Assert.Equal(new SizeF(200, 20), Active.ActivePage.Size);
+                // Less than one percent of the width is shown as 1 %.
+                Click(Commands.SlideResize);
+                timer.Stop();
+                Assert.Equal(new[] { "4x1 10000x2500 200x20", "1%" }, seen);
                 board.Dispose();
             });
         }

@@ -220,14 +220,11 @@ namespace TalsaRa
                                     #region PenWidth
                                     {
                                         string[] id = Objects[0] as string[];
-                                        float oldWidth = (float)Objects[1];
-                                        float penWidth = 0;
+                                        float[] oldWidth = (float[])Objects[1];
                                         for (int i = 0; i < id.Length; i++)
                                         {
                                             DrawObject item = page.Objects[id[i]];
-                                            if (i == 0)
-                                                penWidth = item.Pen.Width - oldWidth;
-                                            item.Pen.Width = penWidth;
+                                            item.Pen.Width = oldWidth[i];
                                         }
                                         page.Change();
                                     }
@@ -287,7 +284,7 @@ namespace TalsaRa
                                     {
                                         int[] oldIndxs = Objects[0] as int[];
                                         int[] newIndxs = Objects[1] as int[];
-                                        for (int i = 0; i < oldIndxs.Length; i++)
+                                        for (int i = oldIndxs.Length - 1; i >= 0; i--)
                                         {
                                             DrawObject item = page.Objects[newIndxs[i]];
                                             page.Objects.RemoveAt(newIndxs[i]);
@@ -565,15 +562,11 @@ namespace TalsaRa
                                 case ActionCommand.PenWidth:
                                     #region PenWidth
                                     {
-                                        string[] id = Objects[0] as string[];
-                                        float deltaWidth = (float)Objects[1];
-                                        float width = 0;
-                                        for (int i = 0; i < id.Length; i++)
+                                        float newWidth = (float)Objects[2];
+                                        foreach (string id in Objects[0] as string[])
                                         {
-                                            DrawObject item = page.Objects[id[i]];
-                                            if (i == 0)
-                                                width = item.Pen.Width + deltaWidth;
-                                            item.Pen.Width = width;
+                                            DrawObject item = page.Objects[id];
+                                            item.Pen.Width = newWidth;
                                         }
                                         page.Change();
                                     }

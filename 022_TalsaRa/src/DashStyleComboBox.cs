@@ -33,20 +33,23 @@ namespace TalsaRa
 		protected override void OnDrawItem(DrawItemEventArgs e)
 		{
 			base.OnDrawItem(e);
+			e.DrawBackground();
 
 			// Index is -1 when there is no item to draw, for example with no selection. Such calls
-			// only get the base handling.
+			// only get the background and the focus.
 			if (e.Index >= 0 && e.Index <= (int)DashStyles.Length - 1)
 			{
 				Rectangle r = e.Bounds;
 
-				using (Pen pen = new Pen(ForeColor, 2))
+				using (Pen pen = new Pen(e.ForeColor, 2))
 				{
 					pen.DashStyle = DashStyles[e.Index];
 
 					e.Graphics.DrawLine(pen, r.X, r.Y + r.Height / 2, r.X + r.Width, r.Y + r.Height / 2);
 				}
 			}
+
+			e.DrawFocusRectangle();
 		}
 	}
 }

@@ -125,8 +125,8 @@ namespace TalsaRa
 				indexes1.Add(page.Objects.IndexOf(drawObject));
 				page.Objects.Remove(drawObject);
 
-				indexes2.Add(0);
-				page.Objects.Insert(0, drawObject);
+				indexes2.Add(indexes1.Count - 1);
+				page.Objects.Insert(indexes1.Count - 1, drawObject);
 			}
 			
 			contr.Log.AddAction(

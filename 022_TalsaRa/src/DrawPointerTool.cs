@@ -159,8 +159,8 @@ namespace TalsaRa
 							richTextBox.Parent = Control;
 							richTextBox.ScrollBars = RichTextBoxScrollBars.Both;
 							richTextBox.WordWrap = false;
-							richTextBox.Location = new Point((int)(Control.Page.Location.X + obj.Location.X - 10.0f), 
-								(int)(Control.Page.Location.Y + obj.Location.Y - 10.0f));
+							richTextBox.Location = new Point((int)(Control.AutoScrollPosition.X + Control.Page.Location.X + obj.Location.X - 10.0f), 
+								(int)(Control.AutoScrollPosition.Y + Control.Page.Location.Y + obj.Location.Y - 10.0f));
 							richTextBox.Size = new Size((int)obj.Size.Width + 20, (int)obj.Size.Height + 20);
 							richTextBox.Font = drawString.Font;
 							richTextBox.BackColor = Control.Page.BackColor;
@@ -223,9 +223,10 @@ namespace TalsaRa
 					if (!drawObj.Selected)
 					{
 						Control.Page.SelectedObjects.Add(drawObj);
-
-						objPoint = drawObj.Location;
 					}
+
+					// the move is measured on the last selected object (see OnMouseUp)
+					objPoint = Control.Page.SelectedObjects[Control.Page.SelectedObjects.Count - 1].Location;
 
 					// не в режиме resize (change size)
 					if (!isResize && drawObj.Selected)

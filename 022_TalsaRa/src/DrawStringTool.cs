@@ -67,7 +67,7 @@ namespace TalsaRa
                 drawString = new DrawString(control.Text,
                                             (Font)controller.Options.DrawOptions.Font.Clone(),
                                             fontSize,
-                                            new RectangleF((PointF)ToDrawPoint(control.Location), (SizeF)control.Size),
+                                            new RectangleF((PointF)ToDrawPoint(ToScrollPoint(control.Location)), (SizeF)control.Size),
                                             null);
                 drawString.Pen = controller.Options.DrawOptions.Pen;
                 Control.Controls.Remove(control);
@@ -153,7 +153,7 @@ namespace TalsaRa
                     RichTextBox textBox = new RichTextBox();
                     textBox.ScrollBars = RichTextBoxScrollBars.Both;
                     textBox.WordWrap = false;
-                    textBox.Location = curPoint;
+                    textBox.Location = e.Location;
                     textBox.Parent = Control;
                     textBox.Font = controller.Options.DrawOptions.Font;
                     textBox.BackColor = Control.Page.BackColor;
@@ -161,7 +161,7 @@ namespace TalsaRa
 
                 }
 
-                Control.Controls[0].Bounds = PageSelection;
+                Control.Controls[0].Bounds = new Rectangle(PageSelection.Location + new Size(Control.AutoScrollPosition), PageSelection.Size);
             }
         }
 

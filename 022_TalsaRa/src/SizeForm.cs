@@ -180,19 +180,19 @@ namespace TalsaRa
                 switch (i)
                 {
                     case 0:
-                        widthNumDown.Value = (int)(size.Width * (widthNumDown.Value / 100));
+                        widthNumDown.Value = InRange(widthNumDown, (int)(size.Width * (widthNumDown.Value / 100)));
                         if (!propCheckBox.Checked)
                         {
-                            heightNumDown.Value = (int)(size.Height * (heightNumDown.Value / 100));                            
+                            heightNumDown.Value = InRange(heightNumDown, (int)(size.Height * (heightNumDown.Value / 100)));                            
                         }
 
                         wLabel.Text = hLabel.Text = LocaleOptions.GetLocaleString("WORDS", "pixels");
                         break;
                     case 1:
-                        widthNumDown.Value = (int)widthNumDown.Value * 100 / size.Width;
+                        widthNumDown.Value = InRange(widthNumDown, (int)widthNumDown.Value * 100 / size.Width);
                         if (!propCheckBox.Checked)
                         {
-                            heightNumDown.Value = (int)heightNumDown.Value * 100 / size.Height;
+                            heightNumDown.Value = InRange(heightNumDown, (int)heightNumDown.Value * 100 / size.Height);
                         }
 
                         wLabel.Text = hLabel.Text = LocaleOptions.GetLocaleString("WORDS", "procent");
@@ -224,7 +224,7 @@ namespace TalsaRa
                         }
 
                         isNotCycle = false;
-                        heightNumDown.Value = (int)widthNumDown.Value * mult / div;
+                        heightNumDown.Value = InRange(heightNumDown, (int)widthNumDown.Value * mult / div);
                     }
                     isNotCycle = true;
                     newSizeLabel.Text = NewWidth + " x " + NewHeight + " " + LocaleOptions.GetLocaleString("WORDS", "pixels");
@@ -253,12 +253,20 @@ namespace TalsaRa
                         }
 
                         isNotCycle = false;
-                        widthNumDown.Value = (int)heightNumDown.Value * div / mult;
+                        widthNumDown.Value = InRange(widthNumDown, (int)heightNumDown.Value * div / mult);
                     }
                     isNotCycle = true;
                     newSizeLabel.Text = NewWidth + " x " + NewHeight + " " + LocaleOptions.GetLocaleString("WORDS", "pixels");
                 }
             }; 
+        }
+
+        /// <summary>
+        /// Значение, ближайшее к value, которое поле может принять
+        /// </summary>
+        static decimal InRange(NumericUpDown numDown, decimal value)
+        {
+            return System.Math.Min(System.Math.Max(value, numDown.Minimum), numDown.Maximum);
         }
 
         #endregion

@@ -343,19 +343,16 @@ namespace TalsaRa
                         DrawDoc drawDoc = contr.Application.ActiveDocument as DrawDoc;
                         DrawPage drawPage = drawDoc.ActivePage;
                         List<string> ids = new List<string>();
-                        float width = 0;
+                        List<float> widths = new List<float>();
                         foreach (DrawObject drawObj in drawPage.SelectedObjects)
                         {
-                            if (ids.Count == 0)
-                            {
-                                width = (float)widthUpDown.Value - drawObj.Pen.Width;
-                            }
                             ids.Add(drawObj.ID);
+                            widths.Add(drawObj.Pen.Width);
                             drawObj.Pen.Width = (float)widthUpDown.Value;
                         }
                         drawPage.Change();
                         contr.Log.AddAction(new ActionRecord(drawDoc.ID, drawPage.ID, DateTime.Now, new ActionCommand[3] { ActionCommand.Change, ActionCommand.Object, ActionCommand.PenWidth },
-                            new object[] { ids.ToArray(), width }), true);
+                            new object[] { ids.ToArray(), widths.ToArray(), (float)widthUpDown.Value }), true);
                     }
                 }
                 else
