@@ -43,6 +43,12 @@ namespace Tests
             return int.Parse(Regex.Match(Run("pdfinfo", pdf), @"Pages:\s*(\d+)").Groups[1].Value);
         }
 
+        /// <summary>True for an OLE compound file, the legacy .doc/.xls/.ppt format.</summary>
+        static bool IsCompoundFile(string path)
+        {
+            return System.IO.File.ReadAllBytes(path).Take(4).SequenceEqual(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 });
+        }
+
         string Board(int pages, string name)
         {
             var doc = new DrawDoc();
@@ -92,6 +98,7 @@ namespace Tests
             Assert.Equal(3, result.Pages.Count);
             Assert.Equal(new SizeF(960, 720), result.Pages[2].Size);
             Assert.Equal("board", result.Name);
+            Assert.True(IsCompoundFile(Board(1, "board.ppt")));
         }
 
         [Fact]
@@ -100,8 +107,12 @@ namespace Tests
             var doc = new PublisherDoc(Board(2, "board.pub"));
             Assert.True(doc.Load());
             var result = new PublisherDocConverterLib.PublisherDocConverter().Convert<DrawDoc>(doc);
+            doc.Save(Path.Combine(dir, "board.htm"));
+            doc.Save(Path.Combine(dir, "board.mht"));
             doc.Dispose();
             Assert.Equal(2, result.Pages.Count);
+            Assert.Matches("(?i)<html", System.IO.File.ReadAllText(Path.Combine(dir, "board.htm")));
+            Assert.StartsWith("MIME-Version", System.IO.File.ReadAllText(Path.Combine(dir, "board.mht")));
         }
 
         [Fact]
@@ -112,7 +123,9 @@ namespace Tests
                 + "<Geom IX='0'><MoveTo IX='1'><X>0</X><Y>0</Y></MoveTo><LineTo IX='2'><X>2</X><Y>1</Y></LineTo></Geom></Shape></Shapes></Page>";
             var doc = new VisioDoc(File("drawing.vdx", "<VisioDocument xmlns='http://schemas.microsoft.com/visio/2003/core'><Pages>" + page(0) + page(1) + "</Pages></VisioDocument>"));
             Assert.True(doc.Load());
+            doc.Clone().Dispose();
             var result = new VisioDocConverterLib.VisioDocConverter().Convert<DrawDoc>(doc);
+            VisioDoc.QuitAllInstances();
             doc.Dispose();
             Assert.Equal(2, result.Pages.Count);
             Assert.Equal(new SizeF(816, 1056), result.Pages[0].Size);
@@ -140,7 +153,9 @@ namespace Tests
                 System.IO.File.Copy(TwoPageDocx(), one);
                 var notes = new OneNoteDoc(one);
                 Assert.True(notes.Load());
-                result = new OneNoteDocConverterLib.OneNoteDocConverter().Convert<DrawDoc>(notes, capture);
+                var copy = (OneNoteDoc)notes.Clone();
+                result = new OneNoteDocConverterLib.OneNoteDocConverter().Convert<DrawDoc>(copy, capture);
+                copy.Dispose();
                 notes.Dispose();
                 Assert.Equal(2, result.Pages.Count);
                 Assert.Equal("notes", result.Name);
@@ -155,10 +170,53 @@ namespace Tests
             using (var capture = new HtmlCapture(1))
             {
                 var result = new ExcelDocConverterLib.ExcelDocConverter().Convert<DrawDoc>(doc, false, false, new Size(800, 60), capture);
+                doc.Save(Path.Combine(dir, "saved.xlsx"));
+                Assert.StartsWith("PK", System.IO.File.ReadAllText(doc.Path));
+                doc.Save(Path.Combine(dir, "saved.xls"));
+                Assert.True(IsCompoundFile(doc.Path));
                 doc.Dispose();
                 Assert.True(result.Pages.Count > 1);
                 Assert.Equal(60, result.Pages[0].Size.Height);
             }
+        }
+
+        [Fact]
+        public void DisposingACloneLeavesItsSourceOpen()
+        {
+            // Word's document is changed and not saved: it is closed without a save prompt.
+            var word = new WordDoc(false);
+            Assert.True(word.Load());
+            using (var image = new Bitmap(40, 40)) word.AddPicture(image, true);
+            word.Clone().Dispose();
+            Assert.Contains(word.Document, word.Application.Documents);
+            word.Dispose();
+
+            var excel = new ExcelDoc(false);
+            Assert.True(excel.Load());
+            excel.Clone().Dispose();
+            Assert.Contains(excel.Workbook, excel.Application.Workbooks);
+            excel.Dispose();
+
+            var slides = new PowerPointDoc();
+            Assert.True(slides.Load());
+            slides.Clone().Dispose();
+            Assert.Contains(slides.Presentation, slides.Application.Presentations);
+            slides.Dispose();
+
+            // An InfoPath form template (a cabinet; 7z reads a zip as well), exported by a clone.
+            File("manifest.xsf", "<xsf:xDocumentClass xmlns:xsf='http://schemas.microsoft.com/office/infopath/2003/solutionDefinition'><xsf:views><xsf:view name='View 1'>"
+                + "<xsf:mainpane transform='view1.xsl'/></xsf:view></xsf:views><xsf:fileNew><xsf:initialXmlDocument href='template.xml'/></xsf:fileNew></xsf:xDocumentClass>");
+            File("view1.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><html><body><p><xsl:value-of select='/name'/></p></body></html></xsl:template></xsl:stylesheet>");
+            File("template.xml", "<name>Ann</name>");
+            string xsn = Path.Combine(dir, "form.xsn");
+            Run("7z", "a -tzip " + xsn + " " + string.Join(" ", new[] { "manifest.xsf", "view1.xsl", "template.xml" }.Select(f => Path.Combine(dir, f))));
+            var form = new InfoPathDoc(xsn);
+            Assert.True(form.Load());
+            var copy = form.Clone();
+            copy.Save(Path.Combine(dir, "form.pdf"));
+            copy.Dispose();
+            Assert.Equal(1, PdfPages(Path.Combine(dir, "form.pdf")));
+            form.Dispose();
         }
     }
 }

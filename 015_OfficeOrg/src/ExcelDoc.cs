@@ -2,9 +2,9 @@
  * Drives one spreadsheet application per document. Each constructor starts or borrows an
  * application, sets its caption to the document ID and registers the instance in a static list.
  * Load opens the file at Path, or creates a new workbook when no file exists, then hands on to the
- * base class. Save picks an output format from the target extension. Dispose closes the workbook,
- * quits and releases the application, then closes any leftover process whose title carries the ID;
- * QuitAllInstances runs Dispose on every registered instance.
+ * base class. Save picks an output format from the target extension. Dispose closes the workbook;
+ * the last instance using the application quits and releases it, then closes any leftover process
+ * whose title carries the ID. QuitAllInstances runs Dispose on every registered instance.
  */
 using System;
 using System.Linq;
@@ -139,22 +139,25 @@ namespace OfficeOrg
         {
             object missing = Type.Missing;
             // The workbook is closed only when loaded, but the application is quit and released
-            // even when nothing was loaded.
+            // even when nothing was loaded, by the last listed instance that uses it (clones share
+            // it), and not again by one that QuitAllInstances disposed.
             if (IsLoaded && Workbook != null)
             {
                 Workbook.Close(missing, missing, missing);
             }
-            applInstaces.Remove(this);
-            Application.Quit();
-            if (System.Runtime.InteropServices.Marshal.IsComObject(Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
-            // Errors from the process lookup are swallowed, so a failed lookup does not stop
-            // base.Dispose.
-            try
+            if (applInstaces.Remove(this) && !applInstaces.Any(inst => inst.Application == Application))
             {
-                ToolkitLib.ProcessToolkit.CloseProcessByTitle("EXCEL", ID);
-            }
-            catch
-            {
+                Application.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
+                // Errors from the process lookup are swallowed, so a failed lookup does not stop
+                // base.Dispose.
+                try
+                {
+                    ToolkitLib.ProcessToolkit.CloseProcessByTitle("EXCEL", ID);
+                }
+                catch
+                {
+                }
             }
             base.Dispose();
         }
@@ -173,8 +176,10 @@ namespace OfficeOrg
             switch (System.IO.Path.GetExtension(path).ToLower())
             {
                 case ".xls":
-                case ".xlsx":
                     xlFormat = Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal;
+                    break;
+                case ".xlsx":
+                    xlFormat = Microsoft.Office.Interop.Excel.XlFileFormat.xlOpenXMLWorkbook;
                     break;
                 case ".txt":
                     xlFormat = Microsoft.Office.Interop.Excel.XlFileFormat.xlTextWindows;

@@ -1,6 +1,7 @@
 #region Using directives
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Office.Interop.InfoPath;
 using InfoPath = Microsoft.Office.Interop.InfoPath;
 using System.Windows.Forms;
@@ -30,7 +31,7 @@ namespace OfficeOrg
 
         public static void QuitAllInstances()
         {
-            foreach (InfoPath.Application appl in applInstaces)
+            foreach (InfoPath.Application appl in applInstaces.Distinct())
                 appl.Quit(false);
             applInstaces.Clear();
         }
@@ -60,6 +61,8 @@ namespace OfficeOrg
             : base(doc)
         {
             Application = doc.Application;
+            Document = doc.Document;
+            applInstaces.Add(Application);
         }
         #endregion
 
@@ -105,12 +108,16 @@ namespace OfficeOrg
 
         public override void Dispose()
         {
-            if (IsLoaded && Document != null)
+            // An application that QuitAllInstances has quit is no longer listed, and its forms
+            // went with it; one shared with clones is listed once per document using it.
+            if (IsLoaded && Document != null && applInstaces.Contains(Application))
                 Application.XDocuments.Close(0);
 
-            applInstaces.Remove(Application);
-            Application.Quit(false);
-            if (System.Runtime.InteropServices.Marshal.IsComObject(Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
+            if (applInstaces.Remove(Application) && !applInstaces.Contains(Application))
+            {
+                Application.Quit(false);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Application);
+            }
             base.Dispose();
         }
 

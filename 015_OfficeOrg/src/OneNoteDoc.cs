@@ -11,21 +11,30 @@ namespace OfficeOrg
     public sealed class OneNoteDoc : DocOrg.Document
     {
 
+        /// <summary>
+        /// The application of every live document, a shared one once per document using it.
+        /// </summary>
+        static readonly List<Microsoft.Office.Interop.OneNote.Application> applInstaces = new List<Microsoft.Office.Interop.OneNote.Application>();
+
         public OneNoteDoc()
         {
             this.Application = new Microsoft.Office.Interop.OneNote.ApplicationClass();
+            applInstaces.Add(this.Application);
         }
 
         public OneNoteDoc(string path)
             : base(path)
         {
             this.Application = new Microsoft.Office.Interop.OneNote.ApplicationClass();
+            applInstaces.Add(this.Application);
         }
 
         public OneNoteDoc(OneNoteDoc doc)
             : base(doc)
         {
             this.Application = doc.Application;
+            this.sectionID = doc.sectionID;
+            applInstaces.Add(this.Application);
         }
 
         public Microsoft.Office.Interop.OneNote.Application Application { get; private set; }
@@ -56,7 +65,11 @@ namespace OfficeOrg
 
         public override void Dispose()
         {
-            if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            // The last document using the application releases it.
+            if (applInstaces.Remove(this.Application) && !applInstaces.Contains(this.Application))
+            {
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            }
             base.Dispose();
         }
 

@@ -10,21 +10,29 @@ namespace OfficeOrg
 {
     public sealed class PowerPointDoc : DocOrg.Document
     {
+        /// <summary>
+        /// The application of every live document, a shared one once per document using it.
+        /// </summary>
+        static readonly List<Microsoft.Office.Interop.PowerPoint.Application> applInstaces = new List<Microsoft.Office.Interop.PowerPoint.Application>();
+
         public PowerPointDoc()
         {
             this.Application = new Microsoft.Office.Interop.PowerPoint.ApplicationClass();
+            applInstaces.Add(this.Application);
         }
 
         public PowerPointDoc(PowerPointDoc doc)
             : base(doc)
         {
             this.Application = doc.Application;
+            applInstaces.Add(this.Application);
         }
 
         public PowerPointDoc(string path)
             : base(path)
         {
             this.Application = new Microsoft.Office.Interop.PowerPoint.ApplicationClass();
+            applInstaces.Add(this.Application);
         }
 
         public Microsoft.Office.Interop.PowerPoint.Application Application { get; private set; }
@@ -69,9 +77,13 @@ namespace OfficeOrg
                 }
             }
 
-            this.Application.Quit();
+            // The last document using the application quits and releases it.
+            if (applInstaces.Remove(this.Application) && !applInstaces.Contains(this.Application))
+            {
+                this.Application.Quit();
 
-            if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            }
 
             Thread.Sleep(1000);
             base.Dispose();
@@ -110,6 +122,9 @@ namespace OfficeOrg
             switch (System.IO.Path.GetExtension(path).ToLower())
             {
                 case ".ppt":
+                    type = PpSaveAsFileType.ppSaveAsPresentation;
+                    break;
+
                 case ".pptx":
                     type = PpSaveAsFileType.ppSaveAsOpenXMLPresentation;
                     break;
@@ -188,14 +203,14 @@ namespace OfficeOrg
 
             var slideShowTransition = slideRange.SlideShowTransition;
             slideShowTransition.AdvanceOnTime = Microsoft.Office.Core.MsoTriState.msoTrue;
-            slideShowTransition.AdvanceTime = 3;
+            slideShowTransition.AdvanceTime = timeInterval;
             slideShowTransition.EntryEffect = PpEntryEffect.ppEffectRandom;
 
             bool showAnimation = this.Application.Assistant.On;
             this.Application.Assistant.On = false;
             var slideShowSettings = this.Presentation.SlideShowSettings;
             slideShowSettings.StartingSlide = 1;
-            slideShowSettings.EndingSlide = 3;
+            slideShowSettings.EndingSlide = this.Presentation.Slides.Count;
 
             slideShowSettings.Run();
 

@@ -28,6 +28,7 @@ namespace OfficeOrg
             : base(doc)
         {
             this.Application = doc.Application;
+            applInstaces.Add(this.Application);
         }
 
         public Microsoft.Office.Interop.Publisher.Application Application { get; private set; }
@@ -72,7 +73,7 @@ namespace OfficeOrg
         {
             object missing = Type.Missing;
 
-            foreach (var inst in applInstaces)
+            foreach (var inst in applInstaces.Distinct())
             {
                 inst.Quit();
             }
@@ -84,7 +85,9 @@ namespace OfficeOrg
         {
             object missing = Type.Missing;
 
-            if (this.IsLoaded)
+            // An application that QuitAllInstances has quit is no longer listed, and its documents
+            // went with it.
+            if (this.IsLoaded && applInstaces.Contains(this.Application))
             {
                 if (this.Document != null)
                 {
@@ -92,9 +95,12 @@ namespace OfficeOrg
                 }
             }
 
-            applInstaces.Remove(this.Application);
-            this.Application.Quit();
-            if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            // The application is listed once per document using it; the last one quits and releases it.
+            if (applInstaces.Remove(this.Application) && !applInstaces.Contains(this.Application))
+            {
+                this.Application.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.Application)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Application);
+            }
             base.Dispose();
         }
 
@@ -133,14 +139,14 @@ namespace OfficeOrg
                 case ".html":
                     this.Document.SaveAs(
                         path,
-                        PbFileFormat.pbFileWebArchive,
+                        PbFileFormat.pbFileHTMLFiltered,
                         false);
                     break;
 
                 case ".mht":
                     this.Document.SaveAs(
                         path,
-                        PbFileFormat.pbFileHTMLFiltered,
+                        PbFileFormat.pbFileWebArchive,
                         false);
                     break;
             }

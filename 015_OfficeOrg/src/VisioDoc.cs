@@ -1,9 +1,9 @@
 /*
  * Drives Visio through COM to open a drawing, save it or print it to an image file. Constructors
- * that start an application record it in a static list, and QuitAllInstances quits that list in
- * one pass. Dispose closes the loaded document, drops its application from the list, quits it and
- * releases the COM object. Load has to fill Document before IsEmpty, Save or the close step in
- * Dispose can use it.
+ * record their application in a static list, once per document using it, and QuitAllInstances
+ * quits that list in one pass. Dispose closes the loaded document and drops its application from
+ * the list; the last document using the application quits it and releases the COM object. Load
+ * has to fill Document before IsEmpty, Save or the close step in Dispose can use it.
  */
 using System;
 using System.Collections.Generic;
@@ -25,9 +25,9 @@ namespace OfficeOrg
         public static void QuitAllInstances()
         {
             object Nothing = Type.Missing;
-            // Quit is called directly on each registered application; nothing is removed inside
-            // the loop, so the live list is iterated as is.
-            foreach (var inst in applInstaces) ((Visio.IVApplication)inst).Quit();
+            // Quit is called directly on each registered application, once even when clones share
+            // it; nothing is removed inside the loop, so the live list is iterated as is.
+            foreach (var inst in applInstaces.Distinct()) ((Visio.IVApplication)inst).Quit();
             applInstaces.Clear();
         }
 
@@ -58,13 +58,14 @@ namespace OfficeOrg
              
         }
         /// <summary>
-        /// Shares the source's Application and registers nothing, so the list still holds that
-        /// application once.
+        /// Shares the source's Application and registers it again, so the list holds that
+        /// application once per document using it.
         /// </summary>
         public VisioDoc(VisioDoc doc)
             : base(doc)
         {
             this.Application = doc.Application;
+            applInstaces.Add(this.Application);
         }
         public Visio.Application Application { get; private set; }
         public Visio.Document Document { get; private set; }
@@ -108,14 +109,18 @@ namespace OfficeOrg
         public override void Dispose()
         {
             object Nothing = Type.Missing;
-            // Closes the document only after a successful load.
-            if (IsLoaded && Document != null)
+            // Closes the document only after a successful load, and only while its application is
+            // listed: QuitAllInstances has quit the others, and their documents with them.
+            if (IsLoaded && Document != null && applInstaces.Contains(this.Application))
             {
                 ((Visio.IVDocument)Document).Close();
             }
-            applInstaces.Remove(this.Application);
-            ((Visio.IVApplication)Application).Quit();
-            if (Marshal.IsComObject(Application)) Marshal.ReleaseComObject(Application);
+            // The last document using the application quits and releases it.
+            if (applInstaces.Remove(this.Application) && !applInstaces.Contains(this.Application))
+            {
+                ((Visio.IVApplication)Application).Quit();
+                if (Marshal.IsComObject(Application)) Marshal.ReleaseComObject(Application);
+            }
             base.Dispose();
         }
 

@@ -3,8 +3,9 @@
  * image file, given pictures, and page-counted. Each constructor starts or shares a Word
  * application, captions it with this instance's ID and records the instance in a static registry.
  * Load must run before the Document-based members, because it is what fills Document. Dispose
- * closes the document, leaves the registry, quits and releases the application, then closes the
- * process found by title. QuitAllInstances walks the registry to dispose every instance at once.
+ * closes the document without saving and leaves the registry; the last instance using the
+ * application quits and releases it, then closes the process found by title. QuitAllInstances
+ * walks the registry to dispose every instance at once.
  */
 using System;
 using System.Collections.Generic;
@@ -184,26 +185,31 @@ namespace OfficeOrg
         public override void Dispose()
         {
             object Nothing = Type.Missing;
-            // The document is closed only when something was loaded and Document was set; the
-            // application is quit either way.
+            // Changes are dropped: an invisible Word would otherwise wait on a save prompt that
+            // nobody sees.
+            object doNotSave = Word.WdSaveOptions.wdDoNotSaveChanges;
+            // The document is closed only when something was loaded and Document was set.
             if (IsLoaded && Document != null)
             {
-                ((Word._Document)Document).Close(ref Nothing, ref Nothing, ref Nothing);
+                ((Word._Document)Document).Close(ref doNotSave, ref Nothing, ref Nothing);
             }
             // Leaves the registry before Quit, so an exception from quitting does not leave this
-            // instance listed.
-            applInstaces.Remove(this);
-            ((Word._Application)Application).Quit(ref Nothing, ref Nothing, ref Nothing);
-            if (Marshal.IsComObject(Application)) Marshal.ReleaseComObject(Application);
-
-            #region Close Process
-            try
+            // instance listed. The application, shared with clones, is quit only by the last
+            // listed instance that uses it, and not again by one that QuitAllInstances disposed.
+            if (applInstaces.Remove(this) && !applInstaces.Any(inst => inst.Application == Application))
             {
-                // Any failure here is swallowed, so Dispose still reaches base.Dispose.
-                ProcessToolkit.CloseProcessByTitle("WINWORD", this.Title + this.ID);
+                ((Word._Application)Application).Quit(ref Nothing, ref Nothing, ref Nothing);
+                if (Marshal.IsComObject(Application)) Marshal.ReleaseComObject(Application);
+
+                #region Close Process
+                try
+                {
+                    // Any failure here is swallowed, so Dispose still reaches base.Dispose.
+                    ProcessToolkit.CloseProcessByTitle("WINWORD", this.Title + this.ID);
+                }
+                catch { }
+                #endregion
             }
-            catch { }
-            #endregion
 
             base.Dispose();
         }

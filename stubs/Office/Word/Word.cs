@@ -4,7 +4,8 @@
 // rendering, and printing writes a TIFF.
 // A new document holds the pictures added to it (fitted to a Letter page with 1-inch margins, as Word
 // fits them) and is written as a flat OpenDocument text first. Cannot: open password-protected files,
-// add pictures to an opened file, save a password.
+// add pictures to an opened file, save a password, ask whether to save the changes of a document closed
+// without wdDoNotSaveChanges (Close throws where Word would wait on its prompt).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -16,6 +17,8 @@ namespace Microsoft.Office.Interop.Word
     public enum WdUnits { wdCharacter = 1, wdWord = 2, wdLine = 5, wdStory = 6 }
 
     public enum WdMovementType { wdMove = 0, wdExtend = 1 }
+
+    public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1, wdPromptToSaveChanges = -2 }
 
     public enum WdStatistic { wdStatisticWords = 0, wdStatisticLines = 1, wdStatisticPages = 2, wdStatisticCharacters = 3 }
 
@@ -99,6 +102,8 @@ namespace Microsoft.Office.Interop.Word
         internal string Source, Pdf;
         /// <summary>The pictures of a new document, in order; null for an opened file.</summary>
         internal List<Picture> Pictures;
+        /// <summary>False once pictures are added, until the next SaveAs.</summary>
+        internal bool Saved = true;
 
         internal Document(Application application)
         {
@@ -136,6 +141,7 @@ namespace Microsoft.Office.Interop.Word
             ref object InsertLineBreaks, ref object AllowSubstitutions, ref object LineEnding, ref object AddBiDiMarks)
         {
             string path = (string)FileName;
+            Saved = true;
             WdSaveFormat format = FileFormat is WdSaveFormat ? (WdSaveFormat)FileFormat : WdSaveFormat.wdFormatDocument;
             switch (format)
             {
@@ -161,6 +167,8 @@ namespace Microsoft.Office.Interop.Word
 
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
+            if (!Saved && !Equals(SaveChanges, WdSaveOptions.wdDoNotSaveChanges))
+                throw new NotSupportedException("The Word stand-in cannot ask whether to save the changes.");
             Changed();
             application.Documents.Remove(this);
         }
@@ -210,6 +218,7 @@ namespace Microsoft.Office.Interop.Word
             picture.Bounds.Size = new SizeF(picture.Bounds.Width * scale, picture.Bounds.Height * scale);
             doc.Pictures.Insert(selection.Start++, picture);
             doc.Changed();
+            doc.Saved = false;
             return new InlineShape();
         }
     }
