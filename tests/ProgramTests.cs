@@ -161,6 +161,16 @@ namespace Tests
                     Click(Commands.FileCloseAll);
                     Assert.Empty(contr.Application.Documents);
                     Assert.Empty(contr.ChildForms);
+
+                    // In select order too, the documents join the open ones on the UI thread.
+                    var threads = new List<int>();
+                    contr.Application.AddedDoc += (sender, e) => threads.Add(System.Threading.Thread.CurrentThread.ManagedThreadId);
+                    contr.Options.GeneralOptions.OpenSelectOrder = true;
+                    Send(board, "DragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, Directory.GetFiles(dir)), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                    for (int i = 0; i < 400 && contr.Application.Documents.Count < 3; i++)
+                        Pump(25);
+                    Assert.Equal(new[] { "board", "notes", "picture" }, contr.Application.Documents.Select(d => d.Name).OrderBy(n => n));
+                    Assert.Equal(Enumerable.Repeat(System.Threading.Thread.CurrentThread.ManagedThreadId, 3), threads);
                 }
                 finally
                 {
@@ -190,10 +200,36 @@ namespace Tests
                         Pump(25);
                     Assert.Equal(new[] { "notes", "picture" }, contr.Application.Documents.Select(d => d.Name).OrderBy(n => n));
 
+                    // Opened from the web, at an address with a port and a query.
+                    var tcp = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                    tcp.Start();
+                    string address = "http://127.0.0.1:" + ((System.Net.IPEndPoint)tcp.LocalEndpoint).Port + "/";
+                    tcp.Stop();
+                    byte[] zip = File.ReadAllBytes(Path.Combine(dir, "pack.zip"));
+                    using (var http = new System.Net.HttpListener())
+                    {
+                        http.Prefixes.Add(address);
+                        http.Start();
+                        IAsyncResult request = http.BeginGetContext(null, null);
+                        contr.Loaders[ContentType.Uris].Load(new[] { new Uri(address + "pack.zip?v=1") }, false, false, null);
+                        for (int i = 0; i < 400 && contr.Application.Documents.Count < 4; i++)
+                        {
+                            if (request.IsCompleted)
+                            {
+                                System.Net.HttpListenerResponse response = http.EndGetContext(request).Response;
+                                response.OutputStream.Write(zip, 0, zip.Length);
+                                response.Close();
+                                request = http.BeginGetContext(null, null);
+                            }
+                            Pump(25);
+                        }
+                    }
+                    Assert.Equal(new[] { "notes", "notes", "picture", "picture" }, contr.Application.Documents.Select(d => d.Name).OrderBy(n => n));
+
                     // As the archive loader hands on an unpacked .chm: every file's pages in one document.
                     File.Delete(Path.Combine(dir, "pack.zip"));
                     contr.Loaders[ContentType.Directory].Load(dir, true);
-                    for (int i = 0; i < 400 && contr.Application.Documents.Count < 3; i++)
+                    for (int i = 0; i < 400 && contr.Application.Documents.Count < 5; i++)
                         Pump(25);
                     Assert.Equal(2, ((DrawDoc)contr.Application.Documents.Single(d => d.Name == Path.GetFileName(dir))).Pages.Count);
                 }
@@ -202,6 +238,11 @@ namespace Tests
                     Directory.Delete(dir, true);
                     if (Directory.Exists(Path.Combine(Path.GetTempPath(), "pack")))
                         Directory.Delete(Path.Combine(Path.GetTempPath(), "pack"), true);
+                    foreach (string download in Directory.GetFiles(Path.GetTempPath(), "127.0.0.1_*_temp.zip"))
+                    {
+                        File.Delete(download);
+                        Directory.Delete(Path.ChangeExtension(download, null), true);
+                    }
                     board.Dispose();
                 }
             });
@@ -246,6 +287,13 @@ namespace Tests
             public override Document Clone() { return this; }
         }
 
+        // A document of PowerPoint's name that its converter does not take.
+        class PowerPointDoc : Document
+        {
+            public override bool IsEmpty { get { return false; } }
+            public override Document Clone() { return this; }
+        }
+
         [Fact]
         public void ProtectedFileAsksForThePasswordUntilItOpensOrTheUserCancels()
         {
@@ -270,6 +318,8 @@ namespace Tests
                 Assert.Null(DocConverter.Convert(new LockedDoc(), null));
                 Assert.Empty(answers);
                 timer.Stop();
+                // The presentation's converter gives no board: the conversion ends.
+                Assert.Null(DocConverter.Convert(new PowerPointDoc(), null));
             });
         }
 

@@ -135,5 +135,23 @@ namespace Tests
             Assert.Equal(BitConverter.GetBytes(0xCBF43926u), crc.ComputeHash(data));
             Assert.Equal(BitConverter.GetBytes(0xCBF43926u), crc.ComputeHash(data));
         }
+
+        [Fact]
+        public void StoppedWorkerCompletesOnceAsCancelled()
+        {
+            var started = new System.Threading.ManualResetEvent(false);
+            var completions = new List<bool>();
+            ThreadWorker worker = new ThreadWorker("Stop");
+            worker.DoWork += (sender, e) => { started.Set(); System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite); };
+            worker.RunWorkerCompleted += (sender, e) => { lock (completions) completions.Add(e.Cancelled); };
+            worker.RunWorkerAsync();
+            started.WaitOne();
+            worker.StopImmediately();
+            for (int i = 0; i < 100 && worker.IsBusy; i++)
+                System.Threading.Thread.Sleep(20);
+            System.Threading.Thread.Sleep(200);
+            lock (completions)
+                Assert.Equal(new[] { true }, completions);
+        }
     }
 }

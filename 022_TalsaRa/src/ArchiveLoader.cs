@@ -33,7 +33,7 @@ namespace TalsaRa
 			{
 				if (plugin.HasType("ArchiveDoc"))
 				{
-					if ((bool)plugin.InvokeMethod("ArchiveDoc", "IsSupportedFormat", null, uri.OriginalString))
+					if ((bool)plugin.InvokeMethod("ArchiveDoc", "IsSupportedFormat", null, uri.AbsolutePath))
 					{
                         return true;
                     }
@@ -112,7 +112,7 @@ namespace TalsaRa
 
             using (WebClient client = new WebClient())
             {
-                string outPath = Path.Combine(Path.GetTempPath(), uri.Authority + "_" + client.GetHashCode() + "_temp" + Path.GetExtension(uri.OriginalString));
+                string outPath = Path.Combine(Path.GetTempPath(), uri.Host + "_" + client.GetHashCode() + "_temp" + Path.GetExtension(uri.AbsolutePath));
                 client.DownloadFileCompleted += (sender, e) =>
 				{
 					if (e.Error != null

@@ -104,6 +104,8 @@ namespace TalsaRa
 					}
 					else if (doc.GetType().Name == "PowerPointDoc")
 					{
+						// Retried while the presentation throws, for ten seconds at most; a result ends the loop.
+						DateTime end = DateTime.Now.AddSeconds(10);
 						while (newDoc == null)
 						{
 							try
@@ -116,9 +118,12 @@ namespace TalsaRa
 								}
 
 								newDoc = converter.Convert<DrawDoc>(doc, dpi) as DrawDoc;
+								break;
 							}
 							catch
 							{
+								if (DateTime.Now > end)
+									throw;
 								System.Windows.Forms.Application.DoEvents();
 							}
 						}

@@ -51,15 +51,8 @@ namespace TalsaRa
                         if (!ArchiveLoader.IsArchive(str))
                         {
                             Document[] docs = (new FileLoadProvider(new string[] { str}, capture).Load());
-                            if (!oneDoc)
-                            {
-                                foreach (Document doc in docs)
-                                    contr.Application.Documents.Add(doc);
-                            }
-                            else
-                            {
-                                tempDocs.AddRange(docs);
-                            }
+                            // Handed to the UI thread: the completion adds them, or makes one document of them.
+                            tempDocs.AddRange(docs);
                         }
                     }
                     e.Result = tempDocs.ToArray();

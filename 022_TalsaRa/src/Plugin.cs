@@ -19,6 +19,8 @@ namespace TalsaRa
 
         private RemotePlugin remotePlugin;
 
+        private AppDomain domain;
+
         /// <summary>
         /// Загружает определенный тип из сборки.
         /// </summary>
@@ -30,9 +32,8 @@ namespace TalsaRa
         {
             AppDomain domain = currentDomain ? AppDomain.CurrentDomain : AppDomain.CreateDomain(Path.GetFileNameWithoutExtension(fileName));
             RemotePlugin rp = currentDomain ? new RemotePlugin() : (RemotePlugin)domain.CreateInstanceAndUnwrap(Assembly.GetAssembly(typeof(RemotePlugin)).FullName, typeof(RemotePlugin).FullName);
-            rp.Domain = domain;
             rp.LoadAssembly(fileName, sourceType);
-            return new Plugin() { remotePlugin = rp };
+            return new Plugin() { remotePlugin = rp, domain = domain };
         }
 
         /// <summary>
@@ -130,21 +131,25 @@ namespace TalsaRa
 
         public void Dispose()
         {
-            remotePlugin.Dispose();
+            Unload();
         }
 
+        /// <summary>
+        /// Выгрузит домен плагина из потока вызывающего: поток, работающий внутри домена, прерывается вместе с ним.
+        /// </summary>
         public void Unload()
         {
-            remotePlugin.Unload();
+            if (domain != null && !domain.IsDefaultAppDomain() && !domain.IsFinalizingForUnload())
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
-        private class RemotePlugin : MarshalByRefObject, IDisposable
+        private class RemotePlugin : MarshalByRefObject
         {
 
             public RemotePlugin()
             { }
-
-            public AppDomain Domain { get; set; }
 
             /// <summary>
             /// Вернёт массив объектов-типов загруженной сборки.
@@ -299,17 +304,6 @@ namespace TalsaRa
             }
 
             public bool IsEmpty { get { return Types.Length == 0; } }
-
-            public void Dispose()
-            { Unload(); }
-
-            public void Unload()
-            {
-                if (Domain != null && !Domain.IsDefaultAppDomain() && !Domain.IsFinalizingForUnload())
-                {
-                    AppDomain.Unload(Domain);
-                }
-            }
 
 
 

@@ -119,6 +119,7 @@ namespace TalsaRa
             catch (ThreadAbortException)
             {
                 Thread.ResetAbort();
+                e.Cancel = true;
             }
         }
 
@@ -139,8 +140,8 @@ namespace TalsaRa
             {
                 throw;
             }
+            // Завершение (отменённое) поднимет базовый воркер, когда прерванный поток выйдет из OnDoWork.
             IsAborted = true;
-            OnRunWorkerCompleted(new RunWorkerCompletedEventArgs(null, null, true));
         }
 
         //Статичні методи.

@@ -128,7 +128,7 @@ namespace TalsaRa
                         }
                         else
                         {
-                            outPath = Path.Combine(Path.GetTempPath(), uri.Authority + "_" + webClient.GetHashCode() + "_temp" + Path.GetExtension(uri.OriginalString));
+                            outPath = Path.Combine(Path.GetTempPath(), uri.Host + "_" + webClient.GetHashCode() + "_temp" + Path.GetExtension(uri.AbsolutePath));
                             webClient.DownloadFile(uri, outPath);
                             if (type == "ArchiveDoc")
                             {

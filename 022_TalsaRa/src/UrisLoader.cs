@@ -90,17 +90,8 @@ namespace TalsaRa
 								new UriLoadProvider(new Uri[] { uri_1 }, i_capture).Load()
 							);
 
-							if (!oneDoc)
-							{
-								foreach (Document doc in documents_1)
-								{
-									contr.Application.Documents.Add(doc);
-								}
-							}
-							else
-							{
-								documents.AddRange(documents_1);
-							}
+							// Handed to the UI thread: the completion adds them, or makes one document of them.
+							documents.AddRange(documents_1);
 						}
 					}
 					

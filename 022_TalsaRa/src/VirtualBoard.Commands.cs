@@ -484,9 +484,11 @@ namespace TalsaRa {
 							file.Filter = "Image files|*.bmp;*.dib;*.rle;*.jpeg2000;*.jre;*.jfif;*.jpg;*.jpeg;*.jpe;*" +
 								".png;*.tiff;*.tif;*.gif;*.ico;*.exif;*.exf;*.emf;*.wmf;*.pcx";
 							if(file.ShowDialog() == DialogResult.OK) { // load image
+								// A copy: an image read from a stream needs the stream for its whole life.
 								using(Stream fs = new FileStream(file.FileName, FileMode.Open,
 									FileAccess.Read, FileShare.ReadWrite))
-									ToolPicture = System.Drawing.Image.FromStream(fs);
+								using(System.Drawing.Image img = System.Drawing.Image.FromStream(fs))
+									ToolPicture = new System.Drawing.Bitmap(img);
 							} else { // make empty bitmap
 								System.Drawing.Image img = new System.Drawing.Bitmap(100, 100,
 									System.Drawing.Imaging.PixelFormat.Format32bppArgb);

@@ -812,7 +812,7 @@ namespace TalsaRa
                             replacePages.Add(replaceObjects[i]);
                         }
                     }
-                    else
+                    else if (replaceObjects.Length == 1)
                     {
                         for (int i = 0; i < doc.SelectedPageIndices.Count; i++)
                         {
@@ -845,7 +845,9 @@ namespace TalsaRa
         #region Helpers
         static void EndLoad(RunWorkerCompletedEventArgs e, DrawDoc curDoc, LocationType type, DoObjects doObjects)
         {
-            if (e.Cancelled || e.Result == null)
+            if (e.Error != null)
+                new DalvetoException(e.Error);
+            if (e.Cancelled || e.Error != null || e.Result == null)
             {
                 ToolkitLib.Toolkit.FlushMemory();
                 return;
