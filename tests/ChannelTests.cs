@@ -57,6 +57,15 @@ namespace Tests
             stream.Flush();
         }
 
+        // A close-document frame, which hands on no packet, and a language frame: one write, read at once.
+        static byte[] CloseDocAndLanguage(string language)
+        {
+            var frames = new MemoryStream();
+            WriteFrame(frames, PipeCommand.CLOSE_DOC, new byte[] { 1, (byte)'d' });
+            WriteFrame(frames, PipeCommand.LANGUAGE, new[] { (byte)language.Length }.Concat(Encoding.ASCII.GetBytes(language)).ToArray());
+            return frames.ToArray();
+        }
+
         [Fact]
         public void FramesTheBoardWritesAreReadBackByTheBoardAsTheHostPassesThemOn()
         {
@@ -72,7 +81,7 @@ namespace Tests
                 output.Start(5000);
                 input.Start(5000);
                 Assert.True(accepted.Wait(5000));
-                Func<PacketItem, PacketItem> pass = sent =>
+                Action<PacketItem> forward = sent =>
                 {
                     output.Send(new[] { sent });
                     var frame = ReadFrame(host);
@@ -86,6 +95,10 @@ namespace Tests
                         body = ein.Concat(new byte[] { 4 }).Concat(Encoding.ASCII.GetBytes("Anna")).Concat(body.Skip(at)).ToArray();
                     }
                     WriteFrame(back, frame.Item1, body);
+                };
+                Func<PacketItem, PacketItem> pass = sent =>
+                {
+                    forward(sent);
                     PacketItem item;
                     Assert.True(received.TryTake(out item, 5000));
                     return item;
@@ -105,8 +118,73 @@ namespace Tests
                 Assert.Equal("Russian", pass(new PacketItem(PipeCommand.LANGUAGE, PacketCommand.PACKET_NONE, DateTime.Now, "Russian")).Object[0]);
                 Assert.Equal(1234L, pass(new PacketItem(PipeCommand.GET_CHANGES, PacketCommand.PACKET_NONE, new DateTime(1234), null)).Object[0]);
                 Assert.Equal(PipeCommand.CLOSE_PROGRAM, pass(new PacketItem(PipeCommand.CLOSE_PROGRAM, PacketCommand.PACKET_NONE, DateTime.Now, null)).PipeCommand);
+
+                // A packet that holds another type than the board's is dropped, not built.
+                forward(new PacketItem(PipeCommand.PACKET, PacketCommand.PACKET_NORMAL, record.TimeStamp, record, new Version(1, 0)));
+                Assert.Equal("English", pass(new PacketItem(PipeCommand.LANGUAGE, PacketCommand.PACKET_NONE, DateTime.Now, "English")).Object[0]);
+
+                // A command that hands on no packet does not hold back the next one read with it.
+                byte[] frames = CloseDocAndLanguage("German");
+                back.Write(frames, 0, frames.Length);
+                PacketItem language;
+                Assert.True(received.TryTake(out language, 5000));
+                Assert.Equal("German", language.Object[0]);
+
+                // Stopped, the ends connect again.
+                input.Stop();
+                output.Stop();
+                host.Disconnect();
+                back.Disconnect();
+                accepted = Task.Factory.StartNew(() => { host.WaitForConnection(); back.WaitForConnection(); }, TaskCreationOptions.LongRunning);
+                output.Restart(5000);
+                input.Restart(5000);
+                Assert.True(accepted.Wait(5000));
+                Assert.Equal("Russian", pass(new PacketItem(PipeCommand.LANGUAGE, PacketCommand.PACKET_NONE, DateTime.Now, "Russian")).Object[0]);
                 output.Stop();
             }
+        }
+
+        [Fact]
+        public void ServerEndsReadEveryCommandAndTakeANewBoardAfterABrokenOne()
+        {
+            string name = "ChannelTests" + Guid.NewGuid().ToString("N");
+            var input = new ServerPipeInPacketManager(name + "Out", 10);
+            var output = new ServerPipeOutPacketManager(name + "In", 10);
+            var received = new BlockingCollection<PacketItem>();
+            input.Received += (sender, e) => Array.ForEach(e.Packets, received.Add);
+            input.Start();
+            output.Start();
+            using (var board = new NamedPipeClientStream(".", name + "Out", PipeDirection.Out))
+            {
+                board.Connect(5000);
+                // A command that hands on no packet does not hold back the next one read with it.
+                byte[] frames = CloseDocAndLanguage("German");
+                board.Write(frames, 0, frames.Length);
+                PacketItem language;
+                Assert.True(received.TryTake(out language, 5000));
+                Assert.Equal("German", language.Object[0]);
+            }
+
+            // A board that broke off while the end wrote to it makes way for the next one.
+            var sent = new[] { new PacketItem(PipeCommand.LANGUAGE, PacketCommand.PACKET_NONE, DateTime.Now, "Russian") };
+            using (var board = new NamedPipeClientStream(".", name + "In", PipeDirection.In))
+            {
+                board.Connect(5000);
+                Assert.True(SpinWait.SpinUntil(() => output.IsConnected, 5000));
+            }
+            output.Send(sent);
+            Assert.True(SpinWait.SpinUntil(() => !output.IsConnected, 5000));
+            output.Restart();
+            using (var board = new NamedPipeClientStream(".", name + "In", PipeDirection.In))
+            {
+                board.Connect(5000);
+                Assert.True(SpinWait.SpinUntil(() => output.IsConnected, 5000));
+                output.Send(sent);
+                Assert.Equal(PipeCommand.LANGUAGE, Within(() => ReadFrame(board)).Item1);
+            }
+
+            output.Stop();
+            input.Stop();
         }
 
         [Fact]

@@ -40,6 +40,8 @@ namespace Tests
             DrawDoc doc = new DrawDoc();
             doc.Pages.Add(SamplePage());
             doc.Pages.Add(new DrawPage(new Size(50, 40), Color.Blue));
+            doc.Pages[1].Objects.Add(new DrawString("text", new Font(FontFamily.GenericSansSerif, 10), 10, new RectangleF(0, 0, 40, 20), null));
+            doc.Pages[1].Objects.Add(new DrawImage(new Bitmap(4, 4)));
             doc.ActivePageIndex = 0;
             doc.ViewScale = 2;
             string path = TempPath("doc.svbd");
@@ -64,6 +66,12 @@ namespace Tests
                 Assert.Equal(a.Pen.Width, b.Pen.Width);
             }
             Assert.Equal(page.ToImage().GetPixel(20, 15), copy.ToImage().GetPixel(20, 15));
+            Assert.Equal("text", ((DrawString)loaded.Pages[1].Objects[0]).String);
+
+            // A file that holds other types than a board's is refused, not built.
+            using (FileStream fs = File.Create(path))
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(fs, new Version(1, 0));
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => new DrawDoc(path).Load());
         }
 
         [Fact]

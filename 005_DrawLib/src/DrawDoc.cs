@@ -132,7 +132,7 @@ namespace DrawLib
             if (!String.IsNullOrEmpty(Path) && IsSupportedFormat(Path))
                 using (Stream fs = Uri == null ? new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite) : WebRequest.Create(Uri).GetResponse().GetResponseStream())
                 {
-                    IFormatter fmt = new BinaryFormatter();
+                    IFormatter fmt = new BinaryFormatter() { Binder = new DrawBinder() };
                     Init(fmt.Deserialize(fs) as DrawDoc);
                 }
             return base.Load();

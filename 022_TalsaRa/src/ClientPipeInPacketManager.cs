@@ -4,6 +4,7 @@ using System.Text;
 using System.IO.Pipes;
 using System.Windows.Forms;
 using DocOrg;
+using DrawLib;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Runtime.Serialization;
@@ -161,8 +162,6 @@ namespace TalsaRa
         /// </summary>
         public override void Start()
         {
-            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.In, PipeOptions.Asynchronous);
-
             this.Restart();
         }
 
@@ -173,8 +172,6 @@ namespace TalsaRa
         /// Specify System.Threading.Timeout.Infinite to wait indefinitely.</param>
         public void Start(int timeout)
         {
-            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.In, PipeOptions.Asynchronous);
-
             this.Restart(timeout);
         }
 
@@ -183,6 +180,9 @@ namespace TalsaRa
         /// </summary>
         public override void Restart()
         {
+            // A stopped pipe cannot connect again: each start connects a new one.
+            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.In, PipeOptions.Asynchronous);
+
             if (Started != null)
                 Started(this, new PacketEventArgs());
 
@@ -204,6 +204,8 @@ namespace TalsaRa
         /// Specify System.Threading.Timeout.Infinite to wait indefinitely.</param>
         public void Restart(int timeout)
         {
+            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.In, PipeOptions.Asynchronous);
+
             if (Started != null)
                 Started(this, new PacketEventArgs());
 
@@ -311,7 +313,7 @@ namespace TalsaRa
 
                             // Deserialize packets.
                             MemoryStream memory = new MemoryStream(serializedPackets);
-                            IFormatter formatter = new BinaryFormatter();
+                            IFormatter formatter = new BinaryFormatter() { Binder = new DrawBinder(typeof(PacketItem).Assembly) };
                             List<PacketItem> packets = new List<PacketItem>();
 
                             try
@@ -416,7 +418,22 @@ namespace TalsaRa
         /// <param name="result">AsyncResult object.</param>
         private void ClientReceiveCallback(IAsyncResult result)
         {
-            int bytesCount = pipeClient.EndRead(result);
+            int bytesCount;
+
+            try
+            {
+                bytesCount = pipeClient.EndRead(result);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Stop or Dispose closed the pipe while the read waited.
+                return;
+            }
+            catch (IOException)
+            {
+                // The pipe broke while the read waited: it has ended.
+                bytesCount = 0;
+            }
 
             if (bytesCount != 0)
             {
@@ -430,12 +447,14 @@ namespace TalsaRa
 
                     while (receivedBytes.Count > 0)
                     {
+                        int count = receivedBytes.Count;
                         PacketItem[] packets = Receive();
 
-                        if (isContinueReceive || packets == null)
+                        // A command that returns no packets goes on to the next one; an incomplete packet waits for more bytes.
+                        if (isContinueReceive || receivedBytes.Count == count)
                             break;
 
-                        if (Received != null)
+                        if (Received != null && packets != null)
                         {
                             PacketEventArgs e = new PacketEventArgs();
 

@@ -124,8 +124,6 @@ namespace TalsaRa
         /// </summary>
         public override void Start()
         {
-            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.Out, PipeOptions.Asynchronous);
-
             this.Restart();
         }
 
@@ -136,8 +134,6 @@ namespace TalsaRa
         /// Specify System.Threading.Timeout.Infinite to wait indefinitely.</param>
         public void Start(int timeout)
         {
-            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.Out, PipeOptions.Asynchronous);
-
             this.Restart(timeout);
         }
 
@@ -146,6 +142,9 @@ namespace TalsaRa
         /// </summary>
         public override void Restart()
         {
+            // A stopped pipe cannot connect again: each start connects a new one.
+            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.Out, PipeOptions.Asynchronous);
+
             if (Started != null)
                 Started(this, new PacketEventArgs());
 
@@ -165,6 +164,8 @@ namespace TalsaRa
         /// Specify System.Threading.Timeout.Infinite to wait indefinitely.</param>
         public void Restart(int timeout)
         {
+            pipeClient = new NamedPipeClientStream(ServerName, Name, PipeDirection.Out, PipeOptions.Asynchronous);
+
             if (Started != null)
                 Started(this, new PacketEventArgs());
 
@@ -369,7 +370,13 @@ namespace TalsaRa
         /// <param name="result">AsyncResult object.</param>
         private void ClientSendCallback(IAsyncResult result)
         {
-            pipeClient.EndWrite(result);
+            try
+            {
+                pipeClient.EndWrite(result);
+            }
+            catch (IOException)
+            {
+            }
         }
 
         /// <summary>

@@ -563,9 +563,13 @@ namespace TalsaRa
 										return;
 									}
 
-									IsReceived = !Array.Exists(args.Packets, p => p.PipeCommand == PipeCommand.GET_CHANGES || p.PipeCommand == PipeCommand.IS_CHANGES);
-									Receive(args.Packets);
-									IsReceived = false;
+									// One batch at a time, so that no worker clears the flag while another applies its packets.
+									lock (lockObject)
+									{
+										IsReceived = !Array.Exists(args.Packets, p => p.PipeCommand == PipeCommand.GET_CHANGES || p.PipeCommand == PipeCommand.IS_CHANGES);
+										Receive(args.Packets);
+										IsReceived = false;
+									}
 								}; worker1.RunWorkerAsync(e1);
 							}
 						};
@@ -612,9 +616,12 @@ namespace TalsaRa
 								return;
 							}
 
-							IsReceived = true;
-							Receive(args.Packets);
-							IsReceived = false;
+							lock (lockObject)
+							{
+								IsReceived = true;
+								Receive(args.Packets);
+								IsReceived = false;
+							}
 						}; worker1.RunWorkerAsync(e1);
 					}
 				};

@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Windows.Forms;
+using DrawLib;
 
 namespace TalsaRa
 {
@@ -58,7 +59,15 @@ namespace TalsaRa
 
         private void ClientConnect(IAsyncResult result)
         {
-            pipeServer.EndWaitForConnection(result);
+            try
+            {
+                pipeServer.EndWaitForConnection(result);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Stop closed the pipe while it waited for a client.
+                return;
+            }
 
             if (!pipeServer.IsConnected)
             {
@@ -85,8 +94,9 @@ namespace TalsaRa
 
         public void Disconnect()
         {
-            if (pipeServer.IsConnected)
-                pipeServer.Disconnect();
+            // Also a client that broke off, which IsConnected no longer counts; without a client there is none to drop.
+            try { pipeServer.Disconnect(); }
+            catch (InvalidOperationException) { }
         }
 
         public override PacketItem[] Receive()
@@ -140,7 +150,7 @@ namespace TalsaRa
                     receivedBytes.RemoveRange(0, dataLength);
                     crc32.ComputeHash(data);
                     MemoryStream memoryStream = new MemoryStream(data);
-                    IFormatter formatter = new BinaryFormatter();
+                    IFormatter formatter = new BinaryFormatter() { Binder = new DrawBinder(typeof(PacketItem).Assembly) };
                     List<PacketItem> packets = new List<PacketItem>();
                     try
                     {
@@ -227,7 +237,16 @@ namespace TalsaRa
 
         private void ServerReceiveCallback(IAsyncResult result)
         {
-            int read = pipeServer.EndRead(result);
+            int read;
+            try
+            {
+                read = pipeServer.EndRead(result);
+            }
+            catch (Exception)
+            {
+                // Stop disconnected and closed the pipe while the read waited.
+                return;
+            }
             if (read != 0)
             {
                 try 
@@ -239,10 +258,12 @@ namespace TalsaRa
 
                     while (receivedBytes.Count > 0)
                     {
+                        int count = receivedBytes.Count;
                         PacketItem[] packets = Receive();
-                        if (isContinueReceive || packets == null) break;
+                        // A command that returns no packets goes on to the next one; an incomplete packet waits for more bytes.
+                        if (isContinueReceive || receivedBytes.Count == count) break;
 
-                        if (Received != null)
+                        if (Received != null && packets != null)
                         {
                             PacketEventArgs eventArgs = new PacketEventArgs();
                             eventArgs.Packets = packets;

@@ -103,8 +103,15 @@ namespace TalsaRa
         private void ClientConnect(IAsyncResult result)
         {
             // Runs on a thread-pool thread when the wait ends. EndWaitForConnection rethrows any
-            // error that happened during the wait.
-            pipeServer.EndWaitForConnection(result);
+            // error that happened during the wait; after Stop the pipe is closed and the wait ends there.
+            try
+            {
+                pipeServer.EndWaitForConnection(result);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
             if (!pipeServer.IsConnected) pipeServer.Close();
         }
 
@@ -113,9 +120,9 @@ namespace TalsaRa
         /// </summary>
         public void Disconnect()
         {
-            // Acts only on an existing connection, so calling it while idle or waiting does
-            // nothing.
-            if (pipeServer.IsConnected) pipeServer.Disconnect();
+            // Acts only on an existing connection, also a broken one that IsConnected no longer
+            // counts, so calling it while idle or waiting does nothing.
+            try { pipeServer.Disconnect(); } catch (InvalidOperationException) { }
         }
         /// <summary>
         /// остановка
@@ -349,8 +356,14 @@ namespace TalsaRa
         private void ServerSendCallback(IAsyncResult result) 
         {
             // Runs on a callback thread. EndWrite completes the write and rethrows any I/O error
-            // from it.
-            pipeServer.EndWrite(result);            
+            // from it, such as a client that broke off; the frame is then lost, as one sent with no client.
+            try
+            {
+                pipeServer.EndWrite(result);
+            }
+            catch (IOException)
+            {
+            }
         }
     }
 }
