@@ -31,17 +31,21 @@ namespace DrawLib
         readonly Assembly[] assemblies;
 
         /// <summary>
+        /// Assemblies in which a name is resolved: the admitted ones and the framework's, so no other assembly is loaded.
+        /// </summary>
+        readonly Assembly[] known;
+
+        /// <summary>
         /// Admits the types of DrawLib, of DocOrg and of the given assemblies.
         /// </summary>
         public DrawBinder(params Assembly[] assemblies)
         {
             this.assemblies = assemblies.Concat(new Assembly[] { typeof(DrawDoc).Assembly, typeof(Document).Assembly }).ToArray();
+            known = this.assemblies.Concat(new Assembly[] { typeof(object).Assembly, typeof(Color).Assembly }).ToArray();
         }
 
         public override Type BindToType(string assemblyName, string typeName)
         {
-            // A name resolves only in these assemblies and the framework's, so no other assembly is loaded.
-            Assembly[] known = assemblies.Concat(new Assembly[] { typeof(object).Assembly, typeof(Color).Assembly }).ToArray();
             Type type = Type.GetType(typeName + ", " + assemblyName, name => known.FirstOrDefault(a => a.GetName().Name == name.Name), null, false);
             if (type == null || !IsAdmitted(type))
                 throw new SerializationException("Type " + typeName + ", " + assemblyName + " is not allowed here.");
