@@ -216,7 +216,12 @@ namespace Tests
             copy.Save(Path.Combine(dir, "form.pdf"));
             copy.Dispose();
             Assert.Equal(1, PdfPages(Path.Combine(dir, "form.pdf")));
+            // The source disposed first leaves the form its clone shares open.
+            copy = form.Clone();
             form.Dispose();
+            copy.Save(Path.Combine(dir, "copy.pdf"));
+            copy.Dispose();
+            Assert.Equal(1, PdfPages(Path.Combine(dir, "copy.pdf")));
         }
     }
 }

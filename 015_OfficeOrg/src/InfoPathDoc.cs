@@ -109,8 +109,9 @@ namespace OfficeOrg
         public override void Dispose()
         {
             // An application that QuitAllInstances has quit is no longer listed, and its forms
-            // went with it; one shared with clones is listed once per document using it.
-            if (IsLoaded && Document != null && applInstaces.Contains(Application))
+            // went with it; one shared with clones is listed once per document using it, and the
+            // last of them closes the form they share.
+            if (IsLoaded && Document != null && applInstaces.Count(appl => appl == Application) == 1)
                 Application.XDocuments.Close(0);
 
             if (applInstaces.Remove(Application) && !applInstaces.Contains(Application))
