@@ -1,5 +1,5 @@
 #!/bin/sh
-# Registers the Office stand-in the way an installed Office is found (015_OfficeOrg/src/OfficeInfo.cs): an
+# Registers the Office stand-in the way an installed Office is found (OfficeOrg/OfficeInfo.cs): an
 # App Paths key per Office program in Mono's LocalMachine registry (kept under /etc/mono/registry, so run it
 # as root), whose default value names the LibreOffice program that does that program's work. OneNote and
 # InfoPath are left out: nothing here reads their files, so the program skips them as not installed.
