@@ -20,7 +20,7 @@ namespace DocOrg {
         /// <returns>変換後のデータ。</returns>
         public Document Convert<T1>(Document doc, params object[] parameters) where T1 : Document {
             if (doc is T) {
-                return (Document)this.Convert<T1>(doc as T, parameters);
+                return this.Convert<T1>(doc as T, parameters);
             } else {
                 return null;
             }
