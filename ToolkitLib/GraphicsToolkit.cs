@@ -112,12 +112,12 @@ namespace ToolkitLib
                 {
                     if (bitmap.GetPixel(xi, yi).ToArgb() != transparentColor.ToArgb())
                     {
-                        int x0 = yi;
+                        int y0 = yi;
                         do
                         {
                             if (++yi >= bitmap.Height) break;
                         } while (bitmap.GetPixel(xi, yi).ToArgb() != transparentColor.ToArgb());
-                        rgn.Union(Rectangle.FromLTRB(xi, x0, xi + 1, yi));
+                        rgn.Union(Rectangle.FromLTRB(xi, y0, xi + 1, yi));
                     }
                 }
             }
