@@ -39,8 +39,8 @@ namespace ToolkitLib
         }
         public static bool IsLocalConnected()
         {
-           int connString = 0;
-           return WinAPI.InternetGetConnectedState(out connString, 0);
+           int flags = 0;
+           return WinAPI.InternetGetConnectedState(out flags, 0);
         }
 
         public static bool IsInternetConnected()
