@@ -116,7 +116,7 @@ namespace OfficeOrg
             object Nothing = Type.Missing;
             // A fixed string goes into the PasswordDocument slot, which is the fifth argument of
             // Open, so this overload never uses a caller-supplied password.
-            object empty = "?#nonsense@$";
+            object pwd = "?#nonsense@$";
 
             if (File.Exists(Path))
             {
@@ -124,7 +124,7 @@ namespace OfficeOrg
                 {
                     Document =
                         Application.Documents.Open(ref path, ref Nothing, ref readOnly,
-                                                   ref Nothing, ref empty, ref Nothing,
+                                                   ref Nothing, ref pwd, ref Nothing,
                                                    ref Nothing, ref Nothing, ref Nothing,
                                                    ref Nothing, ref Nothing, ref visible,
                                                    ref Nothing, ref Nothing, ref Nothing,
@@ -155,7 +155,7 @@ namespace OfficeOrg
             object visible = true;
             object readOnly = ReadOnly;
             object Nothing = Type.Missing;
-            object empty = password;
+            object pwd = password;
 
             if (File.Exists(Path))
             {
@@ -163,7 +163,7 @@ namespace OfficeOrg
                 {
                     Document =
                         Application.Documents.Open(ref path, ref Nothing, ref readOnly,
-                                                   ref Nothing, ref empty, ref Nothing,
+                                                   ref Nothing, ref pwd, ref Nothing,
                                                    ref Nothing, ref Nothing, ref Nothing,
                                                    ref Nothing, ref Nothing, ref visible,
                                                    ref Nothing, ref Nothing, ref Nothing,
@@ -250,7 +250,7 @@ namespace OfficeOrg
         {
             object Nothing = Type.Missing;
             object objPath = path;
-            object objNull = null;
+            object fileFormat = null;
             // Password reaches SaveAs only when it is set; otherwise the Password slot stays
             // missing.
             object pwd = string.IsNullOrEmpty(Password) ? Type.Missing : Password;
@@ -265,25 +265,25 @@ namespace OfficeOrg
                         // itself.
                         Application.ActivePrinter = "Microsoft Office Document Image Writer";
                         object file=path;
-                        object fromPage = false;
+                        object objFalse = false;
                         object objFile = (object)file;
-                        object background = (object)true;
-                        // By position, fromPage (false) fills Background and Append, objFile fills
-                        // OutputFileName, and background (true) fills PrintToFile, so the print
+                        object printToFile = (object)true;
+                        // By position, objFalse fills Background and Append, objFile fills
+                        // OutputFileName, and printToFile (true) fills PrintToFile, so the print
                         // lands in the file at path.
-                        Document.PrintOut(ref fromPage, ref fromPage, ref Nothing, ref objFile,
+                        Document.PrintOut(ref objFalse, ref objFalse, ref Nothing, ref objFile,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
-                            ref Nothing, ref Nothing, ref background, ref Nothing, ref Nothing, 
+                            ref Nothing, ref Nothing, ref printToFile, ref Nothing, ref Nothing, 
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing);
                         break;
                     }
                 case ".doc":
                 case ".docx":
                     {
-                        // Each SaveAs branch differs only in the format value placed in objNull,
+                        // Each SaveAs branch differs only in the format value placed in fileFormat,
                         // while pwd always sits in the Password slot; .docx takes the XML format.
-                        objNull = (object)(System.IO.Path.GetExtension(path).ToLower() == ".docx" ? Word.WdSaveFormat.wdFormatXMLDocument : Word.WdSaveFormat.wdFormatDocument);
-                        Document.SaveAs(ref objPath, ref objNull,
+                        fileFormat = (object)(System.IO.Path.GetExtension(path).ToLower() == ".docx" ? Word.WdSaveFormat.wdFormatXMLDocument : Word.WdSaveFormat.wdFormatDocument);
+                        Document.SaveAs(ref objPath, ref fileFormat,
                             ref Nothing, ref pwd, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
@@ -297,8 +297,8 @@ namespace OfficeOrg
                 case ".mht":
                 case ".mhtml":
                     {
-                        objNull = (object)Word.WdSaveFormat.wdFormatWebArchive;
-                        Document.SaveAs(ref objPath, ref objNull,
+                        fileFormat = (object)Word.WdSaveFormat.wdFormatWebArchive;
+                        Document.SaveAs(ref objPath, ref fileFormat,
                             ref Nothing, ref pwd, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
@@ -308,8 +308,8 @@ namespace OfficeOrg
                 case ".htm":
                 case ".html":
                     {
-                        objNull = (object)Word.WdSaveFormat.wdFormatHTML;
-                        Document.SaveAs(ref objPath, ref objNull,
+                        fileFormat = (object)Word.WdSaveFormat.wdFormatHTML;
+                        Document.SaveAs(ref objPath, ref fileFormat,
                             ref Nothing, ref pwd, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
@@ -318,8 +318,8 @@ namespace OfficeOrg
                     }
                 case ".rtf":
                     {
-                        objNull = (object)Word.WdSaveFormat.wdFormatRTF;
-                        Document.SaveAs(ref objPath, ref objNull,
+                        fileFormat = (object)Word.WdSaveFormat.wdFormatRTF;
+                        Document.SaveAs(ref objPath, ref fileFormat,
                               ref Nothing, ref pwd, ref Nothing, ref Nothing,
                               ref Nothing, ref Nothing, ref Nothing, ref Nothing,
                               ref Nothing, ref Nothing, ref Nothing, ref Nothing,
@@ -350,8 +350,8 @@ namespace OfficeOrg
         /// </summary>
         public int GetTotalPages()
         {
-            object missing = false;
-            return Document.ComputeStatistics(Word.WdStatistic.wdStatisticPages, ref missing);
+            object includeFootnotesAndEndnotes = false;
+            return Document.ComputeStatistics(Word.WdStatistic.wdStatisticPages, ref includeFootnotesAndEndnotes);
         }
     }
 }
