@@ -266,8 +266,8 @@ namespace OfficeOrg
                         Application.ActivePrinter = "Microsoft Office Document Image Writer";
                         object file=path;
                         object objFalse = false;
-                        object objFile = (object)file;
-                        object printToFile = (object)true;
+                        object objFile = file;
+                        object printToFile = true;
                         // By position, objFalse fills Background and Append, objFile fills
                         // OutputFileName, and printToFile (true) fills PrintToFile, so the print
                         // lands in the file at path.
@@ -282,7 +282,7 @@ namespace OfficeOrg
                     {
                         // Each SaveAs branch differs only in the format value placed in fileFormat,
                         // while pwd always sits in the Password slot; .docx takes the XML format.
-                        fileFormat = (object)(System.IO.Path.GetExtension(path).ToLower() == ".docx" ? Word.WdSaveFormat.wdFormatXMLDocument : Word.WdSaveFormat.wdFormatDocument);
+                        fileFormat = System.IO.Path.GetExtension(path).ToLower() == ".docx" ? Word.WdSaveFormat.wdFormatXMLDocument : Word.WdSaveFormat.wdFormatDocument;
                         Document.SaveAs(ref objPath, ref fileFormat,
                             ref Nothing, ref pwd, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
@@ -297,7 +297,7 @@ namespace OfficeOrg
                 case ".mht":
                 case ".mhtml":
                     {
-                        fileFormat = (object)Word.WdSaveFormat.wdFormatWebArchive;
+                        fileFormat = Word.WdSaveFormat.wdFormatWebArchive;
                         Document.SaveAs(ref objPath, ref fileFormat,
                             ref Nothing, ref pwd, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
@@ -308,7 +308,7 @@ namespace OfficeOrg
                 case ".htm":
                 case ".html":
                     {
-                        fileFormat = (object)Word.WdSaveFormat.wdFormatHTML;
+                        fileFormat = Word.WdSaveFormat.wdFormatHTML;
                         Document.SaveAs(ref objPath, ref fileFormat,
                             ref Nothing, ref pwd, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
@@ -318,7 +318,7 @@ namespace OfficeOrg
                     }
                 case ".rtf":
                     {
-                        fileFormat = (object)Word.WdSaveFormat.wdFormatRTF;
+                        fileFormat = Word.WdSaveFormat.wdFormatRTF;
                         Document.SaveAs(ref objPath, ref fileFormat,
                               ref Nothing, ref pwd, ref Nothing, ref Nothing,
                               ref Nothing, ref Nothing, ref Nothing, ref Nothing,
