@@ -102,8 +102,7 @@ namespace OfficeOrg
             {
                 Document = Application.XDocuments.Open(Path, 2);
             }
-            bool result = base.Load();
-            return result;
+            return base.Load();
         }
 
         public override void Dispose()

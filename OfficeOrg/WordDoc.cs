@@ -266,12 +266,11 @@ namespace OfficeOrg
                         Application.ActivePrinter = "Microsoft Office Document Image Writer";
                         object file=path;
                         object objFalse = false;
-                        object objFile = file;
                         object printToFile = true;
-                        // By position, objFalse fills Background and Append, objFile fills
+                        // By position, objFalse fills Background and Append, file fills
                         // OutputFileName, and printToFile (true) fills PrintToFile, so the print
                         // lands in the file at path.
-                        Document.PrintOut(ref objFalse, ref objFalse, ref Nothing, ref objFile,
+                        Document.PrintOut(ref objFalse, ref objFalse, ref Nothing, ref file,
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing,
                             ref Nothing, ref Nothing, ref printToFile, ref Nothing, ref Nothing, 
                             ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing);
