@@ -450,12 +450,12 @@ namespace TalsaRa
 						{
 							string docID = (string)packet.Object[0];
 							string pageID = (string)packet.Object[1];
-							int height = (int)packet.Object[2];
-							int width = (int)packet.Object[3];
+							int width = (int)packet.Object[2];
+							int height = (int)packet.Object[3];
 							int bits = (int)packet.Object[4];
 							byte[] data = (byte[])packet.Object[5];
 
-							DrawImage img = new DrawImage(height, width, bits, data, true);
+							DrawImage img = new DrawImage(width, height, bits, data, true);
 							if (Application.Documents.Contains(docID))
 							{
 								DrawDoc doc = Application.Documents[docID] as DrawDoc;
