@@ -425,18 +425,18 @@ namespace TalsaRa
 				{
 					case PipeCommand.GET_CHANGES:
 						long time = (long)packet.Object[0];
-						ActionRecord[] list;
+						ActionRecord[] records;
 						if (time == 0)
 						{
-							list = this.Log.GetRange();
+							records = this.Log.GetRange();
 						}
 						else
 						{
-							list = this.Log.GetRange(new DateTime(time), ActionLog.ActionDateTimeKind.After);
+							records = this.Log.GetRange(new DateTime(time), ActionLog.ActionDateTimeKind.After);
 						}
 						List<PacketItem> temp = new List<PacketItem>();
 						{
-							foreach (ActionRecord r in list)
+							foreach (ActionRecord r in records)
 							{
 								temp.Add(new PacketItem(PipeCommand.PACKET, PacketCommand.PACKET_NORMAL, r.TimeStamp, r));
 							}
