@@ -364,7 +364,7 @@ namespace TalsaRa
                             receivedBytes.RemoveRange(0, 1 + pageIDLength);
                             break;
                         case PipeCommand.START_PROGRAM:
-                            receivedBytes.RemoveRange(0, 4);
+                            receivedBytes.RemoveRange(0, einLength);
                             break;
                         case PipeCommand.LANGUAGE:
                             byte length = receivedBytes[0];

@@ -103,7 +103,7 @@ namespace TalsaRa
         {
             if (receivedBytes.Count == 0)
                 return null;
-            else if (isContinueReceive == false && receivedBytes.Count >= (idBytes.Length + 4 + 4))
+            else if (isContinueReceive == false && receivedBytes.Count >= (idBytes.Length + commandLength + packetLength))
             {
                 receivedBytes.RemoveRange(0, idBytes.Length);
                 pipeCommand = (PipeCommand)Enum.ToObject(typeof(PacketCommand), BitConverter.ToInt32(receivedBytes.GetRange(0, commandLength).ToArray(), 0));

@@ -340,7 +340,7 @@ namespace TalsaRa
             // Inserts, at index 8, the number of payload bytes, not counting the length field
             // itself. For LANGUAGE with "en", the payload is 1 + 2 = 3 bytes, the list holds 11
             // bytes, 11 - 8 = 3 is written, and the final frame is 15 bytes.
-            bytesToSend.InsertRange(idBytes.Length + 4, BitConverter.GetBytes(bytesToSend.Count - idBytes.Length - 4));
+            bytesToSend.InsertRange(idBytes.Length + commandLength, BitConverter.GetBytes(bytesToSend.Count - idBytes.Length - commandLength));
 
             // The write is asynchronous, so Sent below fires once the write has started, not when
             // it has finished.
