@@ -184,8 +184,8 @@ namespace TalsaRa
                     return null;
 
                 case PipeCommand.REMOVE_PAGE:
-                    byte ein_length = receivedBytes[0];
-                    receivedBytes.RemoveRange(0, 1 + ein_length);
+                    byte doc_id_length = receivedBytes[0];
+                    receivedBytes.RemoveRange(0, 1 + doc_id_length);
                     byte page_name_length = receivedBytes[0];
                     receivedBytes.RemoveRange(0, 1 + page_name_length);
                     return null;
@@ -205,15 +205,15 @@ namespace TalsaRa
                     return new PacketItem[] { new PacketItem(PipeCommand.LANGUAGE, PacketCommand.PACKET_NONE, DateTime.Now, language) };
 
                 case PipeCommand.IMAGE:
-                    byte imageFileNameLength = receivedBytes[0];
+                    byte imageDocIDLength = receivedBytes[0];
                     receivedBytes.RemoveRange(0, sizeof(byte));
-                    string imageFileName = Encoding.ASCII.GetString(receivedBytes.GetRange(0, imageFileNameLength).ToArray());
-                    receivedBytes.RemoveRange(0, imageFileNameLength);
+                    string imageDocID = Encoding.ASCII.GetString(receivedBytes.GetRange(0, imageDocIDLength).ToArray());
+                    receivedBytes.RemoveRange(0, imageDocIDLength);
 
-                    byte imageFileStreamNameLength = receivedBytes[0];
+                    byte imagePageIDLength = receivedBytes[0];
                     receivedBytes.RemoveRange(0, sizeof(byte));
-                    string imageFileStreamName = Encoding.ASCII.GetString(receivedBytes.GetRange(0, imageFileStreamNameLength).ToArray());
-                    receivedBytes.RemoveRange(0, imageFileStreamNameLength);
+                    string imagePageID = Encoding.ASCII.GetString(receivedBytes.GetRange(0, imagePageIDLength).ToArray());
+                    receivedBytes.RemoveRange(0, imagePageIDLength);
 
                     int width = BitConverter.ToInt32(receivedBytes.GetRange(0, sizeof(int)).ToArray(), 0);
                     receivedBytes.RemoveRange(0, sizeof(int));
@@ -227,7 +227,7 @@ namespace TalsaRa
                     byte[] imageData = receivedBytes.GetRange(0, width * height * (bpp / 8)).ToArray();
                     receivedBytes.RemoveRange(0, width * height * (bpp / 8));
 
-                    return new PacketItem[] { new PacketItem(PipeCommand.IMAGE, PacketCommand.PACKET_NONE, DateTime.Now, imageFileName, imageFileStreamName, width, height, bpp, imageData) };
+                    return new PacketItem[] { new PacketItem(PipeCommand.IMAGE, PacketCommand.PACKET_NONE, DateTime.Now, imageDocID, imagePageID, width, height, bpp, imageData) };
             }
             
             receivedBytes.RemoveRange(0, curLength);
