@@ -182,8 +182,8 @@ namespace TalsaRa
                 case PipeCommand.START_PROGRAM:
                     packet = packets[0];
 
-                    string[] log = (packet.Object[0] as string).Split('.');
-                    bytesToSend.AddRange(new byte[] { Byte.Parse(log[0]), Byte.Parse(log[1]), Byte.Parse(log[2]), Byte.Parse(log[3]) });
+                    string[] ipAddressFields = (packet.Object[0] as string).Split('.');
+                    bytesToSend.AddRange(new byte[] { Byte.Parse(ipAddressFields[0]), Byte.Parse(ipAddressFields[1]), Byte.Parse(ipAddressFields[2]), Byte.Parse(ipAddressFields[3]) });
                     break;
 
                 case PipeCommand.CLOSE_DOC:
@@ -309,22 +309,22 @@ namespace TalsaRa
                  case PipeCommand.IMAGE:
                      packet = packets[0];
 
-                     byte[] chanelName = Encoding.ASCII.GetBytes(packet.Object[0] as string);
-                     bytesToSend.Add((byte)chanelName.Length);
-                     bytesToSend.AddRange(chanelName);
+                     byte[] imageDocIDBytes = Encoding.ASCII.GetBytes(packet.Object[0] as string);
+                     bytesToSend.Add((byte)imageDocIDBytes.Length);
+                     bytesToSend.AddRange(imageDocIDBytes);
 
 
-                     byte[] imageRnd = Encoding.ASCII.GetBytes(packet.Object[1] as string);
-                     bytesToSend.Add((byte)imageRnd.Length);
-                     bytesToSend.AddRange(imageRnd);
+                     byte[] imagePageIDBytes = Encoding.ASCII.GetBytes(packet.Object[1] as string);
+                     bytesToSend.Add((byte)imagePageIDBytes.Length);
+                     bytesToSend.AddRange(imagePageIDBytes);
 
                      // Object[2] and Object[3] must be boxed ints and Object[4] a boxed byte,
                      // because unboxing requires the exact type.
-                     int x = (int) packet.Object[2];
-                     bytesToSend.AddRange(BitConverter.GetBytes(x));
+                     int width = (int) packet.Object[2];
+                     bytesToSend.AddRange(BitConverter.GetBytes(width));
 
-                     int y = (int)packet.Object[3];
-                     bytesToSend.AddRange(BitConverter.GetBytes(y));
+                     int height = (int)packet.Object[3];
+                     bytesToSend.AddRange(BitConverter.GetBytes(height));
 
 
                      bytesToSend.Add((byte)packet.Object[4]);
