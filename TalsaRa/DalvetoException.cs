@@ -195,7 +195,7 @@ namespace TalsaRa
                         SendToMail(form.ErrorText, form.SelectedFiles);
                     }
                 } finally {
-                    if (form != null) ((IDisposable)form).Dispose();
+                    if (form != null) form.Dispose();
                 }
             }
         }
