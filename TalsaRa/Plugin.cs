@@ -165,9 +165,9 @@ namespace TalsaRa
             /// <param name="sourceType">Загружаемый тип.</param>
             public void LoadAssembly(string fileName, Type sourceType)
             {
-                Assembly Assembly = Assembly.LoadFrom(fileName);
+                Assembly assembly = Assembly.LoadFrom(fileName);
                 var list = new List<Type>();
-                foreach (Type type in Assembly.GetTypes())
+                foreach (Type type in assembly.GetTypes())
                 {
                     if (type.IsClass && !type.IsAbstract)
                     {
