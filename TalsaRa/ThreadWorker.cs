@@ -190,10 +190,10 @@ namespace TalsaRa
                 workers[key].Stop();
             }
 
-            foreach (string key2 in workers.Keys)
+            foreach (string key in workers.Keys)
             {
-                if (workers[key2] != null)
-                    workers[key2].Clear();
+                if (workers[key] != null)
+                    workers[key].Clear();
             }
         }
         
