@@ -425,18 +425,18 @@ namespace TalsaRa
 				{
 					case PipeCommand.GET_CHANGES:
 						long time = (long)packet.Object[0];
-						ActionRecord[] list;
+						ActionRecord[] records;
 						if (time == 0)
 						{
-							list = this.Log.GetRange();
+							records = this.Log.GetRange();
 						}
 						else
 						{
-							list = this.Log.GetRange(new DateTime(time), ActionLog.ActionDateTimeKind.After);
+							records = this.Log.GetRange(new DateTime(time), ActionLog.ActionDateTimeKind.After);
 						}
 						List<PacketItem> temp = new List<PacketItem>();
 						{
-							foreach (ActionRecord r in list)
+							foreach (ActionRecord r in records)
 							{
 								temp.Add(new PacketItem(PipeCommand.PACKET, PacketCommand.PACKET_NORMAL, r.TimeStamp, r));
 							}
@@ -450,12 +450,12 @@ namespace TalsaRa
 						{
 							string docID = (string)packet.Object[0];
 							string pageID = (string)packet.Object[1];
-							int height = (int)packet.Object[2];
-							int width = (int)packet.Object[3];
+							int width = (int)packet.Object[2];
+							int height = (int)packet.Object[3];
 							int bits = (int)packet.Object[4];
 							byte[] data = (byte[])packet.Object[5];
 
-							DrawImage img = new DrawImage(height, width, bits, data, true);
+							DrawImage img = new DrawImage(width, height, bits, data, true);
 							if (Application.Documents.Contains(docID))
 							{
 								DrawDoc doc = Application.Documents[docID] as DrawDoc;
