@@ -49,9 +49,8 @@ namespace TalsaRa
 			okButton.Text = LocaleOptions.GetLocaleString("WORDS", "OK");
 			okButton.Dock = DockStyle.Bottom;
 			
-			Button okBtn = okButton;
-			AcceptButton = okBtn;
-			CancelButton = okBtn;
+			AcceptButton = okButton;
+			CancelButton = okButton;
 			
 			Controls.AddRange(new Control[] { label, label1, okButton });
 		}
