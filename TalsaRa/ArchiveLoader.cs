@@ -58,21 +58,21 @@ namespace TalsaRa
 							Document doc = (Document)plugin.CreateInstance("ArchiveDoc", path);
 
 							doc.Load();
-							string path_ = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(doc.Path));
+							string tempDir = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(doc.Path));
 
 							if (!plugin.HasMethod("ArchiveDoc", "Decompress"))
 							{
 								break;
 							}
-							if (Directory.Exists(path_))
+							if (Directory.Exists(tempDir))
 							{
-								FileToolkit.Delete(path_);
+								FileToolkit.Delete(tempDir);
 							}
 
 							try
 							{
-								plugin.InvokeMethod("ArchiveDoc", "Decompress", doc, new object[] { path_, null });
-								e.Result = path_;
+								plugin.InvokeMethod("ArchiveDoc", "Decompress", doc, new object[] { tempDir, null });
+								e.Result = tempDir;
 							}
 							catch
 							{
