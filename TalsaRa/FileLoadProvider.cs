@@ -25,7 +25,7 @@ namespace TalsaRa
 
 		public override Document[] Load()
 		{
-			List<Document> list = new List<Document>();
+			List<Document> docs = new List<Document>();
 
 			Document doc;
 
@@ -50,7 +50,7 @@ namespace TalsaRa
 
 						foreach (Plugin plugin in control.Plugins[typeof(Document).ToString()])
 						{
-							if (FindPlugin(plugin, list, this.HtmlCapture, fileName, ref doc, ref directory)) break;
+							if (FindPlugin(plugin, docs, this.HtmlCapture, fileName, ref doc, ref directory)) break;
 						}
 
 						// FindPlugin has already added the archive's contents, so conversion is
@@ -66,13 +66,13 @@ namespace TalsaRa
 						doc.Path = null;
 						doc.Uri = null;
 
-						list.Add(doc);
+						docs.Add(doc);
 					}
 				}
 				catch { }
 			}
 
-			return list.ToArray();
+			return docs.ToArray();
 		}
 
 		private static bool FindPlugin(Plugin plugin, List<Document> docs, HtmlCapture capture, string fileName, ref Document doc, ref bool isDir)
@@ -85,10 +85,10 @@ namespace TalsaRa
 
 				// A type without IsInstalled counts as installed; a type that has it is used only
 				// when it returns true.
-				bool uninstall = plugin.HasProperty(type, "IsInstalled");
+				bool hasInstalled = plugin.HasProperty(type, "IsInstalled");
 
 				if ((bool)plugin.InvokeMethod(type, "IsSupportedFormat", null, fileName))
-					if ((uninstall && (bool)plugin.InvokeProperty(type, "IsInstalled", null, null)) || !uninstall)
+					if ((hasInstalled && (bool)plugin.InvokeProperty(type, "IsInstalled", null, null)) || !hasInstalled)
 					{
 						if (type == "ArchiveDoc")
 						{
