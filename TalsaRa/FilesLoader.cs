@@ -46,11 +46,11 @@ namespace TalsaRa
                 worker.DoWork += delegate(object sender, DoWorkEventArgs e)
                 {
                     List<Document> tempDocs = new List<Document>();
-                    foreach (string str in (e.Argument as string[]))
+                    foreach (string path in (e.Argument as string[]))
                     {
-                        if (!ArchiveLoader.IsArchive(str))
+                        if (!ArchiveLoader.IsArchive(path))
                         {
-                            Document[] docs = (new FileLoadProvider(new string[] { str}, capture).Load());
+                            Document[] docs = (new FileLoadProvider(new string[] { path}, capture).Load());
                             // Handed to the UI thread: the completion adds them, or makes one document of them.
                             tempDocs.AddRange(docs);
                         }

@@ -67,31 +67,31 @@ namespace TalsaRa
 				{
 					List<Document> documents = new List<Document>();
 
-					Document[] documents_1;
+					Document[] docs;
 					
-					foreach (Uri uri_1 in (e.Argument as Uri []))
+					foreach (Uri uri in (e.Argument as Uri []))
 					{
-						if (uri_1.IsFile && Directory.Exists(uri_1.LocalPath ))
+						if (uri.IsFile && Directory.Exists(uri.LocalPath ))
 						{
 							continue;
 						}
-						else if (ArchiveLoader.IsArchive(uri_1))
+						else if (ArchiveLoader.IsArchive(uri))
 						{
 							continue;
 						}
-						else if (uri_1.Scheme == Uri.UriSchemeFtp)
+						else if (uri.Scheme == Uri.UriSchemeFtp)
 						{
 							continue;
 						}
-						else if (uri_1.Scheme == Uri.UriSchemeFile || uri_1.Scheme == Uri.UriSchemeHttp || uri_1.Scheme == Uri.UriSchemeHttps)
+						else if (uri.Scheme == Uri.UriSchemeFile || uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
 						{
-							documents_1 = (File.Exists(uri_1.LocalPath) ?
-								new FileLoadProvider(new string[] { uri_1.LocalPath }, i_capture).Load() :
-								new UriLoadProvider(new Uri[] { uri_1 }, i_capture).Load()
+							docs = (File.Exists(uri.LocalPath) ?
+								new FileLoadProvider(new string[] { uri.LocalPath }, i_capture).Load() :
+								new UriLoadProvider(new Uri[] { uri }, i_capture).Load()
 							);
 
 							// Handed to the UI thread: the completion adds them, or makes one document of them.
-							documents.AddRange(documents_1);
+							documents.AddRange(docs);
 						}
 					}
 					
