@@ -71,12 +71,12 @@ namespace TalsaRa
         {
             get
             {
-                List<FileReport> list = new List<FileReport>();
+                List<FileReport> selected = new List<FileReport>();
 
                 foreach (int index in filesListBox.CheckedIndices)
-                    list.Add(files[index]);
+                    selected.Add(files[index]);
 
-                return list.ToArray();
+                return selected.ToArray();
             }
         }
     }
