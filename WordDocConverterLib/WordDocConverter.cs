@@ -9,8 +9,8 @@ namespace WordDocConverterLib
 {
     public class WordDocConverter : DocConverter<WordDoc>
     {
-        public new static string FilterString { get { return "*.doc;*.docx;*.docm;*.dotx;*.dotm;*.dot;*.rtf"; } }
-        public new static string FilterDescription { get { return "Word files"; } }
+        public static string FilterString { get { return "*.doc;*.docx;*.docm;*.dotx;*.dotm;*.dot;*.rtf"; } }
+        public static string FilterDescription { get { return "Word files"; } }
 
         /// <summary>
         /// Parameters: whether Word is shown while it works, and the HtmlCapture that draws the document
