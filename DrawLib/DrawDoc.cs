@@ -459,8 +459,8 @@ namespace DrawLib
         /// <param name="path">Dosyanın kontrolünü sağlamak için gerekli olan yol.</param>
         public static bool IsSupportedFormat(string path)
         {
-            List<string> list = new List<string>(new string[] { ".svbd" });
-            return list.Contains(System.IO.Path.GetExtension(path).ToLower());
+            List<string> extensions = new List<string>(new string[] { ".svbd" });
+            return extensions.Contains(System.IO.Path.GetExtension(path).ToLower());
         }
 
         /// <summary>
