@@ -22,7 +22,7 @@ namespace DrawLib
         public DrawEllipse(Rectangle rectangle)
             : base(rectangle)
         {
-            this.Bounds = (RectangleF)rectangle;
+            this.Bounds = rectangle;
         }
 
         public DrawEllipse(RectangleF rectangle)
