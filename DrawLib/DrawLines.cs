@@ -94,7 +94,7 @@ namespace DrawLib {
 				this.RemoveAt(Index, false);
 		}
 
-		public new void RemoveAt(int index, bool isPathChange) {
+		public void RemoveAt(int index, bool isPathChange) {
 			this.handlePoints.RemoveAt(index);
 			if (isPathChange) {
 				this.GraphicsPath.Reset();
