@@ -29,7 +29,7 @@ namespace TalsaRa
 		{
 			if (!Test()) return;
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 
 			Point point = ToScrollPoint(e.Location);
 
@@ -46,7 +46,7 @@ namespace TalsaRa
 		{
 			if (!Test()) return;
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 
 			if (isMouseDown)
 			{
@@ -54,9 +54,9 @@ namespace TalsaRa
 
 				if (drawLine != null)
 				{
-					control.Log.AddAction(
+					controller.Log.AddAction(
 						new ActionRecord(
-							control.Application.ActiveDocument.ID,
+							controller.Application.ActiveDocument.ID,
 							Control.Page.ID,
 							DateTime.Now,
 							new ActionCommand[] { ActionCommand.Add, ActionCommand.Object},
@@ -74,7 +74,7 @@ namespace TalsaRa
 			Point point = ToScrollPoint(e.Location);
 			SetCursor(point);
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 
 			if (isMouseDown)
 			{
@@ -83,7 +83,7 @@ namespace TalsaRa
 					// The pen is read from the options once, when the shape is created; later
 					// moves only shift the end point.
 					drawLine = new DrawLine(firstPoint, (PointF)ToDrawPoint(point));
-					drawLine.Pen = control.Options.DrawOptions.Pen;
+					drawLine.Pen = controller.Options.DrawOptions.Pen;
 
 					Control.Page.Objects.Add(drawLine);
 				}
@@ -118,7 +118,7 @@ namespace TalsaRa
 		{
 			if (!Test()) return;
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 
 			Point point = ToScrollPoint(e.Location);
 
@@ -133,7 +133,7 @@ namespace TalsaRa
 		{
 			if (!Test()) return;
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 
 			if (isMouseDown)
 			{
@@ -141,9 +141,9 @@ namespace TalsaRa
 
 				if (drawEllipse != null)
 				{
-					control.Log.AddAction(
+					controller.Log.AddAction(
 						new ActionRecord(
-							control.Application.ActiveDocument.ID,
+							controller.Application.ActiveDocument.ID,
 							Control.Page.ID,
 							DateTime.Now,
 							new ActionCommand[] { ActionCommand.Add, ActionCommand.Object },
@@ -161,7 +161,7 @@ namespace TalsaRa
 			Point point = ToScrollPoint(e.Location);
 			SetCursor(point);
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 
 			if (isMouseDown)
 			{
@@ -170,8 +170,8 @@ namespace TalsaRa
 				if (drawEllipse == null)
 				{
 					drawEllipse = new DrawEllipse();
-					drawEllipse.Pen = control.Options.DrawOptions.Pen;
-					drawEllipse.Filled = control.Options.DrawOptions.IsFillFigure;
+					drawEllipse.Pen = controller.Options.DrawOptions.Pen;
+					drawEllipse.Filled = controller.Options.DrawOptions.IsFillFigure;
 
 					Control.Page.Objects.Add(drawEllipse);
 				}
@@ -225,7 +225,7 @@ namespace TalsaRa
 		{
 			if (!Test()) return;
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 			
 			if (e.KeyCode == Keys.Escape)
 			{
@@ -236,9 +236,9 @@ namespace TalsaRa
 
 					Control.Page.Update();
 
-					control.Log.AddAction(
+					controller.Log.AddAction(
 						new ActionRecord(
-							control.Application.ActiveDocument.ID,
+							controller.Application.ActiveDocument.ID,
 							Control.Page.ID,
 							DateTime.Now,
 							new ActionCommand[] { ActionCommand.Add, ActionCommand.Object },
@@ -253,7 +253,7 @@ namespace TalsaRa
 		{
 			if (!Test()) return;
 
-			Controller control = Controller.GetController();
+			Controller controller = Controller.GetController();
 			
 			Point point = ToScrollPoint(e.Location);
 
@@ -264,7 +264,7 @@ namespace TalsaRa
 				if (drawCurve == null)
 				{
 					drawCurve = new DrawCurve();
-					drawCurve.Pen = control.Options.DrawOptions.Pen;
+					drawCurve.Pen = controller.Options.DrawOptions.Pen;
 
 					Control.Page.Objects.Add(drawCurve);
 				}
