@@ -67,7 +67,7 @@ namespace TalsaRa
                 drawString = new DrawString(control.Text,
                                             (Font)controller.Options.DrawOptions.Font.Clone(),
                                             fontSize,
-                                            new RectangleF((PointF)ToDrawPoint(ToScrollPoint(control.Location)), (SizeF)control.Size),
+                                            new RectangleF(ToDrawPoint(ToScrollPoint(control.Location)), control.Size),
                                             null);
                 drawString.Pen = controller.Options.DrawOptions.Pen;
                 Control.Controls.Remove(control);

@@ -39,7 +39,7 @@ namespace TalsaRa
 
 				// No line exists yet, so a click released without moving adds nothing and logs
 				// nothing.
-				firstPoint = (PointF)ToDrawPoint(point);
+				firstPoint = ToDrawPoint(point);
 			}
 		}
 		protected override void OnMouseUp(object sender, MouseEventArgs e)
@@ -82,12 +82,12 @@ namespace TalsaRa
 				{
 					// The pen is read from the options once, when the shape is created; later
 					// moves only shift the end point.
-					drawLine = new DrawLine(firstPoint, (PointF)ToDrawPoint(point));
+					drawLine = new DrawLine(firstPoint, ToDrawPoint(point));
 					drawLine.Pen = controller.Options.DrawOptions.Pen;
 
 					Control.Page.Objects.Add(drawLine);
 				}
-				else drawLine.Point2 = (PointF)ToDrawPoint(point);
+				else drawLine.Point2 = ToDrawPoint(point);
 
 				Control.Page.Update();
 			}
