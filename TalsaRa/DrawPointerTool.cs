@@ -65,12 +65,12 @@ namespace TalsaRa
 						break;
 				}
 
-				List<string> list = new List<string>();
+				List<string> ids = new List<string>();
 
 				foreach (DrawObject obj in Control.Page.SelectedObjects)
 				{
 					obj.Translate(pf.X, pf.Y);
-					list.Add(obj.ID);
+					ids.Add(obj.ID);
 				}
 
 				if (!pf.IsEmpty)
@@ -78,7 +78,7 @@ namespace TalsaRa
 					controller.Log.AddAction(new ActionRecord(controller.Application.ActiveDocument.ID, 
 						Control.Page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Change,
 						ActionCommand.Object, ActionCommand.Location }, 
-						new object[] { list.ToArray(), pf }), true);
+						new object[] { ids.ToArray(), pf }), true);
 
 					Control.Page.Change();
 				}
@@ -143,11 +143,11 @@ namespace TalsaRa
 
 			if (e.Button == MouseButtons.Left && Control.Page.Contains(startPoint))
 			{
-				DrawObject[] array = Control.Page.GetObjects(startPagePoint, 5f);
+				DrawObject[] objects = Control.Page.GetObjects(startPagePoint, 5f);
 
-				if (array != null)
+				if (objects != null)
 				{
-					foreach (DrawObject obj in array)
+					foreach (DrawObject obj in objects)
 					{
 						if (obj is DrawString)
 						{
@@ -281,12 +281,12 @@ namespace TalsaRa
 				// не в режиме resize (change size)
 				if (isTranslate && !isResize)
 				{
-					List<string> list = new List<string>();
+					List<string> ids = new List<string>();
 					PointF pf = PointF.Empty;
 
 					foreach (DrawObject drawObj in Control.Page.SelectedObjects)
 					{
-						list.Add(drawObj.ID);
+						ids.Add(drawObj.ID);
 
 						pf = new PointF(drawObj.Location.X - objPoint.X, drawObj.Location.Y - objPoint.Y);
 					}
@@ -297,7 +297,7 @@ namespace TalsaRa
 							Control.Page.ID, DateTime.Now, new ActionCommand[] { 
 							ActionCommand.Change, ActionCommand.Object, ActionCommand.Location }, 
 							new object[] { 
-							list.ToArray(), pf }), true);
+							ids.ToArray(), pf }), true);
 
 						Control.Page.Change();
 					}
@@ -328,11 +328,11 @@ namespace TalsaRa
 				}
 				else
 				{
-					DrawObject[] array = Control.Page.GetObjects(PageSelection);
+					DrawObject[] objects = Control.Page.GetObjects(PageSelection);
 
-					if (array != null)
+					if (objects != null)
 					{
-						foreach (DrawObject drawObj in array)
+						foreach (DrawObject drawObj in objects)
 						{
 							Control.Page.SelectedObjects.Add(drawObj);
 						}
