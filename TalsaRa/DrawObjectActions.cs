@@ -71,8 +71,8 @@ namespace TalsaRa
 		public static void BringToFrontSelected(DrawDoc doc, DrawPage page, List<DrawObject> tempSelected)
 		{
 			List<DrawObject> objects = new List<DrawObject>();
-			List<int> indexes1 = new List<int>();
-			List<int> indexes2 = new List<int>();
+			List<int> oldIndexes = new List<int>();
+			List<int> newIndexes = new List<int>();
 			
 			for (int i = 0; i < page.Objects.Count; i++)
 			{
@@ -86,10 +86,10 @@ namespace TalsaRa
 			
 			foreach (DrawObject drawObject in objects)
 			{
-				indexes1.Add(page.Objects.IndexOf(drawObject));
+				oldIndexes.Add(page.Objects.IndexOf(drawObject));
 				page.Objects.Remove(drawObject);
 
-				indexes2.Add(page.Objects.Count);
+				newIndexes.Add(page.Objects.Count);
 				page.Objects.Add(drawObject);
 			}
 			
@@ -99,7 +99,7 @@ namespace TalsaRa
 					page.ID,
 					DateTime.Now,
 					new ActionCommand [] { ActionCommand.Change, ActionCommand.Object, ActionCommand.Index },
-					new object [] { indexes1.ToArray(), indexes2.ToArray() }
+					new object [] { oldIndexes.ToArray(), newIndexes.ToArray() }
 				),
 				true
 			);
@@ -107,8 +107,8 @@ namespace TalsaRa
 		public static void SendToBackSelected(DrawDoc doc, DrawPage page, List<DrawObject> tempSelected)
 		{
 			List<DrawObject> objects = new List<DrawObject>();
-			List<int> indexes1 = new List<int>();
-			List<int> indexes2 = new List<int>();
+			List<int> oldIndexes = new List<int>();
+			List<int> newIndexes = new List<int>();
 			
 			for (int i = 0; i < page.Objects.Count; i++)
 			{
@@ -122,11 +122,11 @@ namespace TalsaRa
 			
 			foreach (DrawObject drawObject in objects)
 			{
-				indexes1.Add(page.Objects.IndexOf(drawObject));
+				oldIndexes.Add(page.Objects.IndexOf(drawObject));
 				page.Objects.Remove(drawObject);
 
-				indexes2.Add(indexes1.Count - 1);
-				page.Objects.Insert(indexes1.Count - 1, drawObject);
+				newIndexes.Add(oldIndexes.Count - 1);
+				page.Objects.Insert(oldIndexes.Count - 1, drawObject);
 			}
 			
 			contr.Log.AddAction(
@@ -135,7 +135,7 @@ namespace TalsaRa
 					page.ID,
 					DateTime.Now,
 					new ActionCommand [] { ActionCommand.Change, ActionCommand.Object, ActionCommand.Index },
-					new object [] { indexes1.ToArray(), indexes2.ToArray() }
+					new object [] { oldIndexes.ToArray(), newIndexes.ToArray() }
 				),
 				true
 			);
