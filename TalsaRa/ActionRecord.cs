@@ -13,7 +13,7 @@ namespace TalsaRa
     {
         static int count;
 
-        public ActionRecord(string docID, string pageID, DateTime timeStamp, ActionCommand[] commands, object[] obj)
+        public ActionRecord(string docID, string pageID, DateTime timeStamp, ActionCommand[] commands, object[] objects)
         {
             int k = count++;
             ID = k.ToString();
@@ -21,7 +21,7 @@ namespace TalsaRa
             PageID = pageID;
             TimeStamp = timeStamp;
             Commands = commands;
-            Objects = obj;
+            Objects = objects;
         }
 
 
