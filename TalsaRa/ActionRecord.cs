@@ -15,8 +15,7 @@ namespace TalsaRa
 
         public ActionRecord(string docID, string pageID, DateTime timeStamp, ActionCommand[] commands, object[] objects)
         {
-            int k = count++;
-            ID = k.ToString();
+            ID = (count++).ToString();
             DocID = docID;
             PageID = pageID;
             TimeStamp = timeStamp;
@@ -450,7 +449,7 @@ namespace TalsaRa
                     switch (Commands[1])
                     {
                         case ActionCommand.Document:
-                            controller.Application.ActiveDocument = (DocOrg.Document)doc;
+                            controller.Application.ActiveDocument = doc;
                             break;
                         case ActionCommand.Page:
                             doc.ActivePage = page;
