@@ -70,11 +70,11 @@ namespace TalsaRa
         void ZoomIn()
         {
             Controller contr = Controller.GetController();
-            DrawDoc app = contr.Application.ActiveDocument as DrawDoc;
+            DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
             
-            if ((app.ViewScale + ScaleFactor) * 100 < 10000)
+            if ((doc.ViewScale + ScaleFactor) * 100 < 10000)
             {
-                app.ViewScale = app.ViewScale + ScaleFactor;
+                doc.ViewScale = doc.ViewScale + ScaleFactor;
                 if(ZoomChanged != null)
                     ZoomChanged(this, new EventArgs());
             }
@@ -86,11 +86,11 @@ namespace TalsaRa
         void ZoomOut()
         {
             Controller contr = Controller.GetController();
-            DrawDoc app = contr.Application.ActiveDocument as DrawDoc;
+            DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
             
-            if ((app.ViewScaleX - ScaleFactor) * 100 > 1 && (app.ViewScaleY - ScaleFactor) * 100 > 1)
+            if ((doc.ViewScaleX - ScaleFactor) * 100 > 1 && (doc.ViewScaleY - ScaleFactor) * 100 > 1)
             {
-                app.ViewScale = app.ViewScale - ScaleFactor;
+                doc.ViewScale = doc.ViewScale - ScaleFactor;
                 if(ZoomChanged != null)
                     ZoomChanged(this, new EventArgs());
             }
