@@ -47,9 +47,9 @@ namespace TalsaRa
         public void Save()
         {
             string value = string.Empty;
-            for (int count = 0; count < Count; count++)
+            for (int i = 0; i < Count; i++)
             {
-                value += this.ElementAt(count) + (count < Count - 1 ? ";" : "");
+                value += this.ElementAt(i) + (i < Count - 1 ? ";" : "");
             }
 
             Configuration conf = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
