@@ -26,7 +26,7 @@ namespace TalsaRa
 		{
 			Items.Clear();
 
-			for (int i = 0; i < (int)DashStyles.Length; i++)
+			for (int i = 0; i < DashStyles.Length; i++)
 				Items.Add(DashStyles[i]);
 		}
 
@@ -37,7 +37,7 @@ namespace TalsaRa
 
 			// Index is -1 when there is no item to draw, for example with no selection. Such calls
 			// only get the background and the focus.
-			if (e.Index >= 0 && e.Index <= (int)DashStyles.Length - 1)
+			if (e.Index >= 0 && e.Index <= DashStyles.Length - 1)
 			{
 				Rectangle r = e.Bounds;
 
