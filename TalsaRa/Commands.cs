@@ -56,7 +56,7 @@ namespace TalsaRa
 		public static readonly Command ToolsObjectsSelectAll = new Command("ToolsObjectsSelectAll", "Select all objects", "Select all", (Image)null, Keys.S | Keys.Alt);
 		public static readonly Command ToolsObjectsUnselectAll = new Command("ToolsObjectsUnselectAll", "Unselect all objects", "Unselect all", (Image)null, Keys.D | Keys.Alt);
 		public static readonly Command ToolsObjectsDelete = new Command("ToolsObjectsDelete", "Delete selected objects", "Delete", (Image)null, Keys.Delete);
-		public static readonly Command ToolsObjectsDeleteAll = new Command("ToolsObjectsDeleteAll", "Delete all objects", "Delete all", (Image)null, Keys.RButton | Keys.MButton | Keys.Back | Keys.Space | Keys.Alt);
+		public static readonly Command ToolsObjectsDeleteAll = new Command("ToolsObjectsDeleteAll", "Delete all objects", "Delete all", (Image)null, Keys.Delete | Keys.Alt);
 		public static readonly Command ToolsObjectsToFront = new Command("ToolsObjectsToFront", "Move selected objects to front", "Move to front", (Image)null, Keys.F | Keys.Alt);
 		public static readonly Command ToolsObjectsToBack = new Command("ToolsObjectsToBack", "Move selected objects to back", "Move to back", (Image)null, Keys.B | Keys.Alt);
 		public static readonly Command ToolsObjectsRotate = new Command("ToolsObjectsRotate", "Rotate objects", "Rotate", null, Keys.None);
@@ -133,7 +133,7 @@ namespace TalsaRa
 		public static readonly Command SlideRotateCustom = new Command("SlideRotateCustom", "Rotate slide to custom angle", "Custom...", null, Keys.None);
 		public static readonly Command SlidePrev = new Command("SlidePrev", "Previous slide", "Previous slide", (Image)Toolkit.GetIconResource(ProgramInfo.AssemblyName + ".Resources.Prev.ico").ToBitmap(), Keys.None);
 		public static readonly Command SlideNext = new Command("SlideNext", "Next slide", "Next slide", (Image)Toolkit.GetIconResource(ProgramInfo.AssemblyName + ".Resources.Next.ico").ToBitmap(), Keys.None);
-		public static readonly Command SlideShow = new Command("SlideShow", "Slide show", "Slide show", (Image)Toolkit.GetBitmapResource(ProgramInfo.AssemblyName + ".Resources.SlideShow.png"), Keys.LButton | Keys.MButton | Keys.Back | Keys.Control);
+		public static readonly Command SlideShow = new Command("SlideShow", "Slide show", "Slide show", (Image)Toolkit.GetBitmapResource(ProgramInfo.AssemblyName + ".Resources.SlideShow.png"), Keys.Enter | Keys.Control);
 		public static readonly Command SlideDesktopBackground = new Command("SlideDesktopBackground", "Set as desktop background", "Set as desktop background", null, Keys.None);
 
 		public static readonly Command View = new Command("View", "View", "&View", null, Keys.None);
