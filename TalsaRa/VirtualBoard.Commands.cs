@@ -1194,7 +1194,7 @@ namespace TalsaRa {
 					using(SizeForm frm = new SizeForm(System.Drawing.Size.Round(doc.ActivePage.Size))) {
 						if(frm.ShowDialog() == DialogResult.OK)
 							DrawPageActions.Resize(new System.Drawing.Size(frm.NewWidth, frm.NewHeight), doc,
-								(doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+								doc.SelectedPages.ToArray());
 					}
 				}
 				catch(Exception ex) {
@@ -1210,7 +1210,7 @@ namespace TalsaRa {
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 					DrawPageActions.Rotate(contr.Options.SlideOptions.UseCustomRotate ?
 						-Math.Abs(contr.Options.SlideOptions.RotateAngle) : -90,
-						doc, (doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+						doc, doc.SelectedPages.ToArray());
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);
@@ -1225,7 +1225,7 @@ namespace TalsaRa {
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 					DrawPageActions.Rotate(contr.Options.SlideOptions.UseCustomRotate ?
 						Math.Abs(contr.Options.SlideOptions.RotateAngle) : 90,
-						doc, (doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+						doc, doc.SelectedPages.ToArray());
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);
@@ -1245,7 +1245,7 @@ namespace TalsaRa {
 							contr.Options.SlideOptions.RotateAngle = frm.RotateAngle;
 							contr.Options.SlideOptions.Save();
 							DrawPageActions.Rotate(contr.Options.SlideOptions.RotateAngle, doc,
-								(doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+								doc.SelectedPages.ToArray());
 						}
 					}
 				}

@@ -120,7 +120,7 @@ namespace TalsaRa
                                 }
                                 docNode.Expand();
                                 DrawForm form = new DrawForm(drawDoc);
-                                contr.ChildForms[drawDoc] = (Form)form;
+                                contr.ChildForms[drawDoc] = form;
                                 form.DrawBox.MouseEnter += delegate(object sender1, EventArgs e1)
                                 {
                                     ControlToolkit.InvokeIfNeeded(this, delegate()
@@ -148,14 +148,14 @@ namespace TalsaRa
                                 {
                                     if (!isDockPanelVisible && form.Document != null)
                                     {
-                                        contr.Application.ActiveDocument = form.Document as Document;
+                                        contr.Application.ActiveDocument = form.Document;
                                     }
                                 };
                                 form.Deactivate += delegate(object sender1, EventArgs e1)
                                 {
                                     if (!isDockPanelVisible && form.Document != null)
                                     {
-                                        (form.Document as Document).Deactivate();
+                                        form.Document.Deactivate();
                                     }
                                 };
                                 form.DockAreas = DockAreas.Document;

@@ -641,7 +641,7 @@ namespace TalsaRa
 
 			StartPosition = FormStartPosition.Manual;
 			Location = contr.Options.GUIOptions.WindowLocation;
-			ClientSize = (Size)contr.Options.GUIOptions.WindowSize;			
+			ClientSize = contr.Options.GUIOptions.WindowSize;			
 			WindowState = contr.Options.GUIOptions.WindowState;
 			
 			Commands.ViewToolPanel.Checked = toolStrip.Visible = contr.Options.GUIOptions.ToolPanelVisible;
