@@ -412,7 +412,7 @@ namespace TalsaRa
                 get
                 {
                     CreateParams param = base.CreateParams;
-                    param.ExStyle |= 0x20;
+                    param.ExStyle |= (int)WinAPI.ExtendedWindowStyles.WS_EX_TRANSPARENT;
                     return param;
                 }
             }
