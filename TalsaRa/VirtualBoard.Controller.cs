@@ -104,8 +104,7 @@ namespace TalsaRa
                             {
                                 DrawDoc drawDoc = doc as DrawDoc;
                                 contr.Log.AddApplicationRecord("Add document", true);
-                                Owner docOwner = drawDoc.Owner;
-                                if (!docOwner.Equals(contr.Owner))
+                                if (!drawDoc.Owner.Equals(contr.Owner))
                                 {
                                     contr.ForeignDocs[drawDoc.ID] = false;
                                 }
