@@ -304,21 +304,21 @@ namespace TalsaRa {
 					} else {
 						if(Clipboard.ContainsFileDropList()) {
 							System.Collections.Specialized.StringCollection files = Clipboard.GetFileDropList();
-							string[] list = new string[files.Count];
-							files.CopyTo(list, 0);
+							string[] fileNames = new string[files.Count];
+							files.CopyTo(fileNames, 0);
 							if(contr.Options.GeneralOptions.MakeHistory)
-								foreach(string s in list)
+								foreach(string s in fileNames)
 									contr.History.Add(s);
-							contr.Loaders[ContentType.Files].Load(list, contr.Options.GeneralOptions.OpenSelectOrder,
+							contr.Loaders[ContentType.Files].Load(fileNames, contr.Options.GeneralOptions.OpenSelectOrder,
 								false, null);
 						} else {
 							System.Windows.Forms.IDataObject data = Clipboard.GetDataObject();
 							if(data != null && data.GetDataPresent(typeof(DrawObject[]))) {
 								DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 								DrawPage page = doc.ActivePage;
-								DrawObject[] list = (DrawObject[])data.GetData(typeof(DrawObject[]));
-								page.Objects.AddRange(list);
-								contr.Log.AddAction(new ActionRecord(doc.ID, page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Add, ActionCommand.Object }, new object[] { list }), true);
+								DrawObject[] objects = (DrawObject[])data.GetData(typeof(DrawObject[]));
+								page.Objects.AddRange(objects);
+								contr.Log.AddAction(new ActionRecord(doc.ID, page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Add, ActionCommand.Object }, new object[] { objects }), true);
 							}
 						}
 					}
