@@ -304,21 +304,21 @@ namespace TalsaRa {
 					} else {
 						if(Clipboard.ContainsFileDropList()) {
 							System.Collections.Specialized.StringCollection files = Clipboard.GetFileDropList();
-							string[] list = new string[files.Count];
-							files.CopyTo(list, 0);
+							string[] fileNames = new string[files.Count];
+							files.CopyTo(fileNames, 0);
 							if(contr.Options.GeneralOptions.MakeHistory)
-								foreach(string s in list)
+								foreach(string s in fileNames)
 									contr.History.Add(s);
-							contr.Loaders[ContentType.Files].Load(list, contr.Options.GeneralOptions.OpenSelectOrder,
+							contr.Loaders[ContentType.Files].Load(fileNames, contr.Options.GeneralOptions.OpenSelectOrder,
 								false, null);
 						} else {
 							System.Windows.Forms.IDataObject data = Clipboard.GetDataObject();
 							if(data != null && data.GetDataPresent(typeof(DrawObject[]))) {
 								DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 								DrawPage page = doc.ActivePage;
-								DrawObject[] list = (DrawObject[])data.GetData(typeof(DrawObject[]));
-								page.Objects.AddRange(list);
-								contr.Log.AddAction(new ActionRecord(doc.ID, page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Add, ActionCommand.Object }, new object[] { list }), true);
+								DrawObject[] objects = (DrawObject[])data.GetData(typeof(DrawObject[]));
+								page.Objects.AddRange(objects);
+								contr.Log.AddAction(new ActionRecord(doc.ID, page.ID, DateTime.Now, new ActionCommand[] { ActionCommand.Add, ActionCommand.Object }, new object[] { objects }), true);
 							}
 						}
 					}
@@ -1194,7 +1194,7 @@ namespace TalsaRa {
 					using(SizeForm frm = new SizeForm(System.Drawing.Size.Round(doc.ActivePage.Size))) {
 						if(frm.ShowDialog() == DialogResult.OK)
 							DrawPageActions.Resize(new System.Drawing.Size(frm.NewWidth, frm.NewHeight), doc,
-								(doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+								doc.SelectedPages.ToArray());
 					}
 				}
 				catch(Exception ex) {
@@ -1210,7 +1210,7 @@ namespace TalsaRa {
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 					DrawPageActions.Rotate(contr.Options.SlideOptions.UseCustomRotate ?
 						-Math.Abs(contr.Options.SlideOptions.RotateAngle) : -90,
-						doc, (doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+						doc, doc.SelectedPages.ToArray());
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);
@@ -1225,7 +1225,7 @@ namespace TalsaRa {
 					DrawDoc doc = contr.Application.ActiveDocument as DrawDoc;
 					DrawPageActions.Rotate(contr.Options.SlideOptions.UseCustomRotate ?
 						Math.Abs(contr.Options.SlideOptions.RotateAngle) : 90,
-						doc, (doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+						doc, doc.SelectedPages.ToArray());
 				}
 				catch(Exception ex) {
 					new DalvetoException(ex);
@@ -1245,7 +1245,7 @@ namespace TalsaRa {
 							contr.Options.SlideOptions.RotateAngle = frm.RotateAngle;
 							contr.Options.SlideOptions.Save();
 							DrawPageActions.Rotate(contr.Options.SlideOptions.RotateAngle, doc,
-								(doc.SelectedPages as System.Collections.Generic.List<DrawPage>).ToArray());
+								doc.SelectedPages.ToArray());
 						}
 					}
 				}

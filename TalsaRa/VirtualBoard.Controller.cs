@@ -104,8 +104,7 @@ namespace TalsaRa
                             {
                                 DrawDoc drawDoc = doc as DrawDoc;
                                 contr.Log.AddApplicationRecord("Add document", true);
-                                Owner docOwner = drawDoc.Owner;
-                                if (!docOwner.Equals(contr.Owner))
+                                if (!drawDoc.Owner.Equals(contr.Owner))
                                 {
                                     contr.ForeignDocs[drawDoc.ID] = false;
                                 }
@@ -120,7 +119,7 @@ namespace TalsaRa
                                 }
                                 docNode.Expand();
                                 DrawForm form = new DrawForm(drawDoc);
-                                contr.ChildForms[drawDoc] = (Form)form;
+                                contr.ChildForms[drawDoc] = form;
                                 form.DrawBox.MouseEnter += delegate(object sender1, EventArgs e1)
                                 {
                                     ControlToolkit.InvokeIfNeeded(this, delegate()
@@ -148,14 +147,14 @@ namespace TalsaRa
                                 {
                                     if (!isDockPanelVisible && form.Document != null)
                                     {
-                                        contr.Application.ActiveDocument = form.Document as Document;
+                                        contr.Application.ActiveDocument = form.Document;
                                     }
                                 };
                                 form.Deactivate += delegate(object sender1, EventArgs e1)
                                 {
                                     if (!isDockPanelVisible && form.Document != null)
                                     {
-                                        (form.Document as Document).Deactivate();
+                                        form.Document.Deactivate();
                                     }
                                 };
                                 form.DockAreas = DockAreas.Document;
@@ -412,7 +411,7 @@ namespace TalsaRa
                 get
                 {
                     CreateParams param = base.CreateParams;
-                    param.ExStyle |= 0x20;
+                    param.ExStyle |= (int)WinAPI.ExtendedWindowStyles.WS_EX_TRANSPARENT;
                     return param;
                 }
             }
