@@ -258,7 +258,7 @@ namespace TalsaRa
                     receivedBytes.RemoveRange(0, idBytes.Length);
 
                     // Extract command.
-                    pipeCommand = (PipeCommand)Enum.ToObject(typeof(PacketCommand), BitConverter.ToInt32(receivedBytes.GetRange(0, commandLength).ToArray(), 0));
+                    pipeCommand = (PipeCommand)Enum.ToObject(typeof(PipeCommand), BitConverter.ToInt32(receivedBytes.GetRange(0, commandLength).ToArray(), 0));
                     receivedBytes.RemoveRange(0, commandLength);
 
                     // Clear current packet length.

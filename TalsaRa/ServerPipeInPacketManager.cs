@@ -106,7 +106,7 @@ namespace TalsaRa
             else if (isContinueReceive == false && receivedBytes.Count >= (idBytes.Length + commandLength + packetLength))
             {
                 receivedBytes.RemoveRange(0, idBytes.Length);
-                pipeCommand = (PipeCommand)Enum.ToObject(typeof(PacketCommand), BitConverter.ToInt32(receivedBytes.GetRange(0, commandLength).ToArray(), 0));
+                pipeCommand = (PipeCommand)Enum.ToObject(typeof(PipeCommand), BitConverter.ToInt32(receivedBytes.GetRange(0, commandLength).ToArray(), 0));
                 receivedBytes.RemoveRange(0, commandLength);
 
                 curLength = 0;
