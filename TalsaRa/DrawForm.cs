@@ -121,7 +121,7 @@ namespace TalsaRa
             this.Close();
         }
 
-        void DocumentActiveImageIndexChanged(object sender, EventArgs e)
+        void DocumentActivePageIndexChanged(object sender, EventArgs e)
         {
             if (!IsDisposed)
             {
@@ -232,7 +232,7 @@ namespace TalsaRa
                 Document.Activated += DocumentActivated;
                 Document.Changed += DocumentChanged;
                 Document.Closed += DocumentClosed;
-                Document.ActivePageIndexChanged += DocumentActiveImageIndexChanged;
+                Document.ActivePageIndexChanged += DocumentActivePageIndexChanged;
                 Document.Saved += DocumentSaved;
                 Document.NameChanged += new DocEventHandler((o, e) => 
                     {

@@ -171,7 +171,7 @@ namespace TalsaRa
         /// <summary>
         /// Responses to event active document page index changed.
         /// </summary>
-        private void DocumentActiveImageIndexChanged(object sender1, EventArgs e1)
+        private void DocumentActivePageIndexChanged(object sender1, EventArgs e1)
         {
             this.InvokeIfNeeded(() =>
                 {
@@ -234,7 +234,7 @@ namespace TalsaRa
                 // Leave the events of the document shown so far
                 if (doc != null)
                 {
-                    doc.ActivePageIndexChanged -= this.DocumentActiveImageIndexChanged;
+                    doc.ActivePageIndexChanged -= this.DocumentActivePageIndexChanged;
                     doc.Changed -= this.DocumentChanged;
                 }
                 doc = value;
@@ -257,7 +257,7 @@ namespace TalsaRa
                     this.InsertDrawBoxRange(0, value.Pages.ToArray());
                     
                     // Sign up events
-                    Document.ActivePageIndexChanged += this.DocumentActiveImageIndexChanged;
+                    Document.ActivePageIndexChanged += this.DocumentActivePageIndexChanged;
                     Document.Changed += this.DocumentChanged;
 
                     UpdateImages();
