@@ -154,11 +154,19 @@ namespace DrawLib
 				using(Bitmap img=this.Image)
 				{
 					PointF[] pts={this.GraphicsPath.PathPoints[0], this.GraphicsPath.PathPoints[1], this.GraphicsPath.PathPoints[3]};
-					// libgdiplus draws onto points without the world transform (scale, scroll): map the image by the transform instead.
+					// libgdiplus draws onto points without the world transform (scale, scroll): map the points by the transform instead and
+					// draw them with the transform reset. It misplaces the clip when the transform changes (scaled below 1, turned), so the
+					// page's clip is mapped too.
 					GraphicsState state=g.Save();
-					using(Matrix matrix=new Matrix(new RectangleF(0,0,img.Width,img.Height),pts))
-						g.MultiplyTransform(matrix);
-					g.DrawImage(img,0,0,img.Width,img.Height);
+					using(Matrix matrix=g.Transform)
+					using(Region clip=g.Clip)
+					{
+						matrix.TransformPoints(pts);
+						clip.Transform(matrix);
+						g.ResetTransform();
+						g.Clip=clip;
+					}
+					g.DrawImage(img,pts);
 					g.Restore(state);
 				}
 			}

@@ -166,11 +166,14 @@ namespace Tests
                 Assert.Equal(new Size(160, 200), image.Size);
                 Assert.Equal(Color.Red.ToArgb(), image.GetPixel(130, 40).ToArgb());
             }
+            // A picture away from the page's top-left shows in the thumbnail too.
+            page.Objects.Add(new DrawImage(new Size(30, 25), Color.Lime) { Bounds = new RectangleF(55, 45, 30, 25) });
             using (DrawPicBox box = new DrawPicBox { Size = new Size(50, 40), Page = page })
             using (Bitmap image = new Bitmap(50, 40))
             {
                 box.DrawToBitmap(image, new Rectangle(0, 0, 50, 40));
                 Assert.Equal(Color.Red.ToArgb(), image.GetPixel(33, 10).ToArgb());
+                Assert.Equal(Color.Lime.ToArgb(), image.GetPixel(18, 28).ToArgb());
             }
         }
 
